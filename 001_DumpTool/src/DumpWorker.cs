@@ -131,8 +131,8 @@ namespace DumpTool
 		    var message = _device.Descriptor.SerialNumber.Split(' ')[0];
 		    message = "Dumping " + message + " " + slot.Name + "...";
 
-		    // OpenOrCreate does not truncate, so a longer older file keeps its trailing bytes.
-		    var fs = new FileStream(filePath, FileMode.OpenOrCreate);
+		    // Create truncates, so a longer file of an earlier dump keeps none of its trailing bytes.
+		    var fs = new FileStream(filePath, FileMode.Create);
 			var w = new BinaryWriter(fs);
 			int sizeToRead = (int)slot.Size;
 			int addr = (int)slot.Address;
