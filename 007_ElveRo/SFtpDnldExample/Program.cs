@@ -54,12 +54,15 @@ namespace SFtpDnldExample
 
         private static bool Run(string job, IAsyncResult started)
         {
-            if (started != null) done.WaitOne();
-            Console.Write(job + ": ");
-            var directory = started == null ? null : result.param as directoryState;
             if (started == null)
-                Console.WriteLine("error: no request");
-            else if (!result.isOk)
+            {
+                Console.WriteLine("{0}: error: no request", job);
+                return false;
+            }
+            done.WaitOne();
+            Console.Write(job + ": ");
+            var directory = result.param as directoryState;
+            if (!result.isOk)
                 Console.WriteLine("error: {0}{1}", result.errorMsg, directory == null ? "" : " (" + directory.errorCode + " " + directory.errorMsg + ")");
             else if (result.response is string[])
                 Console.WriteLine(string.Join(", ", (string[])result.response));
@@ -67,7 +70,7 @@ namespace SFtpDnldExample
                 Console.WriteLine("{0} {1}", ((SFtpStatus)result.response).status, ((SFtpStatus)result.response).desc);
             else
                 Console.WriteLine(((string)result.response).Replace("\n", " | "));
-            return started != null && result.isOk;
+            return result.isOk;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -68,7 +69,7 @@ namespace ElveRo.SFtpDnld
                     end = i;
                     break;
                 }
-                if (string.Equals(text.Substring(1, text.Length - 2).Trim(), section, System.StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(text.Substring(1, text.Length - 2).Trim(), section, StringComparison.OrdinalIgnoreCase))
                     start = i;
             }
             return start;
@@ -79,7 +80,7 @@ namespace ElveRo.SFtpDnld
             for (int i = start + 1; i < end; i++)
             {
                 int equals = lines[i].IndexOf('=');
-                if (equals > 0 && string.Equals(lines[i].Substring(0, equals).Trim(), key, System.StringComparison.OrdinalIgnoreCase))
+                if (equals > 0 && string.Equals(lines[i].Substring(0, equals).Trim(), key, StringComparison.OrdinalIgnoreCase))
                     return i;
             }
             return -1;
