@@ -312,7 +312,7 @@ namespace ElveRo.PG5.Build
                     m_scanner.GetTokenString(ref sTokenString);
                     // The name is checked for reserved words and validity before any table lookup.
                     int n = Sasm52.PcdIsInternalSymbolValid(sTokenString, true);
-                    if (n == (int) LS_VALIDITYCODE.LS_RESERVED) error(BuildError.RESERVEDWORD);
+                    if (n == (int) Sasm52.SYMVALID.Symb_foundCompilerKeyword) error(BuildError.RESERVEDWORD);
                     if (n != 0) error(BuildError.INVALIDSYMBOL);
 
                     // With no symbol table a symbol is allowed only under ALLOWSYMBOLS; it then

@@ -8,7 +8,7 @@ namespace ElveRo.PG5.Build
     // Summary:
     //     Provides access to static fields, methods, and constants of the Sasm32.dll. The
     //     directory containing this dll must be in the system PATH environment setting.
-    public static class Sasm32
+    public static class Sasm52
     {
         /// Uses the default calling convention.
         ///Return Type: int
@@ -23,6 +23,13 @@ namespace ElveRo.PG5.Build
         ///bAcceptGroups: bool
         [DllImport("Sasm32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
         public static extern int PcdIsInternalSymbolValid(string pszSymName, bool bAcceptGroups);
+
+
+        ///Return Type: void
+        ///f: float
+        ///pszValue: char*, 16 chars at least
+        [DllImport("Sasm32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        public static extern void PcdIEEEFloatToA(float f, [Out] StringBuilder pszValue);
 
 
         ///Return Type: bool
@@ -643,6 +650,19 @@ namespace ElveRo.PG5.Build
         /* Max length of the symbol comment string in the PCD database,
          * including trailing zero */
         public const int PCD_MAXCOMMENTLEN = 80;
+
+        /*
+         * Description : Return codes of PcdIsSymbolValid and PcdIsInternalSymbolValid
+         */
+        public enum SYMVALID : int
+        {
+            Symb_OK = 0,                    /* Valid symbol name */
+            Symb_NotChar = 1,               /* Empty, or a character that a symbol can't hold there */
+            Symb_TooLong = 2,               /* Longer than PCD_MAXSYMBOLLEN */
+            Symb_foundCompilerKeyword = 3,  /* Reserved word of the assembler */
+            Symb_foundHardwareReg = 4,      /* Media address such as R 12 written as R12 */
+            Symb_foundOpCode = 5            /* Instruction mnemonic */
+        }
 
         /*
          * Description : SASM return codes

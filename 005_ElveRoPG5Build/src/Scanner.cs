@@ -222,7 +222,7 @@ namespace ElveRo.PG5.Build
 			m_inSkip = 0;
 			m_inComment = 0;
 			m_totalLines = 0;
-			sFilePath = SaiaLib.GetFullPath(Directory.GetCurrentDirectory(), sFilePath);
+			sFilePath = LanverexLib.GetFullPath(Directory.GetCurrentDirectory(), sFilePath);
 			if (m_srcFileStack == null)
 				m_srcFileStack = new Stack<SrcFile> ();
 			// The first directory is recorded only for the outermost file, so includes resolve
@@ -427,7 +427,7 @@ namespace ElveRo.PG5.Build
 					}
 				sFileName = m_sLine.Substring (sIndex, m_nextIndex - sIndex);
 				}
-			if (!SaiaLib.IsValidPath (sFileName, false))
+			if (!LanverexLib.IsValidPath (sFileName, false))
 				{
 				m_sErrorInfo = sFileName;
 				m_errorID = BuildError.INVALIDPATH;
@@ -453,7 +453,7 @@ namespace ElveRo.PG5.Build
 			{
 			// The folder of the first file opened is searched before the search dirs, and the
 			// first existing match wins.
-			string  s = SaiaLib.GetFullPath (m_sFirstDir, sFileName);
+			string  s = LanverexLib.GetFullPath (m_sFirstDir, sFileName);
 			if (File.Exists (s))
 				{
 				sFullPath = s;
@@ -463,7 +463,7 @@ namespace ElveRo.PG5.Build
 				{
 				foreach (string sdir in m_searchDirs)
 					{
-					s = SaiaLib.GetFullPath (sdir, sFileName);
+					s = LanverexLib.GetFullPath (sdir, sFileName);
 					if (File.Exists (s))
 						{
 						sFullPath = s;
@@ -1007,7 +1007,7 @@ namespace ElveRo.PG5.Build
 					string  sNumber = null;
 					GetTokenString (ref sNumber);
 					int overflow = 0;
-					m_value = SaiaLib.PcdAToFFP (sNumber, out overflow);
+					m_value = LanverexLib.PcdAToFFP (sNumber, out overflow);
 					// PcdAToFFP signals range problems with 1 or 2 and malformed text with any
 					// other non-zero code.
 					switch (overflow)

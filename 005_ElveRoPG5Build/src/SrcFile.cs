@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.IO;
-using SaiaLib;
 
 namespace ElveRo.PG5.Build
 {
@@ -207,7 +206,7 @@ namespace ElveRo.PG5.Build
                         Byte b = Convert.ToByte(m_sb[i]);
                         m_bcc = m_bcc + b;
                         m_bcc = (m_bcc >= 0x80000000) ? ((m_bcc << 1) | 1) : (m_bcc << 1);
-                        m_crc = (ushort) SaiaLib.SaiaLib.Crc16(m_crc, b);
+                        m_crc = (ushort) LanverexLib.Crc16(m_crc, b);
                     }
                 }
                 sLine = m_sb.ToString();

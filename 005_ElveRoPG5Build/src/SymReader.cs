@@ -723,9 +723,8 @@ namespace ElveRo.PG5.Build
 
 		public static string FormatValue(UInt32 Value, DataUnits Units)
 		{
-			// The buffer is created only for BIN and CHAR; the IEEE case writes into it as well
-			// and relies on an earlier BIN or CHAR call having created it.
-			if (Units == DataUnits.BIN  ||  Units == DataUnits.CHAR)
+			// The buffer is created for the units that write into it.
+			if (Units == DataUnits.BIN  ||  Units == DataUnits.CHAR  ||  Units == DataUnits.IEEE)
 			{
 				if (m_sb1 == null)
 					m_sb1 = new StringBuilder();

@@ -356,8 +356,8 @@ namespace ElveRo.PG5.Build
 					{
 						if (v1 != v2)
 						{
-							float f1 = SaiaLib.PcdFFPToIEEE(v1);
-							float f2 = SaiaLib.PcdFFPToIEEE(v2);
+							float f1 = LanverexLib.PcdFFPToIEEE(v1);
+							float f2 = LanverexLib.PcdFFPToIEEE(v2);
 							if (f1 < f2)
 							{
 								return -1;
@@ -733,7 +733,7 @@ namespace ElveRo.PG5.Build
 		private static string formatErrorMessage(BuildError buildError)
 		{
 			m_sb.Length = 0;
-			m_sb.AppendFormat("Error B{0:D4}: {1}", (int)buildError, SaiaLib.GetSaiatextMessage("Sbuild52", "E", (int)buildError));
+			m_sb.AppendFormat("Error B{0:D4}: {1}", (int)buildError, LanverexLib.GetSaiatextMessage("Sbuild52", "E", (int)buildError));
 
 			return m_sb.ToString();
 		}
@@ -838,7 +838,7 @@ namespace ElveRo.PG5.Build
 		{
 			sArrayFiles = null;
 
-			IniFile iniDevice = new IniFile();
+			Lanverex.IniFile iniDevice = new Lanverex.IniFile();
 			if (!iniDevice.Read(sDeviceFilePath))
 			{
 				return false;
@@ -906,7 +906,7 @@ namespace ElveRo.PG5.Build
 
 					if (bLinked || (nFileFlags & 0x01) == 0x01)
 					{
-						sArrayFiles[n++] = SaiaLib.GetFullPath(sBaseDir, iniDevice.GetEntryValue(deviceIndex, "Name"));
+						sArrayFiles[n++] = LanverexLib.GetFullPath(sBaseDir, iniDevice.GetEntryValue(deviceIndex, "Name"));
 					}
 				}
 			}

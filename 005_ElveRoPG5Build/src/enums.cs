@@ -40,7 +40,8 @@ namespace ElveRo.PG5.Build
 		/// LAST sits one above the highest kind, so it can bound loops or arrays; add new kinds
 		/// before it and raise LAST to match.
 		/// </summary>
-		LAST        = 27,
+		CALL        = 27,
+		LAST        = 28,
 	}
 	public enum DataUnits
 	{
