@@ -995,6 +995,7 @@ namespace ElveRo.PG5.Build
 						m_errorID = BuildError.SYNTAX;
 						return ScannerToken.ERROR;
 						}
+					m_value = BitConverter.ToUInt32 (BitConverter.GetBytes ((float)d), 0);
 					m_units = DataUnits.IEEE;
 					return ScannerToken.IEEENUM;
 					}
@@ -1357,12 +1358,14 @@ namespace ElveRo.PG5.Build
 					break;
 				if (bSetLeadingZeros == false)
 					mask >>= 1;
+				else
+					index++;	// leading zeros are not counted below
 				ix++;
 				}
 			int  count = ix - index;
 			// Only inputs shorter than 32 digits need realigning; with 32 or more digits the value
-			// already sits in the low bits. Leading zeros are counted here too, so "0101" shifts
-			// by 28 and gives 0x50000000 >> 28 = 5.
+			// already sits in the low bits. Leading zeros are not counted, so "0101" shifts by 29
+			// like "101" and gives 5.
 			if (count < 32)
 				result >>= 32 - count;
 			index = ix;

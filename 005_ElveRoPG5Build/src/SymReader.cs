@@ -437,9 +437,10 @@ namespace ElveRo.PG5.Build
                     {
                         case ScannerToken.EOF:
                         case ScannerToken.FATAL:
+                        case ScannerToken.EOL:
                             break;
                         case ScannerToken.DIRECTIVE:
-                            if (m_scanner.CompareToken("$ENDSKIP"))
+                            if (m_scanner.CompareToken("$ENDSKIP") || m_scanner.CompareToken("$SKIP"))
                                 break;
                             else
                             {

@@ -1059,15 +1059,16 @@ namespace ElveRo.PG5.Build
 							}
 							for (int i = 0; i < m_attrScanner.TokenLength; i++)
 							{
-								if (m_attrScanner.CompareToken("B"))
+								char c = Char.ToUpper(m_attrScanner.sLine[m_attrScanner.StartIndex + i]);
+								if (c == 'B')
 								{
 									f |= AttrEditFlag.SCOPEB;
 								}
-								else if (m_attrScanner.CompareToken("M"))
+								else if (c == 'M')
 								{
 									f |= AttrEditFlag.SCOPEM;
 								}
-								else if (m_attrScanner.CompareToken("G"))
+								else if (c == 'G')
 								{
 									f |= AttrEditFlag.SCOPEG;
 								}
