@@ -222,7 +222,7 @@ namespace ElveRo.PG5.Build
 			m_inSkip = 0;
 			m_inComment = 0;
 			m_totalLines = 0;
-			sFilePath = SaiaLib.GetFullPath(Directory.GetCurrentDirectory(), sFilePath);
+			sFilePath = LanverexLib.GetFullPath(Directory.GetCurrentDirectory(), sFilePath);
 			if (m_srcFileStack == null)
 				m_srcFileStack = new Stack<SrcFile> ();
 			// The first directory is recorded only for the outermost file, so includes resolve
@@ -427,7 +427,7 @@ namespace ElveRo.PG5.Build
 					}
 				sFileName = m_sLine.Substring (sIndex, m_nextIndex - sIndex);
 				}
-			if (!SaiaLib.IsValidPath (sFileName, false))
+			if (!LanverexLib.IsValidPath (sFileName, false))
 				{
 				m_sErrorInfo = sFileName;
 				m_errorID = BuildError.INVALIDPATH;
@@ -453,7 +453,7 @@ namespace ElveRo.PG5.Build
 			{
 			// The folder of the first file opened is searched before the search dirs, and the
 			// first existing match wins.
-			string  s = SaiaLib.GetFullPath (m_sFirstDir, sFileName);
+			string  s = LanverexLib.GetFullPath (m_sFirstDir, sFileName);
 			if (File.Exists (s))
 				{
 				sFullPath = s;
@@ -463,7 +463,7 @@ namespace ElveRo.PG5.Build
 				{
 				foreach (string sdir in m_searchDirs)
 					{
-					s = SaiaLib.GetFullPath (sdir, sFileName);
+					s = LanverexLib.GetFullPath (sdir, sFileName);
 					if (File.Exists (s))
 						{
 						sFullPath = s;
@@ -995,6 +995,7 @@ namespace ElveRo.PG5.Build
 						m_errorID = BuildError.SYNTAX;
 						return ScannerToken.ERROR;
 						}
+					m_value = BitConverter.ToUInt32 (BitConverter.GetBytes ((float)d), 0);
 					m_units = DataUnits.IEEE;
 					return ScannerToken.IEEENUM;
 					}
@@ -1007,7 +1008,7 @@ namespace ElveRo.PG5.Build
 					string  sNumber = null;
 					GetTokenString (ref sNumber);
 					int overflow = 0;
-					m_value = SaiaLib.PcdAToFFP (sNumber, out overflow);
+					m_value = LanverexLib.PcdAToFFP (sNumber, out overflow);
 					// PcdAToFFP signals range problems with 1 or 2 and malformed text with any
 					// other non-zero code.
 					switch (overflow)
@@ -1357,12 +1358,14 @@ namespace ElveRo.PG5.Build
 					break;
 				if (bSetLeadingZeros == false)
 					mask >>= 1;
+				else
+					index++;	// leading zeros are not counted below
 				ix++;
 				}
 			int  count = ix - index;
 			// Only inputs shorter than 32 digits need realigning; with 32 or more digits the value
-			// already sits in the low bits. Leading zeros are counted here too, so "0101" shifts
-			// by 28 and gives 0x50000000 >> 28 = 5.
+			// already sits in the low bits. Leading zeros are not counted, so "0101" shifts by 29
+			// like "101" and gives 5.
 			if (count < 32)
 				result >>= 32 - count;
 			index = ix;
