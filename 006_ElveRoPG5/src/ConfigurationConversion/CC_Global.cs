@@ -1,4 +1,3 @@
-using ElveRo.PG5.SNetConfigReading;
 
 namespace ElveRo.PG5.ConfigurationConversion
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Diagnostics;
 using ElveRo.PG5.IniHandler;
-using ElveRo.PG5.RegistryHelper;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.DeviceConfigurationConversion;
 

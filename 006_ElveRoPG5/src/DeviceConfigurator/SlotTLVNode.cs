@@ -6,7 +6,7 @@ using System.Xml;
 using System.Text.RegularExpressions;
 using TreeListView;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.XMLTools.PropTool;
+using static ElveRo.PG5.XMLTools.PropTool;
 using ElveRo.PG5.XmlTemplateManager;
 
 

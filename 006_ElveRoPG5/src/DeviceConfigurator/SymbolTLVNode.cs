@@ -6,7 +6,7 @@ using System.Drawing;
 using TreeListView;
 using ElveRo.PG5.PluginTools;
 using ElveRo.PG5.DeviceConfigurator.Main;
-using ElveRo.PG5.XMLTools.PropTool;
+using static ElveRo.PG5.XMLTools.PropTool;
 using ElveRo.PG5.Build;
 
 namespace ElveRo.PG5.DeviceConfigurator

@@ -62,12 +62,14 @@ namespace ElveRo.PG5.IOHandlingDBxScript
 
             if (compilerResults != null)
             {
-                if (compilerResults.Errors.Count != 0)
+                // Warnings are listed with the errors; only errors fail the script.
+                if (compilerResults.Errors.HasErrors)
                 {
                     // In check mode only the first error is thrown; in normal mode every error,
                     // with its file name, is traced.
                     foreach (System.CodeDom.Compiler.CompilerError ce in compilerResults.Errors)
                     {
+                        if (ce.IsWarning) continue;
                         if (check)
                         {
                             throw new Exception(string.Format("Compilation error in '{0}': Line {1}, Col {2}, {3}: Error {4} - {5}", Name, ce.Line, ce.Column, ce.FileName, ce.ErrorNumber, ce.ErrorText));

@@ -9,7 +9,6 @@ using System.Text;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.DeviceConfigurationConversion;
-using ElveRo.PG5.DeviceConfigurationManager;
 using ElveRo.PG5.DBBuilder;
 
 namespace ElveRo.PG5.SourceCodeCreater

@@ -21,7 +21,7 @@ namespace ElveRo.PG5.SourceCodeCreater
         /// file. Any exception is traced and not rethrown, so a later step is skipped silently when
         /// an earlier one fails.
         /// </summary>
-        public override void GenerateFiles(string sXmlDataFilePath, XmlElement xDevice, SaiaObjectManager objectManager)
+        public override void GenerateFiles(string sXmlDataFilePath, XmlElement xDevice, LanverexObjectManager objectManager)
         {
             try
             {
@@ -159,7 +159,7 @@ namespace ElveRo.PG5.SourceCodeCreater
             UpdateFile(sPath, sTemporaryPath);
         }
 
-        void WriteIncludeFile(SaiaObjectManager objectManager, string sDevName, string sPath, XmlElement xDevice)
+        void WriteIncludeFile(LanverexObjectManager objectManager, string sDevName, string sPath, XmlElement xDevice)
         {
             // make it "safe" : write to a temporary file
             var sTemporaryPath = sPath + "$";

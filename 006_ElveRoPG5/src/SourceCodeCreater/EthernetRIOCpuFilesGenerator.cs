@@ -5,8 +5,6 @@ using System.Xml;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XMLTools;
 using System.Collections.Generic;
-using ElveRo.PG5.DBConfigurator;
-using ElveRo.PG5.PIOModulesManager;
 using System.Text;
 using System.Net;
 using System.Diagnostics;

@@ -31,7 +31,7 @@ namespace ElveRo.PG5.SourceCodeCreater
         /// unsupported or disabled. Returns true even when no module produced data, in which case
         /// DBxString keeps its earlier value.
         /// </summary>
-        public bool GeneratesData(XmlElement xDevice, SaiaObjectManager objectManager, CpuFilesGenerator cpuFlsGen)
+        public bool GeneratesData(XmlElement xDevice, LanverexObjectManager objectManager, CpuFilesGenerator cpuFlsGen)
         {
 			if (xDevice == null)
 			{
@@ -124,7 +124,7 @@ namespace ElveRo.PG5.SourceCodeCreater
         /// </summary>
         private void GetIOHandlingDataFromSlotList(XmlElement        xDevice,
                                                    XmlNodeList       xSlotList,
-												   SaiaObjectManager objectManager,
+												   LanverexObjectManager objectManager,
 												   ref int		     iSlotNumber,
                                                    IOHandlingDBxScriptManager ioHandlingScriptManager,
                                                    DBConfVersion     configuratorVersion,
@@ -283,7 +283,7 @@ namespace ElveRo.PG5.SourceCodeCreater
 		/// </summary>
 		private void GetIOHandlingDataFromOnboardCommSlotList(XmlElement        xDevice,
 													XmlNodeList       xSlotList,
-													SaiaObjectManager objectManager,
+													LanverexObjectManager objectManager,
 													ref int           iSlotNumber,
 						IOHandlingDBxScriptManager ioHandlingScriptManager,
 						DBConfVersion     configuratorVersion,

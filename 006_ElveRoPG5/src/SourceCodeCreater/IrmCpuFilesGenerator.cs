@@ -4,11 +4,9 @@ using System.Linq;
 using ElveRo.PG5.XmlTemplateManager;
 using System.Xml;
 using System.IO;
-using ElveRo.PG5.SystemTemplatesManager;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.IniHandler;
 using ElveRo.PG5.DeviceConfigurator.ConfigurationConversion.SourceCodeCreator;
-using ElveRo.PG5.ConfigurationHelper;
 using ElveRo.PG5.DBBuilder;
 
 namespace ElveRo.PG5.SourceCodeCreater
@@ -65,6 +63,23 @@ namespace ElveRo.PG5.SourceCodeCreater
       IrmFileGenerator irmGen = new IrmFileGenerator(xDevice);
       string irmPath = Path.Combine(configDir, CONFIG_NAME);
       irmGen.Write(irmPath);
+    }
+
+    /// <summary>
+    /// Irm writes no IO handling data block, as Eline, but it has to be overridden.
+    /// </summary>
+    public override string CreateOutput(DBConfVersion configuratorVersion,
+      List<DBSourceBuilder> slotsDescriptionsList,
+      List<DBSourceBuilder> onboardConfigurationsList,
+      List<DBSourceBuilder> slotsConfigurationsList,
+      List<DBSourceBuilder> onboardCommConfigurationsList,
+      List<DBSourceBuilder> inputTransferDefinitionsList,
+      List<DBSourceBuilder> outputTransferDefinitionsList,
+      List<DBSourceBuilder> ILCodeToAdd,
+      XmlElement xDevice,
+      ref DBSourceBuilder dbBuilder)
+    {
+      return null;
     }
 
     #region common

@@ -1,4 +1,3 @@
-using ComponentManager;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.XmlTemplateManager;
 

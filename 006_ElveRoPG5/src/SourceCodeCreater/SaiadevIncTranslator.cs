@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.IO;
-using ComponentManager;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.XmlTemplateManager;
 

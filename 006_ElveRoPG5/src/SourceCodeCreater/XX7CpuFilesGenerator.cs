@@ -4,8 +4,6 @@ using System.Xml;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XMLTools;
 using System.Collections.Generic;
-using ElveRo.PG5.DBConfigurator;
-using ElveRo.PG5.PIOModulesManager;
 using System.Text;
 
 
@@ -49,7 +47,7 @@ namespace ElveRo.PG5.SourceCodeCreater
             sb.Append("DATA_BLOCK " + DevTool.GetStringProperty("this", "this", "system", "epd") + "\r\n");
             sb.Append("  STRUCT\r\n");
             sb.Append("\r\n");
-            sb.Append("    Identificator : STRING  [8] := 'LANVEREX EPD';\r\n");
+            sb.Append("    Identificator : STRING  [12] := 'LANVEREX EPD';\r\n");
             sb.Append("\r\n");
 
             sbInit.Append("    Identificator := 'LANVEREX EPD';\r\n");
@@ -97,7 +95,7 @@ namespace ElveRo.PG5.SourceCodeCreater
             // DATABLOCK
             sb.Append("\r\n\r\nDATA_BLOCK " + DevTool.GetStringProperty("this", "this", "system", "cdb") + "\r\n");
             sb.Append("  STRUCT\r\n");
-            sb.Append("    Identificator : STRING  [12] := 'LANVEREX xx7 CDB';\r\n");
+            sb.Append("    Identificator : STRING  [16] := 'LANVEREX xx7 CDB';\r\n");
 
             sbInit.Append("    Identificator := 'LANVEREX xx7 CDB';\r\n");
 

@@ -1,6 +1,5 @@
 using System;
-using ElveRo.PG5.XMLTools.Migration;
-using VersionEx = ElveRo.PG5.DeviceConfigurator.VersionManagement.VersionEx;
+using VersionEx = ElveRo.PG5.VersionEx;
 
 namespace ElveRo.PG5.DeviceConfigurator.DevDocumentUpdate
 {

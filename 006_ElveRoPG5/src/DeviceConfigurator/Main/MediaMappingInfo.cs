@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.XMLTools.Navigation;
 
 namespace ElveRo.PG5.DeviceConfigurator.Main
 {

@@ -7,6 +7,7 @@ using System.Xml.XPath;
 
 using SBDevice = ElveRo.PG5.XMLTools.DevTool;
 using ElveRo.PG5.SourceCodeCreater;
+using Lanverex;
 
 namespace ElveRo.PG5.DeviceConfigurator.ConfigurationConversion.SourceCodeCreator
 	{
