@@ -20,13 +20,13 @@ namespace ElveRo.PG5.DBBuilder
 	/// <summary>
 	/// Builds the text of a data block (DBx) element by element: bytes, words, dwords, long
 	/// integers and zero-terminated strings, each with its comment, in the controller's byte
-	/// layout (Size counts the bytes). GetDb gives the assembler text, GetDbXX7 the STL
-	/// declaration of the same elements.
+	/// layout (Size counts the bytes), and the IL code lines that go with it. GetDb gives the
+	/// assembler text, GetDbXX7 the STL declaration of the data elements.
 	/// </summary>
 	public class DBSourceBuilder
 	{
 		/// <summary>
-		/// One element; Type is null for a comment line.
+		/// One element; Type is null for a comment line, "IL" for a line of code.
 		/// </summary>
 		public class DBElement
 		{
@@ -139,6 +139,18 @@ namespace ElveRo.PG5.DBBuilder
 			Add("STRING", sText.Length + 1, 0, sText, sComment);
 		}
 
+		/// <summary>
+		/// Adds a line of IL code, unless the declaration of that name was added already since
+		/// ResetILDeclaration.
+		/// </summary>
+		public void AddILDeclaration(string sName, string sCode)
+		{
+			if (ilDeclarations.Add(sName))
+			{
+				Add("IL", 0, 0, sCode, null);
+			}
+		}
+
 		public void AddRange(DBSourceBuilder builder)
 		{
 			dbElementsList.AddRange(builder.dbElementsList);
@@ -158,12 +170,17 @@ namespace ElveRo.PG5.DBBuilder
 		}
 
 		/// <summary>
-		/// The assembler text: one line per element ("\tWORD 22\t;Struct size"), comment elements
-		/// as comment lines; in a block, the title and "DBX n" first and "EDBX" last.
+		/// The assembler text: the IL code lines first, then one line per element ("\tWORD 22\t;Struct
+		/// size"), comment elements as comment lines; in a block, the title and "DBX n" before the
+		/// elements and "EDBX" after them.
 		/// </summary>
 		public string GetDb()
 		{
 			StringBuilder sb = new StringBuilder();
+			foreach (DBElement e in dbElementsList.FindAll(x => x.Type == "IL"))
+			{
+				sb.Append(e.Text).Append("\r\n");
+			}
 			if (bBlock)
 			{
 				if (!string.IsNullOrEmpty(sTitle))
@@ -172,7 +189,7 @@ namespace ElveRo.PG5.DBBuilder
 				}
 				sb.AppendFormat("DBX {0}\r\n", dbNumber);
 			}
-			foreach (DBElement e in dbElementsList)
+			foreach (DBElement e in dbElementsList.FindAll(x => x.Type != "IL"))
 			{
 				if (e.Type == null)
 				{
@@ -210,7 +227,7 @@ namespace ElveRo.PG5.DBBuilder
 			int n = 0;
 			foreach (DBElement e in dbElementsList)
 			{
-				if (e.Type == null)
+				if (e.Type == null || e.Type == "IL")
 				{
 					continue;
 				}

@@ -119,7 +119,7 @@ namespace ElveRo.Tests
             new ClassicCpuFilesGenerator().GenerateFiles(path, device, templates);
 
             string src = Output(path, "__Plant 1.src");
-            Assert.Contains("DBX 13\r\n", src);
+            Assert.Contains("S.Socket0.Port EQU 1\t;Serial port of the socket\r\n;IOHandling configuration DBx\r\nDBX 13\r\n", src);
             Assert.Contains("$use _sodm_use, InitODM.src", src);
             string db = src.Substring(src.IndexOf("DBX 13"), src.IndexOf("EDBX") - src.IndexOf("DBX 13"));
             var bytes = DataBytes(db);
