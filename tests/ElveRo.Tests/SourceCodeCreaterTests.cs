@@ -18,6 +18,8 @@ namespace ElveRo.Tests
     /// <summary>
     /// The source files each CPU-files generator writes for a device made from the templates.
     /// </summary>
+    // DevTool works on one static device: the tests using it run one after the other.
+    [Collection("DevTool")]
     public class SourceCodeCreaterTests
     {
         private static readonly LanverexObjectManager templates = LoadTemplates();

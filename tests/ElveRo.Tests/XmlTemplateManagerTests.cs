@@ -1,0 +1,59 @@
+using System.Xml;
+using ElveRo.PG5;
+using ElveRo.PG5.XMLTools;
+using ElveRo.PG5.XmlTemplateManager;
+using Xunit;
+
+namespace ElveRo.Tests
+{
+    /// <summary>
+    /// The template rules the device document stands on: where a module may go, and the property
+    /// values kept apart from their template.
+    /// </summary>
+    // DevTool works on one static device: the tests using it run one after the other.
+    [Collection("DevTool")]
+    public class XmlTemplateManagerTests
+    {
+        private const string Device = "pcd3.controller.pcd3m5540";
+
+        [Fact]
+        public void ModulesGoOnlyIntoTheSlotsThatAllowThem()
+        {
+            var templates = new LanverexObjectManager();
+            templates.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113));
+
+            Assert.True(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.pcd3e110", null, null));
+            Assert.False(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.pcd3c100", null, null));
+            Assert.True(templates.IsAllowedInSlot(Device, "onboardslots.expansion", "onboardslots.expansion", "pcd3.module.pcd3c100", null, null));
+            // a fixed slot takes nothing else, an unknown object goes nowhere
+            Assert.True(templates.IsFixedSlot(Device, "this.this"));
+            Assert.False(templates.IsAllowedInSlot(Device, "this.this", "this.this", "pcd3.cpu.pcd3m5540", null, null));
+            Assert.False(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.none", null, null));
+            Assert.Equal(16, templates.GetNumberOfIOs(Device, "onboardslots.slot1"));
+        }
+
+        [Fact]
+        public void EditedFullPropertiesSplitBackIntoTheDocumentValues()
+        {
+            var templates = new LanverexObjectManager();
+            templates.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113));
+            var doc = new XmlDocument();
+            doc.AppendChild(doc.CreateElement("LanverexObjectData"));
+            DevTool.xDeviceRoot = (XmlElement)templates.CreateObjectNode(Device, doc.DocumentElement);
+            var data = DevTool.GetPropertyListFromSlot(DevTool.GetSlotObject("this.this"));
+
+            var full = templates.MergePropertiesAndData("pcd3.cpu.pcd3m5540", data);
+            Assert.Equal("10", full.SelectSingleNode("Category[@name='sbus']/Item[@name='sbusstation']/Value").InnerText);
+            PropTool.xPropertiesRoot = (XmlElement)full.SelectSingleNode("Category/Item[@name='sbusstation']");
+            Assert.True(PropTool.SetPropertyValueString("sbusstation", "77"));
+            Assert.False(PropTool.SetPropertyValueString("sbusstation", "77"));
+            var split = templates.SplitPropertiesAndData(doc, "pcd3.cpu.pcd3m5540", full);
+
+            Assert.Same(doc, split.OwnerDocument);
+            var station = (XmlElement)split.SelectSingleNode("Category[@name='sbus']/Item[@name='sbusstation']");
+            Assert.Equal("<Item name=\"sbusstation\" section=\"SBus\" attrib=\"Station\">77</Item>", station.OuterXml);
+            station.InnerText = "10";
+            Assert.Equal(data.OuterXml, split.OuterXml);
+        }
+    }
+}
