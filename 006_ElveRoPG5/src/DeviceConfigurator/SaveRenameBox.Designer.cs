@@ -36,7 +36,7 @@ namespace ElveRo.PG5.DeviceConfigurator
             this.buttonRename = new System.Windows.Forms.Button();
             this.buttonHelp = new System.Windows.Forms.Button();
             this.pictureBoxIcon = new System.Windows.Forms.PictureBox();
-            this.treeListView = new TreeListView();
+            this.treeListView = new TreeListView.TreeListView();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBoxIcon)).BeginInit();
             this.SuspendLayout();
             // 
@@ -200,6 +200,6 @@ namespace ElveRo.PG5.DeviceConfigurator
         private System.Windows.Forms.Button buttonRename;
         private System.Windows.Forms.Button buttonHelp;
         private System.Windows.Forms.PictureBox pictureBoxIcon;
-        private TreeListView treeListView;
+        private TreeListView.TreeListView treeListView;
     }
 }

@@ -103,7 +103,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 			// Both lists are cut at the same index so that they stay paired.
 			int index = viewFormList.IndexOf(viewForm);
-			TreeListView treeListView = treeListViewList[index];
+			TreeListView.TreeListView treeListView = treeListViewList[index];
 			Controls.Remove(treeListView);
 			(treeListView as RootTLV).Dispose();
 			treeListViewList.RemoveAt(index);

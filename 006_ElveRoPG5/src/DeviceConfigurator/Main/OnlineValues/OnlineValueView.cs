@@ -10,7 +10,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues
         private LanguageManager _langMgr;
         private OnlineValueContextMenu _contextMenu;
         private System.ComponentModel.IContainer components;
-        private TreeListView treeListView1;
+        private TreeListView.TreeListView treeListView1;
 
         public delegate void CommandEventHandler(object sender, string cmd);
 
@@ -159,7 +159,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues
 
         private void InitializeComponent()
         {
-            this.treeListView1 = new TreeListView();
+            this.treeListView1 = new TreeListView.TreeListView();
             this.SuspendLayout();
             // 
             // treeListView1
