@@ -403,7 +403,19 @@ namespace ElveRo.PG5.XmlTemplateManager
 		/// </summary>
 		public XmlNode MergePropertiesAndData(string sName, XmlNode xDataList)
 		{
-			XmlNode xTemplateList = GetTemplateNode(sName, "PropertyList");
+			return Merge(GetTemplateNode(sName, "PropertyList"), xDataList);
+		}
+
+		/// <summary>
+		/// The full label property list of the object, as MergePropertiesAndData.
+		/// </summary>
+		public XmlNode MergeLabelPropertiesAndData(string sName, XmlNode xDataList)
+		{
+			return Merge(GetTemplateNode(sName, "Label/PropertyList"), xDataList);
+		}
+
+		private static XmlNode Merge(XmlNode xTemplateList, XmlNode xDataList)
+		{
 			if (xTemplateList == null)
 			{
 				return null;

@@ -5,6 +5,29 @@ using System.Drawing;
 namespace ElveRo.PG5.ModuleLabelEditor
 {
 	/// <summary>
+	/// One drawn part of a label (border, text or line): it reads its values from its property
+	/// category of the label XML when it is made, and draws itself in the label's position.
+	/// </summary>
+	internal abstract class LabelElement
+	{
+		protected PositionAndSizeManager positionAndSizeManager;
+		/// <summary>
+		/// Set by the label for the inverted print columns.
+		/// </summary>
+		internal bool bDrawInverted;
+
+		protected LabelElement(PositionAndSizeManager positionAndSizeManager, XmlElement xLabelSubElement, CommonLabelProperties commonLabelProperties)
+		{
+			this.positionAndSizeManager = positionAndSizeManager;
+			GetPropertiesFromXMLPropertyCategory(xLabelSubElement, commonLabelProperties);
+		}
+
+		public abstract void Draw(Graphics graphic);
+
+		protected abstract void GetPropertiesFromXMLPropertyCategory(XmlElement xLabelSubElement, CommonLabelProperties commonLabelProperties);
+	}
+
+	/// <summary>
 	/// This VTHText class is only for Headers and Footers. Will be derived.
 	/// </summary>
 	internal class VTHText : LabelElement

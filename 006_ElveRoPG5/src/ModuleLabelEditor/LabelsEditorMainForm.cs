@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinDock;
 using Infragistics.Win.UltraWinToolbars;
-using ElveRo.PG5.UtilityDialogs;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.Printing;
 using ElveRo.PG5.XMLTools;

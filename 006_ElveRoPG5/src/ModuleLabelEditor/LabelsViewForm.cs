@@ -13,7 +13,6 @@ using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XmlPropertyGrid;
-using ElveRo.PG5.XmlNodeTreeUserControl;
 
 namespace ElveRo.PG5.ModuleLabelEditor
 {

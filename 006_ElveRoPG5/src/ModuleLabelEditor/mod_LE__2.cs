@@ -207,7 +207,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
         public const int iMARGIN_RIGHT = 59;
 
         //Others
-        public const Label_Type DEFAULT_LABELTYPE = ElveRo.PG5.XMLTools.Label_Type.pcd3label;
+        public const Label_Type DEFAULT_LABELTYPE = Label_Type.pcd3label;
 
         public static readonly Color DEFAULT_TEXTCOLOR = Color.Black;
         public static readonly Color DEFAULT_LINECOLOR = Color.Black;
@@ -220,7 +220,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
         /// later label that falls back to it.
         /// </summary>
         public static readonly Font DEFAULT_TEXTFONT = new Font("Arial", 8.0f, FontStyle.Regular);
-        public static readonly Text_Alignment DEFAULT_TEXTALIGNMENT = ElveRo.PG5.XMLTools.Text_Alignment.center;
+        public static readonly Text_Alignment DEFAULT_TEXTALIGNMENT = Text_Alignment.center;
 
         public const float fSELECTION_LINEWIDTH = 1.0f;
         public static readonly Color SELECTION_LINECOLOR = Color.Black;
