@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using System.Xml;
 
 namespace ElveRo.PG5.XMLTools
@@ -77,6 +78,57 @@ namespace ElveRo.PG5.XMLTools
 			}
 			x.InnerText = sValue;
 			return true;
+		}
+
+		/// <summary>
+		/// Raises the event a changed property item stands for: typemediaN (the media type of
+		/// media mapping N), enabledmediamappingN (media mapping N on or off), iohandlingenabled,
+		/// firmwareversion, addressmediaN (the base address of media mapping N). Other items raise
+		/// nothing. While the handlers run, xPropertiesRoot is the property list the item is in and
+		/// DevTool.xDeviceRoot the device.
+		/// </summary>
+		/// <param name="xPropertyListRoot">the property list edited apart from the document, null
+		/// when the item is the document's</param>
+		public static void RaisePropertyChanged(object sender, XmlElement xItem, string sSlotFullPath, XmlElement xDeviceRoot, XmlElement xPropertyListRoot)
+		{
+			string sName = xItem.GetAttribute("name");
+			Match m = Regex.Match(sName, "^(typemedia|enabledmediamapping|addressmedia)([0-9]+)$");
+			string sKind = m.Success ? m.Groups[1].Value : sName;
+			PropToolEventHandler handler;
+			switch (sKind)
+			{
+				case "typemedia": handler = OnMediaTypeChanged; break;
+				case "enabledmediamapping": handler = OnMediaMappingEnableChanged; break;
+				case "addressmedia": handler = OnBaseAddressChanged; break;
+				case "iohandlingenabled": handler = OnIOHandlingEnableChanged; break;
+				case "firmwareversion": handler = OnFirmwareVersionChanged; break;
+				default: return;
+			}
+			if (handler == null || xDeviceRoot == null)
+			{
+				return;
+			}
+			string sValue = (xItem.SelectSingleNode("Value") ?? xItem).InnerText;
+			PropToolEventArgs e = new PropToolEventArgs();
+			e.eventSpecific = xItem;
+			e.iIndexIOHandling = m.Success ? int.Parse(m.Groups[2].Value) : 0;
+			e.sCurrentSlotFullPath = sSlotFullPath;
+			e.value = sKind == "enabledmediamapping" || sKind == "iohandlingenabled" ? (object)(sValue == "1") : sValue;
+			e.xDeviceRoot = xDeviceRoot;
+			e.xPropertyListRoot = xPropertyListRoot;
+			XmlElement xPreviousProperties = xPropertiesRoot;
+			XmlElement xPreviousDevice = DevTool.xDeviceRoot;
+			xPropertiesRoot = xItem;
+			DevTool.xDeviceRoot = xDeviceRoot;
+			try
+			{
+				handler(sender, e);
+			}
+			finally
+			{
+				xPropertiesRoot = xPreviousProperties;
+				DevTool.xDeviceRoot = xPreviousDevice;
+			}
 		}
 	}
 }
