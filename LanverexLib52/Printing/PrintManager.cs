@@ -1,0 +1,95 @@
+using System;
+using System.Windows.Forms;
+using ElveRo.PG5.HelpManagement;
+using ElveRo.PG5.Serialization;
+
+namespace ElveRo.PG5.Printing
+{
+	/// <summary>
+	/// Prints one program's document: print preview, print dialog (a printer or a file) and page
+	/// setup with the program's specific settings, which are kept between sessions in the user's
+	/// "&lt;name&gt;.PrintSettings" file.
+	/// </summary>
+	public class PrintManager<TDocument, TSettings, TDialog>
+		where TDocument : PrintDocument
+		where TSettings : SpecificPrintSettings, new()
+		where TDialog : CustomPageSetupDialog<TSettings>, new()
+	{
+		private readonly string settingsFile;
+
+		public PrintManager(TDocument document, string name)
+		{
+			Document = document;
+			settingsFile = name + ".PrintSettings";
+			try
+			{
+				SpecificPrintSettings = Serializer.Deserialize(settingsFile) as TSettings;
+			}
+			catch (Exception)
+			{
+			}
+			if (SpecificPrintSettings == null)
+			{
+				SpecificPrintSettings = new TSettings();
+				SpecificPrintSettings.InitializeSpecificValue();
+			}
+			Document.SpecificPrintSettings = SpecificPrintSettings;
+		}
+
+		public TDocument Document { get; private set; }
+
+		public PrintInfo PrintInfo
+		{
+			get { return Document.PrintInfo; }
+		}
+
+		public TSettings SpecificPrintSettings { get; private set; }
+
+		public HelpManager HelpManager { get; set; }
+
+		public void ShowPrintPreview(IWin32Window owner)
+		{
+			using (PrintPreviewDialog dialog = new PrintPreviewDialog())
+			{
+				dialog.Document = Document;
+				dialog.UseAntiAlias = true;
+				dialog.ShowDialog(owner);
+			}
+		}
+
+		/// <summary>
+		/// Prints on the printer, or into the file, chosen in the print dialog.
+		/// </summary>
+		public void ShowPrintDialog()
+		{
+			using (PrintDialog dialog = new PrintDialog())
+			{
+				dialog.Document = Document;
+				dialog.AllowPrintToFile = true;
+				dialog.UseEXDialog = true;
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					Document.Print();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Shows the page setup dialog; on OK the page settings go to the document and the
+		/// specific settings are kept.
+		/// </summary>
+		public void ShowPrintSetup()
+		{
+			using (TDialog dialog = new TDialog())
+			{
+				dialog.SpecificSettings = SpecificPrintSettings;
+				dialog.PageSettings = Document.DefaultPageSettings;
+				dialog.helpManager = HelpManager;
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					Serializer.Serialize(settingsFile, SpecificPrintSettings);
+				}
+			}
+		}
+	}
+}
