@@ -90,6 +90,15 @@ namespace ElveRo.PG5.LanguageManagement
 			SetChildrenLanguage(control.Name, control);
 		}
 
+		/// <summary>
+		/// Sets the texts of the control and of the controls in it; the toolbars and docked panes
+		/// handed with it keep the captions their designer gave.
+		/// </summary>
+		public void SetControlLanguage(Control control, params System.ComponentModel.IComponent[] components)
+		{
+			SetControlLanguage(control);
+		}
+
 		private void SetChildrenLanguage(string sSection, Control parent)
 		{
 			foreach (Control c in parent.Controls)

@@ -14,14 +14,14 @@ namespace ElveRo.PG5.XmlPropertyGrid
 		/// <summary>
 		/// The full property list shown, holding the new value.
 		/// </summary>
-		public readonly XmlNode Properties;
+		public readonly XmlElement Properties;
 
 		/// <summary>
 		/// The name of the item that changed.
 		/// </summary>
 		public readonly string PropertyName;
 
-		public XmlPropertyChangedEventArgs(XmlNode xProperties, string sPropertyName)
+		public XmlPropertyChangedEventArgs(XmlElement xProperties, string sPropertyName)
 		{
 			Properties = xProperties;
 			PropertyName = sPropertyName;
@@ -140,7 +140,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			xPropManager.RunNotificationScript(sName);
 			if (PropertyValueChanged != null)
 			{
-				PropertyValueChanged(this, new XmlPropertyChangedEventArgs(xPropManager.CurrentProperties, sName));
+				PropertyValueChanged(this, new XmlPropertyChangedEventArgs((XmlElement)xPropManager.CurrentProperties, sName));
 			}
 			grid.Refresh();
 		}
