@@ -513,7 +513,8 @@ namespace ElveRo.PG5.XmlTemplateManager
 		}
 
 		/// <summary>
-		/// A slot category of the object by its position (slotIndex -1), or a slot of it.
+		/// A slot category of the object by its position (slotIndex -1), or a slot of it, named
+		/// "category.slot".
 		/// </summary>
 		public LanverexObjectData GetSlotData(string sName, int categoryIndex, int slotIndex)
 		{
@@ -524,6 +525,7 @@ namespace ElveRo.PG5.XmlTemplateManager
 				return null;
 			}
 			XmlElement x = (XmlElement)categories[categoryIndex];
+			string sSlotName = x.GetAttribute("name");
 			if (slotIndex >= 0)
 			{
 				XmlNodeList slots = x.SelectNodes("Slot");
@@ -532,8 +534,9 @@ namespace ElveRo.PG5.XmlTemplateManager
 					return null;
 				}
 				x = (XmlElement)slots[slotIndex];
+				sSlotName += "." + x.GetAttribute("name");
 			}
-			return new LanverexObjectData(x.GetAttribute("name"), Text(x, "Description"));
+			return new LanverexObjectData(sSlotName, Text(x, "Description"));
 		}
 
 		public LanverexObjectData GetSlotData(string sName, int categoryIndex)

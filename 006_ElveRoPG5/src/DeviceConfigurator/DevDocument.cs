@@ -11,7 +11,6 @@ using ElveRo.PG5.XmlPropertyGrid;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.PropertyScript;
-using ElveRo.PG5.DevConfExportPlugin;
 using ElveRo.PG5.DeviceConfigurator.DevDocumentUpdate;
 using ElveRo.PG5.DeviceConfigurator.Main.Export;
 using ElveRo.PG5.ConfigurationConversion;

@@ -5,7 +5,6 @@ using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.SNetConfigUpdater;
 using ElveRo.PG5.UpDownloadManagement;
 using ElveRo.PG5.XmlTemplateManager;
-using LanverexLib;
 using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;

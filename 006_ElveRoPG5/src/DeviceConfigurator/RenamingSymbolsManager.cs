@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 using ElveRo.PG5.XMLTools;
+using Lanverex;
 
 namespace ElveRo.PG5.DeviceConfigurator
 {

@@ -117,7 +117,7 @@ namespace ElveRo.PG5.DeviceConfigurator
                     buttonBox.Type = TreeListView.Node.ButtBox.ButtBoxType.CHECK;
                     // A row starts checked only when it has no internal status error and both
                     // names are valid.
-                    buttonBox.Checked = ((renameSymb.stat == RenamingSymbolsManager.SymbolStat.RENAME) && (renameSymb.statInter == RenamingSymbolsManager.SymbolInterStat.NOERROR) && !isInvalidSymb);
+                    buttonBox.Checked = ((renameSymb.stat == RenamingSymbolsManager.SymbolStat.RENAME) && (renameSymb.statInter == RenamingSymbolsManager.SymbolInterStat.NOTHING) && !isInvalidSymb);
                     buttonBox.Enabled = !isInvalidSymb;
 
                     buttonBox.Left = true;
@@ -133,7 +133,7 @@ namespace ElveRo.PG5.DeviceConfigurator
                     switch (renameSymb.stat)
                     {
                         case RenamingSymbolsManager.SymbolStat.RENAME:
-                            if (renameSymb.statInter != RenamingSymbolsManager.SymbolInterStat.NOERROR)
+                            if (renameSymb.statInter != RenamingSymbolsManager.SymbolInterStat.NOTHING)
                             {
                                stat += languageManager.GetMessage("Messages", "File_SaveRenameBoxStatSPLITSYMBNAME");
 

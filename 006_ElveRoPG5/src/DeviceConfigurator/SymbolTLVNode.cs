@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Drawing;
 
 using TreeListView;
-using ElveRo.PG5.PluginTools;
 using ElveRo.PG5.DeviceConfigurator.Main;
 using static ElveRo.PG5.XMLTools.PropTool;
 using ElveRo.PG5.Build;

@@ -2,12 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using ElveRo.PG5.Symtab;
-using ElveRo.PG5.Utilities;
 using ElveRo.PG5.DeviceConfigurator.Main;
-using ElveRo.PG5.DeviceConfigurator.Utilities;
 using ElveRo.PG5.LanguageManagement;
-using ElveRo.PG5.CyclicMonitoring;
 
 namespace ElveRo.PG5.DeviceConfigurator
 {
