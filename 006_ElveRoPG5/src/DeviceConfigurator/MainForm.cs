@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ElveRo.PG5.CommunicationWithSPM;
-using ElveRo.PG5.ConfigurationConversion;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.XmlTemplateManager;
@@ -162,19 +161,47 @@ namespace ElveRo.PG5.DeviceConfigurator
             }
         }
 
-        /// <returns>the device type chosen among the templates' controllers, null when cancelled</returns>
+        /// <returns>the device type chosen among the templates' devices, null when cancelled</returns>
         private string ChooseDeviceType(string sPreselected)
         {
-            List<string> devices = objectManager.GetMultipleObjectsData(null, "controller").Cast<LanverexObjectData>().Select(d => d.Name).ToList();
-            foreach (string sCategory in new string[] { DevDocument.sCONTROLLER_BUES, DevDocument.sCONTROLLER_ETHERNETRIO, DevDocument.sCONTROLLER_SMARTRIO, DevDocument.sCONTROLLER_XX7, DevDocument.sCONTROLLER_ELINE, DevDocument.sCONTROLLER_IRM })
+            using (Form form = new Form())
             {
-                devices.AddRange(objectManager.GetMultipleObjectsData(null, sCategory).Cast<LanverexObjectData>().Select(d => d.Name));
-            }
-            using (DeviceSelectionForm form = new DeviceSelectionForm(objectManager, devices))
-            {
-                form.DeviceName = sPreselected;
-                form.HelpManager = helpManager;
-                return form.ShowDialog(this) == DialogResult.OK ? form.DeviceName : null;
+                SelectorWindow.SelectorWindow selector = new SelectorWindow.SelectorWindow();
+                selector.Dock = DockStyle.Fill;
+                selector.BeginUpdate();
+                foreach (string sCategory in new string[] { DevDocument.sCONTROLLER_CLASSIC, DevDocument.sCONTROLLER_BUES, DevDocument.sCONTROLLER_ETHERNETRIO, DevDocument.sCONTROLLER_SMARTRIO, DevDocument.sCONTROLLER_XX7, DevDocument.sCONTROLLER_ELINE, DevDocument.sCONTROLLER_IRM })
+                {
+                    foreach (LanverexObjectData device in objectManager.GetMultipleObjectsData(null, sCategory))
+                    {
+                        string sFamily = device.Name.Split('.')[0];
+                        LanverexObjectData family = objectManager.GetObjectData(sFamily) ?? new LanverexObjectData(sFamily, sFamily);
+                        selector.AddObject(selector.GetCategory(family) ?? selector.AddCategory(family), device);
+                    }
+                }
+                selector.menuItemExpand_Click(null, null);
+                selector.EndUpdate();
+                if (sPreselected != null)
+                {
+                    selector.SelectObject(sPreselected);
+                }
+                // The choice is taken while the dialog is open: once closed, Mono's tree reports its
+                // first selection again.
+                LanverexObjectData selected = null;
+                selector.DoubleClickEvent += (s, e) => { if (e.ObjectData != null) { selected = e.ObjectData; form.DialogResult = DialogResult.OK; } };
+                Button buttonOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                buttonOK.Click += (s, e) => selected = selector.GetSelectedObject();
+                form.Controls.Add(selector);
+                form.Controls.Add(buttonOK);
+                form.AcceptButton = buttonOK;
+                form.Text = GetMessage("@DeviceSelection", "Device selection");
+                form.ClientSize = new Size(360, 400);
+                form.StartPosition = FormStartPosition.CenterParent;
+                form.ShowInTaskbar = false;
+                if (form.ShowDialog(this) != DialogResult.OK)
+                {
+                    return null;
+                }
+                return selected == null ? null : selected.Name;
             }
         }
 
@@ -429,9 +456,9 @@ namespace ElveRo.PG5.DeviceConfigurator
             SuspendLayout();
 
             ToolStripMenuItem menuFile = new ToolStripMenuItem("&File");
-            AddMenu(menuFile, "&New...", menuFileNew_Click);
-            AddMenu(menuFile, "&Open...", menuFileOpen_Click);
-            AddMenu(menuFile, "&Save", menuFileSave_Click);
+            AddMenu(menuFile, "&New...", menuFileNew_Click).ShortcutKeys = Keys.Control | Keys.N;
+            AddMenu(menuFile, "&Open...", menuFileOpen_Click).ShortcutKeys = Keys.Control | Keys.O;
+            AddMenu(menuFile, "&Save", menuFileSave_Click).ShortcutKeys = Keys.Control | Keys.S;
             AddMenu(menuFile, "Save &As...", menuFileSaveAs_Click);
             AddMenu(menuFile, "&Close", OnView(v => v.Close()));
             menuFile.DropDownItems.Add(new ToolStripSeparator());
