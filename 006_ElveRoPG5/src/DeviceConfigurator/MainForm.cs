@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using ElveRo.PG5.CommunicationWithSPM;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
@@ -275,6 +276,14 @@ namespace ElveRo.PG5.DeviceConfigurator
             }
         }
 
+        private void menuDeviceLabels_Click(object sender, EventArgs e)
+        {
+            if (ActiveView != null)
+            {
+                ActiveView.EditLabels();
+            }
+        }
+
         private void menuDeviceRenumber_Click(object sender, EventArgs e)
         {
             if (viewFormMediaMapping1.activeTreeListView != null)
@@ -300,7 +309,17 @@ namespace ElveRo.PG5.DeviceConfigurator
         /// </summary>
         internal void FillSelector(string sDeviceName)
         {
-            string sFamily = sDeviceName.Split('.')[0];
+            // the device's family, and those of the modules its slots also take
+            List<string> families = new List<string> { sDeviceName.Split('.')[0] };
+            XmlNode xDevice = objectManager.GetTemplateNode(sDeviceName, ".");
+            if (xDevice != null)
+            {
+                foreach (XmlNode xAllowed in xDevice.SelectNodes("SlotList/Category/Slot/@allowed"))
+                {
+                    families.AddRange(xAllowed.Value.Split(';').Select(sPrefix => sPrefix.Split('.')[0]).Except(families).ToList());
+                }
+            }
+            string sFamily = string.Join(";", families);
             if (sFamily == sSelectorFamily)
             {
                 return;
@@ -310,7 +329,11 @@ namespace ElveRo.PG5.DeviceConfigurator
             selectorWindow1.Clear();
             foreach (string sCategory in new string[] { "module", "comm" })
             {
-                ArrayList objects = objectManager.GetMultipleObjectsData(sFamily, sCategory);
+                ArrayList objects = new ArrayList();
+                foreach (string sName in families)
+                {
+                    objects.AddRange(objectManager.GetMultipleObjectsData(sName, sCategory));
+                }
                 if (objects.Count == 0)
                 {
                     continue;
@@ -491,7 +514,7 @@ namespace ElveRo.PG5.DeviceConfigurator
             AddMenu(menuDevice, "Change Device &Type...", menuDeviceChangeType_Click);
             AddMenu(menuDevice, "&Renumber Media Addresses...", menuDeviceRenumber_Click);
             menuDevice.DropDownItems.Add(new ToolStripSeparator());
-            AddMenu(menuDevice, "&Labels...", null);
+            AddMenu(menuDevice, "&Labels...", menuDeviceLabels_Click);
             AddMenu(menuDevice, "&Online Values", null);
             menuDevice.DropDownItems.Add(new ToolStripSeparator());
             AddMenu(menuDevice, "&Download Settings...", null);

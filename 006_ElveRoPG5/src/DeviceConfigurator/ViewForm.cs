@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using ElveRo.PG5.DeviceConfigurator.Main;
+using ElveRo.PG5.ModuleLabelEditor;
 using ElveRo.PG5.XmlPropertyGrid;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XMLTools;
@@ -468,6 +469,30 @@ namespace ElveRo.PG5.DeviceConfigurator
             historyStack.AddAction(new ActionChangeDeviceType(before, after, bWasModified, UndoDeviceAction, RedoDeviceAction));
             Restore(after, true);
             return true;
+        }
+
+        /// <summary>
+        /// Opens the label editor on the document; the labels it saves come back into the
+        /// document, as one step of the history.
+        /// </summary>
+        public void EditLabels()
+        {
+            SaveProperties();
+            using (LabelsEditorMainForm editor = new LabelsEditorMainForm(document.XmlDoc, ObjectManager, document.FilePath, document.IsModified, document.ReadOnly))
+            {
+                editor.HelpManager = mainForm.helpManager;
+                editor.ShowDialog(mainForm);
+                if (!editor.IsDeviceDocumentModified())
+                {
+                    return;
+                }
+                DevDocument before = Snapshot(document);
+                bool bWasModified = document.IsModified;
+                document.XmlDoc = editor.GetXmlDeviceDocument();
+                historyStack.AddAction(new ActionLabelEdition(before, Snapshot(document), bWasModified, UndoDeviceAction, RedoDeviceAction));
+                document.IsModified = true;
+                AfterDocumentChange();
+            }
         }
 
         #endregion
