@@ -81,9 +81,9 @@ namespace ElveRo.Tests
                 switch (m.Groups[1].Value)
                 {
                     case "BYTE": bytes.Add(byte.Parse(value)); break;
-                    case "WORD": bytes.AddRange(BitConverter.GetBytes(ushort.Parse(value)).Reverse()); break;
-                    case "DWORD": bytes.AddRange(BitConverter.GetBytes(Convert.ToUInt32(value.Trim('H'), 16)).Reverse()); break;
-                    case "LINT": bytes.AddRange(BitConverter.GetBytes(int.Parse(value)).Reverse()); break;
+                    case "WORD": bytes.AddRange(Enumerable.Reverse(BitConverter.GetBytes(ushort.Parse(value)))); break;
+                    case "DWORD": bytes.AddRange(Enumerable.Reverse(BitConverter.GetBytes(Convert.ToUInt32(value.Trim('H'), 16)))); break;
+                    case "LINT": bytes.AddRange(Enumerable.Reverse(BitConverter.GetBytes(int.Parse(value)))); break;
                     default: bytes.AddRange(value.Trim('"').Select(c => (byte)c)); bytes.Add(0); break;
                 }
             }

@@ -4,10 +4,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using ElveRo.PG5.CommunicationWithSPM;
+using ElveRo.PG5.DeviceConfigurator.Main.Export;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
+using ElveRo.PG5.Printing;
 using ElveRo.PG5.XmlTemplateManager;
 
 namespace ElveRo.PG5.DeviceConfigurator
@@ -40,6 +43,7 @@ namespace ElveRo.PG5.DeviceConfigurator
         private ToolStripMenuItem menuEditUndo;
         private ToolStripMenuItem menuEditRedo;
         private string sSelectorFamily;
+        private PrintManager<DevConfPrintDocument, DevConfSpecificPrintSettings, DevConfSetupDialog> printManager;
 
         public MainForm()
         {
@@ -47,6 +51,8 @@ namespace ElveRo.PG5.DeviceConfigurator
             SetLanguage();
             viewFormMediaMapping1.mainForm = this;
             xmlPropertyGrid1.HelpManager = helpManager;
+            printManager = new PrintManager<DevConfPrintDocument, DevConfSpecificPrintSettings, DevConfSetupDialog>(new DevConfPrintDocument(), "DevConf");
+            printManager.HelpManager = helpManager;
             MdiChildActivate += new EventHandler(viewFormMediaMapping1.MainForm_MdiChildActivate);
             MdiChildActivate += new EventHandler(MainForm_MdiChildActivate);
             SetStatusBarMessage(null, false);
@@ -261,6 +267,21 @@ namespace ElveRo.PG5.DeviceConfigurator
             };
         }
 
+        /// <summary>
+        /// Prints the view's device next; the header names its file, project and CPU (the file
+        /// two levels below the project folder).
+        /// </summary>
+        private void SetPrintView(ViewForm view)
+        {
+            printManager.Document.ViewForm = view;
+            string sPath = view.Document.FilePath == null ? string.Empty : Path.GetFullPath(view.Document.FilePath);
+            printManager.PrintInfo.FileName = sPath;
+            printManager.PrintInfo.CpuName = Path.GetFileNameWithoutExtension(sPath);
+            printManager.PrintInfo.ProjectName = sPath.Length == 0 ? string.Empty : Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(sPath)));
+            StringBuilder sbRegisteredUser = new StringBuilder(1024);
+            printManager.PrintInfo.UserName = LanverexLib.SPGGetRegisteredUserName(sbRegisteredUser) ? sbRegisteredUser.ToString() : "UNREGISTERED VERSION";
+        }
+
         private void menuDeviceChangeType_Click(object sender, EventArgs e)
         {
             ViewForm view = ActiveView;
@@ -462,10 +483,10 @@ namespace ElveRo.PG5.DeviceConfigurator
             AddMenu(menuFile, "Save &As...", menuFileSaveAs_Click);
             AddMenu(menuFile, "&Close", OnView(v => v.Close()));
             menuFile.DropDownItems.Add(new ToolStripSeparator());
-            AddMenu(menuFile, "Print Pre&view...", null);
-            AddMenu(menuFile, "&Print...", null);
-            AddMenu(menuFile, "Page Set&up...", null);
-            AddMenu(menuFile, "&Export to Excel...", null);
+            AddMenu(menuFile, "Print Pre&view...", OnView(v => { SetPrintView(v); printManager.ShowPrintPreview(this); }));
+            AddMenu(menuFile, "&Print...", OnView(v => { SetPrintView(v); printManager.ShowPrintDialog(); }));
+            AddMenu(menuFile, "Page Set&up...", (s, e) => printManager.ShowPrintSetup());
+            AddMenu(menuFile, "&Export to Excel...", OnView(v => { using (ExportForm form = new ExportForm(v.Document, helpManager)) form.ShowDialog(this); }));
             menuFile.DropDownItems.Add(new ToolStripSeparator());
             AddMenu(menuFile, "E&xit", (s, e) => Close());
 

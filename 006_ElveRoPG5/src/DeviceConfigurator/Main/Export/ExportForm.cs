@@ -6,6 +6,7 @@ using System.Xml;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.ExcelManager;
+using ElveRo.PG5.XMLTools;
 using ILanguage = ElveRo.PG5.LanguageManagement.ILanguage;
 
 namespace ElveRo.PG5.DeviceConfigurator.Main.Export
