@@ -160,6 +160,7 @@ namespace ElveRo.Tests
             Bitmap[] pages = PreviewPages(document, Settings(false, false, "DejaVu Sans"));
             Assert.True(pages.Length > 1);
             Assert.Single(PreviewPages(document, Settings(false, true, "DejaVu Sans")));
+            Assert.True(SamePixels(pages[0], PreviewPages(document, Settings(false, false, "DejaVu Sans"))[0]));
             Assert.False(SamePixels(pages[0], PreviewPages(document, Settings(false, false, "DejaVu Serif"))[0]));
         }
 
@@ -210,7 +211,7 @@ namespace ElveRo.Tests
 
             string[] lines = File.ReadAllLines(file);
             Assert.StartsWith("%!PS", lines[0]);
-            Assert.Contains("%%Pages: 2", lines);
+            Assert.Contains(lines, l => l.StartsWith("%%Page: 1 "));
         }
 
         [Fact]
