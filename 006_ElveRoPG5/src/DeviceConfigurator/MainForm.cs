@@ -490,6 +490,8 @@ namespace ElveRo.PG5.DeviceConfigurator
             ToolStripMenuItem menuDevice = new ToolStripMenuItem("&Device");
             AddMenu(menuDevice, "Change Device &Type...", menuDeviceChangeType_Click);
             AddMenu(menuDevice, "&Renumber Media Addresses...", menuDeviceRenumber_Click);
+            ToolStripMenuItem menuDeviceIOHandling = AddMenu(menuDevice, "&IO Handling", OnView(v => v.SetIOHandlingEnable(!v.IOHandlingEnabled)));
+            menuDevice.DropDownOpening += (s, e) => menuDeviceIOHandling.Checked = ActiveView != null && ActiveView.IOHandlingEnabled;
             menuDevice.DropDownItems.Add(new ToolStripSeparator());
             AddMenu(menuDevice, "&Labels...", null);
             AddMenu(menuDevice, "&Online Values", null);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using ElveRo.PG5.Build;
@@ -92,6 +93,13 @@ namespace ElveRo.PG5.DeviceConfigurator
             }
 
             Fill();
+            // The commands of the selected rows, named as their undo records.
+            ContextMenuStrip = new ContextMenuStrip();
+            ContextMenuStrip.Items.Add(viewFormMediaMapping.languageManager.GetMessage("@Device_EnableMediaMapping"), null, (s, e) => SetMediaMappingEnable(true));
+            ContextMenuStrip.Items.Add(viewFormMediaMapping.languageManager.GetMessage("@Device_DisableMediaMapping"), null, (s, e) => SetMediaMappingEnable(false));
+            ContextMenuStrip.Items.Add(viewFormMediaMapping.languageManager.GetMessage("@Device_UpdateTypeOfSymbolsToFlag"), null, (s, e) => SetTypeOfSymbols(false));
+            ContextMenuStrip.Items.Add(viewFormMediaMapping.languageManager.GetMessage("@Device_UpdateTypeOfSymbolsToRegister"), null, (s, e) => SetTypeOfSymbols(true));
+            ContextMenuStrip.Items.Add(viewFormMediaMapping.languageManager.GetMessage("@Device_SetDefaultSymbolName"), null, (s, e) => SetDefaultSymbolNames());
             document.OnUpdateMediaMappingSpec += Document_OnUpdateMediaMappingSpec;
             document.OnFirmwareVersionChanged += Document_OnFirmwareVersionChanged;
         }
@@ -204,9 +212,14 @@ namespace ElveRo.PG5.DeviceConfigurator
             return slot.ChildNodes.TakeWhile(n => n != child).Count();
         }
 
+        private List<Node> SelectedNodes
+        {
+            get { return SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).OfType<Node>().ToList(); }
+        }
+
         private List<SymbolTLVNode> SelectedSymbols
         {
-            get { return SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).OfType<SymbolTLVNode>().ToList(); }
+            get { return SelectedNodes.OfType<SymbolTLVNode>().ToList(); }
         }
 
         /// <summary>
@@ -504,6 +517,177 @@ namespace ElveRo.PG5.DeviceConfigurator
             SlotTLVNode slot = GetSymbolTLVNode(slotIndex);
             SymbolTLVNode first = slot == null || slot.ChildNodes == null ? null : slot.ChildNodes.OfType<SymbolTLVNode>().FirstOrDefault();
             return first == null || first.WriteDataStringPerLine(startColumn, currentLine, ChildIndex(slot, first), ref symbolDefinitionModificationInfoList);
+        }
+
+        #endregion
+
+        #region Media mapping, media type and default names of the selected rows
+
+        /// <summary>
+        /// The mapping blocks of the selected rows, by slot row: every block of a selected slot
+        /// row, the block of any other row.
+        /// </summary>
+        private Dictionary<SlotTLVNode, List<int>> SelectedBlocks()
+        {
+            Dictionary<SlotTLVNode, List<int>> blocks = new Dictionary<SlotTLVNode, List<int>>();
+            foreach (Node node in SelectedNodes)
+            {
+                SlotTLVNode slot = node as SlotTLVNode ?? node.ParentNode as SlotTLVNode;
+                if (slot == null)
+                {
+                    continue;
+                }
+                if (!blocks.ContainsKey(slot))
+                {
+                    blocks[slot] = new List<int>();
+                }
+                IEnumerable<int> indexes = node == slot ? Enumerable.Range(0, slot.bMediaMappinEnabled.Count) : new int[] { (int)node.Tag };
+                blocks[slot].AddRange(indexes.Except(blocks[slot]).ToList());
+            }
+            return blocks;
+        }
+
+        private SlotTLVNode FindSlot(int slotIndex)
+        {
+            return SlotNodes.FirstOrDefault(s => s.slotIndex == slotIndex);
+        }
+
+        private static void AddBlock(Dictionary<int, List<int>> blocks, int slotIndex, int indexMediaMapping)
+        {
+            if (!blocks.ContainsKey(slotIndex))
+            {
+                blocks[slotIndex] = new List<int>();
+            }
+            blocks[slotIndex].Add(indexMediaMapping);
+        }
+
+        /// <summary>
+        /// Enables or disables the media mapping of the selected blocks whose template lets it
+        /// change; the rows are built again from the document.
+        /// </summary>
+        public void SetMediaMappingEnable(bool bEnable)
+        {
+            bool bWasModified = document.IsModified;
+            Dictionary<int, List<int>> changed = new Dictionary<int, List<int>>();
+            foreach (KeyValuePair<SlotTLVNode, List<int>> block in SelectedBlocks())
+            {
+                string sObjectName = DevTool.GetObjectFromObjectId(document.XmlDoc, block.Key.idObject.ToString()).Attributes["name"].Value;
+                foreach (int i in block.Value)
+                {
+                    bool bChanged;
+                    if (!document.ObjectManager.IsPropertyReadOnly(sObjectName, "mediamapping" + i, "enabledmediamapping" + i)
+                        && block.Key.SetMediaMappingEnable(bEnable, i, out bChanged) && bChanged)
+                    {
+                        AddBlock(changed, block.Key.slotIndex, i);
+                    }
+                }
+            }
+            if (changed.Count > 0)
+            {
+                viewForm.HistoryStack.AddAction(bEnable
+                    ? (ActionData)new ActionEnableMediaMapping(changed, bWasModified, UndoMediaMapping, RedoMediaMapping)
+                    : new ActionDisableMediaMapping(changed, bWasModified, UndoMediaMapping, RedoMediaMapping));
+                viewForm.UpdateAfterPropertiesChange();
+            }
+        }
+
+        private void UndoMediaMapping(Dictionary<int, List<int>> mediaMappings, bool bEnable, bool isModified)
+        {
+            RedoMediaMapping(mediaMappings, bEnable);
+            document.IsModified = isModified;
+        }
+
+        private void RedoMediaMapping(Dictionary<int, List<int>> mediaMappings, bool bEnable)
+        {
+            bool bChanged;
+            foreach (KeyValuePair<int, List<int>> block in mediaMappings)
+            {
+                block.Value.ForEach(i => FindSlot(block.Key).SetMediaMappingEnable(bEnable, i, out bChanged));
+            }
+            viewForm.UpdateAfterPropertiesChange();
+        }
+
+        /// <summary>
+        /// Maps the selected enabled blocks whose media type can change to registers, or to flags.
+        /// </summary>
+        public void SetTypeOfSymbols(bool bRegister)
+        {
+            bool bWasModified = document.IsModified;
+            Dictionary<int, List<int>> changed = new Dictionary<int, List<int>>();
+            foreach (KeyValuePair<SlotTLVNode, List<int>> block in SelectedBlocks())
+            {
+                foreach (int i in block.Value.Where(i => block.Key.bMediaMappinEnabled[i] && !block.Key.bTypeMediaRO[i]))
+                {
+                    if (block.Key.SetTypeMedia(bRegister ? "register" : "flag", i))
+                    {
+                        AddBlock(changed, block.Key.slotIndex, i);
+                    }
+                }
+            }
+            if (changed.Count > 0)
+            {
+                viewForm.HistoryStack.AddAction(new ActionUpdateTypeOfSymbols(changed, bRegister, bWasModified, UndoTypeOfSymbols, RedoTypeOfSymbols));
+                viewForm.UpdateAfterPropertiesChange();
+            }
+        }
+
+        private void UndoTypeOfSymbols(Dictionary<int, List<int>> mediaMappingList, bool bNewTypeIsRegister, bool isModified)
+        {
+            RedoTypeOfSymbols(mediaMappingList, !bNewTypeIsRegister);
+            document.IsModified = isModified;
+        }
+
+        private void RedoTypeOfSymbols(Dictionary<int, List<int>> mediaMappingList, bool bRegister)
+        {
+            foreach (KeyValuePair<int, List<int>> block in mediaMappingList)
+            {
+                block.Value.ForEach(i => FindSlot(block.Key).SetTypeMedia(bRegister ? "register" : "flag", i));
+            }
+            viewForm.UpdateAfterPropertiesChange();
+        }
+
+        /// <summary>
+        /// Gives the selected symbols (all of a selected slot row, a base-address row's block) the
+        /// name their module's template gives them, numbered for the module's slot.
+        /// </summary>
+        public void SetDefaultSymbolNames()
+        {
+            bool bWasModified = document.IsModified;
+            List<SymbolInfo> changed = new List<SymbolInfo>();
+            List<Node> selected = SelectedNodes;
+            foreach (SymbolTLVNode node in SlotNodes.Where(s => s.ChildNodes != null).SelectMany(s => s.ChildNodes.OfType<SymbolTLVNode>()).ToList())
+            {
+                SlotTLVNode slot = node.slotTLVNode;
+                if (!selected.Any(n => n == node || n == slot || (n is BaseAddressTLVNode && n.ParentNode == slot && (int)n.Tag == node.indexMediaMapping)))
+                {
+                    continue;
+                }
+                string sDefault = slot.sDefaultSymbols[node.indexMediaMapping][node.indexSymbol * 3];
+                if (slot.slotNumber >= 0)
+                {
+                    sDefault = Regex.Replace(sDefault, @"^IO\.Slot\d+\.", string.Format("IO.Slot{0}.", slot.slotNumber));
+                }
+                string sOld = node.Text;
+                if (node.SetSymbolName(sDefault))
+                {
+                    changed.Add(new SymbolInfo(slot.slotIndex, node.indexMediaMapping, node.indexSymbol, sDefault, sOld));
+                }
+            }
+            if (changed.Count > 0)
+            {
+                viewForm.HistoryStack.AddAction(new ActionSetDefaultSymbolName(changed, bWasModified, UndoSetDefaultSymbolName, RedoSetDefaultSymbolName));
+            }
+        }
+
+        private void UndoSetDefaultSymbolName(List<SymbolInfo> symbolChangedList, bool isModified)
+        {
+            symbolChangedList.ForEach(symbolInfo => SetSymbol(symbolInfo, symbolInfo.OldInfo, (n, s) => n.SetSymbolName(s)));
+            document.IsModified = isModified;
+        }
+
+        private void RedoSetDefaultSymbolName(List<SymbolInfo> symbolChangedList)
+        {
+            symbolChangedList.ForEach(symbolInfo => SetSymbol(symbolInfo, symbolInfo.NewInfo, (n, s) => n.SetSymbolName(s)));
         }
 
         #endregion

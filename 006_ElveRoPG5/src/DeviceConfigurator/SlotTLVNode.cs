@@ -905,14 +905,15 @@ namespace ElveRo.PG5.DeviceConfigurator
         }        
         
         /// <summary>
-        /// Name and comment are set in place, and the document write goes through the tag update
-        /// below.
+        /// Name, comment and tag are set in place, then written to the document together, even
+        /// when the tag is unchanged.
         /// </summary>
         public void UpdateSymbolNameCommentTag(int indexMediaMapping, int symbolIndex, string symbolName, string comment, string tag)
         {
             sSymbols[indexMediaMapping][symbolIndex * 3] = symbolName;
             sSymbols[indexMediaMapping][symbolIndex * 3 + 1] = comment;
-            UpdateSymbols(indexMediaMapping, symbolIndex, 2, tag);
+            sSymbols[indexMediaMapping][symbolIndex * 3 + 2] = tag;
+            UpdateProperty(indexMediaMapping, string.Format("{1}symbols{0}", indexMediaMapping, sTypeMedia[indexMediaMapping]), string.Join("\t", sSymbols[indexMediaMapping]));
         }
 
         /// <summary>

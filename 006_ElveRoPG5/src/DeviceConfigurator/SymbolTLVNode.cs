@@ -809,8 +809,8 @@ namespace ElveRo.PG5.DeviceConfigurator
                     firstCommentIndex = null;
                     firstExpressionIndex = null;
 
-                    errorMessage = viewFormMediaMapping.languageManager.GetMessage(viewFormMediaMapping.Name, "SymbolInvalid");
-                    errorMessage = errorMessage + ": " + (string)Value;
+                    // A name refused by the assembler keeps the reason found above.
+                    errorMessage = errorMessage ?? viewFormMediaMapping.languageManager.GetMessage(viewFormMediaMapping.Name, "SymbolInvalid") + ": " + (string)Value;
                 }
             }
 

@@ -470,6 +470,52 @@ namespace ElveRo.PG5.DeviceConfigurator
             return true;
         }
 
+        /// <summary>
+        /// The device's IO handling is on: the settings of its IO modules are downloaded with its
+        /// program.
+        /// </summary>
+        public bool IOHandlingEnabled
+        {
+            get
+            {
+                DevTool.xDeviceRoot = document.GetDeviceElement();
+                return DevTool.GetBoolProperty("this", "this", "iohandling", "iohandlingenabled");
+            }
+        }
+
+        /// <summary>
+        /// Turns the IO handling of the device on or off, where it supports it and may turn it off.
+        /// </summary>
+        /// <returns>true when it changed</returns>
+        public bool SetIOHandlingEnable(bool bEnable)
+        {
+            SaveProperties();
+            DevTool.xDeviceRoot = document.GetDeviceElement();
+            if (!DevTool.GetBoolProperty("this", "this", "iohandling", "iohandlingsupported") || IOHandlingEnabled == bEnable
+                || ObjectManager.IsIOHandlingAlwaysEnabled(DevTool.GetObjectNameFromSlot(DevTool.GetSlotObject("this.this"))))
+            {
+                return false;
+            }
+            bool bWasModified = document.IsModified;
+            historyStack.AddAction(bEnable ? (ActionData)new ActionEnableIoHandling(bWasModified, UndoIoHandling, RedoIoHandling) : new ActionDisableIoHandling(bWasModified, UndoIoHandling, RedoIoHandling));
+            RedoIoHandling(bEnable);
+            return true;
+        }
+
+        private void UndoIoHandling(bool bEnable, bool isModified)
+        {
+            RedoIoHandling(bEnable);
+            document.IsModified = isModified;
+        }
+
+        private void RedoIoHandling(bool bEnable)
+        {
+            DevTool.xDeviceRoot = document.GetDeviceElement();
+            DevTool.SetPropertyValueStringOfSlot(DevTool.GetSlotObject("this.this"), "iohandlingenabled", bEnable ? "1" : "0");
+            document.IsModified = true;
+            AfterDocumentChange();
+        }
+
         #endregion
 
         #region Title, validation, closing
