@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using ElveRo.PG5.DataManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.HelpManagement;
 

@@ -18,9 +18,7 @@ using ElveRo.PG5.DeviceConfigurationConversion;
 using ElveRo.PG5.SasmAccess;
 using ElveRo.PG5.ModemDialogs;
 using ElveRo.PG5.MotionProfiles;
-using ElveRo.PG5.BACnetProgram;
 
-using Syncfusion.Windows.Forms.Tools;
 
 #endregion
 

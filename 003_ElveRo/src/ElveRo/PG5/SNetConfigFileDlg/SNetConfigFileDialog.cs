@@ -8,7 +8,6 @@ using System.Xml;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.SNetConfigReading;
-using ElveRo.PG5.NetworkManagement;
 using ElveRo.PG5.DeviceConfigurationConversion;
 
 #endregion
