@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Design;
 using System.Globalization;
+using System.Reflection;
 using System.Xml;
 using ElveRo.PG5.LanguageManagement;
 
@@ -14,7 +16,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 	/// where the item or its category has "ro" (other than "false") or the whole list is. The
 	/// item's type gives the value and its editor: "bool" ("1" or "0"), "int", "uint", "stringlist"
 	/// (one of its StringItems, shown by text and kept by value), "font" (FontPropConverter),
-	/// "color" (ColorPropConverter), else text.
+	/// "color" (ColorPropConverter), "callback" (text, edited by a property dialog), else text.
 	/// </summary>
 	internal class XmlItemDescriptor : PropertyDescriptor
 	{
@@ -78,6 +80,40 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
 			{
 				return new StandardValuesCollection(texts);
+			}
+		}
+
+		/// <summary>
+		/// The "..." of a "callback" item: the property dialog PropertyEditor.{Settings/@method}Dialog
+		/// (SPropEditors52 in the program folder), which returns the new value. A dialog that
+		/// changed items of the list itself tells it through the update indicator.
+		/// </summary>
+		private class CallbackEditor : UITypeEditor
+		{
+			private readonly XmlItemDescriptor row;
+
+			internal CallbackEditor(XmlItemDescriptor row)
+			{
+				this.row = row;
+			}
+
+			public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+			{
+				return UITypeEditorEditStyle.Modal;
+			}
+
+			public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+			{
+				XmlPropertiesUpdateIndicator indicator = new XmlPropertiesUpdateIndicator();
+				XmlNode xDefault = row.xItem["Default"];
+				string sValue = (string)row.Callback("Dialog").Invoke(null, new object[] { row.owner, row.owner.HelpManager, value, xDefault == null ? string.Empty : xDefault.InnerText,
+					row.DisplayName, row.xItem.ParentNode.ParentNode, row.owner.sDeviceFilePath, row.bReadOnly, indicator });
+				// the value the grid writes back would raise nothing when the dialog left it as it is
+				if (indicator.PropertyUpdated && sValue == ValueNode(row.xItem).InnerText)
+				{
+					row.owner.Write(row.xItem, sValue);
+				}
+				return sValue;
 			}
 		}
 
@@ -146,6 +182,16 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			get { return typeof(Rows); }
 		}
 
+		private MethodInfo Callback(string sKind)
+		{
+			return Type.GetType("ElveRo.PG5.PropertyEditor.PropertyEditor, SPropEditors52", true).GetMethod(xItem.SelectSingleNode("Settings/@method").Value + sKind);
+		}
+
+		public override object GetEditor(Type editorBaseType)
+		{
+			return sType == "callback" && editorBaseType == typeof(UITypeEditor) ? new CallbackEditor(this) : base.GetEditor(editorBaseType);
+		}
+
 		public override bool IsReadOnly
 		{
 			get { return bReadOnly; }
@@ -204,6 +250,11 @@ namespace ElveRo.PG5.XmlPropertyGrid
 					sValue = xString == null ? (string)value : xString.GetAttribute("value");
 					break;
 				default: sValue = Convert.ToString(value, CultureInfo.InvariantCulture); break;
+			}
+			if (sType == "callback" && !(bool)Callback("Check").Invoke(null, new object[] { sValue }))
+			{
+				language.Show(owner, "@PropertyGrid_InvalidValue", sValue, DisplayName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+				return;
 			}
 			owner.ChangeValue(xItem, sValue);
 		}

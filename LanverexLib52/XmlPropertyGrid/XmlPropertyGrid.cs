@@ -47,6 +47,11 @@ namespace ElveRo.PG5.XmlPropertyGrid
 		/// </summary>
 		public HelpManager HelpManager { get; set; }
 
+		/// <summary>
+		/// The device file, for the property dialogs.
+		/// </summary>
+		internal string sDeviceFilePath;
+
 		private class Edit
 		{
 			public XmlElement xItem;
@@ -88,6 +93,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			xPropManager.CurrentSlotFullPath = sSlotFullPath;
 			xPropManager.CurrentProperties = xProperties;
 			xPropManager.CurrentDeviceRoot = xDeviceRoot;
+			this.sDeviceFilePath = sDeviceFilePath;
 			undo.Clear();
 			redo.Clear();
 			grid.SelectedObject = xProperties == null ? null : new XmlItemDescriptor.Rows(this, xProperties, bReadOnly);
@@ -133,7 +139,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			Write(xItem, sValue);
 		}
 
-		private void Write(XmlElement xItem, string sValue)
+		internal void Write(XmlElement xItem, string sValue)
 		{
 			XmlItemDescriptor.ValueNode(xItem).InnerText = sValue;
 			string sName = xItem.GetAttribute("name");

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -12,8 +15,8 @@ using Editor = ElveRo.PG5.PropertyEditor.PropertyEditor;
 namespace ElveRo.Tests
 {
     /// <summary>
-    /// The property dialogs called as the property grid calls them: the method the template item
-    /// names, with the item's value, default, displayed name and property list; each dialog is
+    /// The property dialogs opened from the property grid's row of the template item that names
+    /// them, as the WinForms grid opens its "..." editor and writes the value back; each dialog is
     /// filled in and accepted by an idle handler, as a user would.
     /// </summary>
     // PropTool works on one static property list.
@@ -38,12 +41,26 @@ namespace ElveRo.Tests
         }
 
         /// <summary>
-        /// Calls the dialog method the item names with its value, as the grid does; fill runs in
-        /// the open dialog, then its OK (the form's accept button) is clicked.
+        /// The names of the items whose change the grid reported.
         /// </summary>
-        private static string Edit<T>(XmlNode list, string sItem, Action<T> fill, XmlPropertiesUpdateIndicator indicator = null, string sDeviceFile = null) where T : Form
+        private static List<string> changed;
+
+        private static PropertyDescriptor Row(XmlNode list, string sItem, string sDeviceFile = null)
         {
-            XmlNode item = Item(list, sItem);
+            var grid = new XmlPropertyGrid();
+            changed = new List<string>();
+            grid.PropertyValueChanged += (s, e) => changed.Add(e.PropertyName);
+            grid.SetProperties("", "", list, null, sDeviceFile, false);
+            return TypeDescriptor.GetProperties(grid.Controls.OfType<PropertyGrid>().Single().SelectedObject)[sItem];
+        }
+
+        /// <summary>
+        /// Opens the item's dialog from its grid row and writes the value back; fill runs in the
+        /// open dialog, then its OK (the form's accept button) is clicked.
+        /// </summary>
+        /// <returns>the item's value afterwards</returns>
+        private static string Edit<T>(XmlNode list, string sItem, Action<T> fill, string sDeviceFile = null) where T : Form
+        {
             EventHandler idle = null;
             idle = (s, e) =>
             {
@@ -67,9 +84,9 @@ namespace ElveRo.Tests
                 }
             };
             Application.Idle += idle;
-            string sMethod = item.SelectSingleNode("Settings/@method").Value + "Dialog";
-            return (string)typeof(Editor).GetMethod(sMethod).Invoke(null, new object[] { null, null, item.SelectSingleNode("Value").InnerText,
-                item.SelectSingleNode("Default").InnerText, item.SelectSingleNode("Desc").InnerText, list, sDeviceFile, false, indicator ?? new XmlPropertiesUpdateIndicator() });
+            PropertyDescriptor row = Row(list, sItem, sDeviceFile);
+            row.SetValue(null, ((UITypeEditor)row.GetEditor(typeof(UITypeEditor))).EditValue(null, null, row.GetValue(null)));
+            return Value(list, sItem);
         }
 
         private static TControl Find<TControl>(Control parent) where TControl : Control
@@ -148,7 +165,7 @@ namespace ElveRo.Tests
             {
                 Find<DataGridView>(d)[2, 0].Value = "4100";
                 CloseMessageBox();
-            }, null, sDevice);
+            }, sDevice);
             Assert.Equal("Dynamic media allocation", shownMessage);
             Assert.Equal(Value(cpu, "dynamicspace"), s);
 
@@ -159,7 +176,7 @@ namespace ElveRo.Tests
                 Assert.Equal("120", grid[4, 0].Value.ToString());
                 grid[1, 0].Value = "5000";
                 grid[2, 0].Value = "5999";
-            }, null, sDevice);
+            }, sDevice);
             Assert.StartsWith("counters=1000-1599;timers=100-199;registers=5000-5999;volatileflags=4000-7999;", s);
             Assert.EndsWith(";timebase=100;lasttimer=199;lastvolatileflag=7999", s);
         }
@@ -192,22 +209,23 @@ namespace ElveRo.Tests
         public void TimeZoneSetsTheCodeAndTheCountry()
         {
             var cpu = Properties("pcd3.cpu.pcd3m5540");
-            var indicator = new XmlPropertiesUpdateIndicator();
             string s = Edit<PG5.TimeZoneDaylightSavingTimeDialog.TimeZoneDaylightSavingTimeDialog>(cpu, "rtccountryzone", d =>
             {
                 Assert.Equal("UTC", d.TimeZoneName);
                 d.TrySetCountryName("Switzerland");
-            }, indicator);
+            });
             Assert.Equal("Switzerland", s);
             Assert.Equal("CET-1CEST,M3.5.0,M10.5.0/3", Value(cpu, "rtctimezone"));
-            Assert.True(indicator.PropertyUpdated);
+            Assert.Equal(new[] { "rtccountryzone" }, changed);
         }
 
         [Fact]
         public void IPAccessListIsEditedInItsItems()
         {
             var ethernet = Properties("pcd3.comm.ethernet");
-            var indicator = new XmlPropertiesUpdateIndicator();
+            // the dialog returns "": after a first edit the item's own value no longer changes,
+            // the grid learns of the edit from the dialog's update indicator
+            Item(ethernet, "aclipdialog").SelectSingleNode("Value").InnerText = string.Empty;
             string s = Edit<PG5.NetIPCtrlListDialog.NetIPCtrlListDialog>(ethernet, "aclipdialog", d =>
             {
                 Assert.True(d.isWhiteList);
@@ -215,18 +233,33 @@ namespace ElveRo.Tests
                 grid[0, 1].Value = "10.1.0.0";
                 grid[1, 1].Value = "255.255.0.0";
                 grid[2, 1].Value = "Office";
-            }, indicator);
+            });
             Assert.Equal(string.Empty, s);
             Assert.Equal("10.1.0.0", Value(ethernet, "aclipip1"));
             Assert.Equal("255.255.0.0", Value(ethernet, "aclipmask1"));
             Assert.Equal("Office", Value(ethernet, "aclipdesc1"));
             Assert.Equal("192.168.10.0", Value(ethernet, "aclipip0"));
-            Assert.True(indicator.PropertyUpdated);
+            Assert.Equal(new[] { "aclipdialog" }, changed);
         }
 
         [Fact]
         public void ChecksRefuseABadTypedValue()
         {
+            var ethernet = Properties("pcd3.comm.ethernet");
+            PropertyDescriptor row = Row(ethernet, "bacnetautoconnect");
+            shownMessage = null;
+            CloseMessageBox();
+            row.SetValue(null, "10.0.0.1");
+            Assert.Equal("BACnet auto-connect (BBMD)", shownMessage);
+            Assert.Empty(changed);
+            row.SetValue(null, "10.0.0.1:47808");
+            Assert.Equal("10.0.0.1:47808", Value(ethernet, "bacnetautoconnect"));
+            shownMessage = null;
+            CloseMessageBox();
+            Row(ethernet, "aclipdialog").SetValue(null, "10.0.0");
+            Assert.Equal("IP access list", shownMessage);
+            Assert.Equal("aclipdialog", Value(ethernet, "aclipdialog"));
+
             Assert.True(Editor.BACnetAutoConnectCheck(""));
             Assert.True(Editor.BACnetAutoConnectCheck("10.0.0.1:47808"));
             Assert.False(Editor.BACnetAutoConnectCheck("10.0.0.1"));
@@ -240,7 +273,7 @@ namespace ElveRo.Tests
         /// <summary>
         /// Picks the file in the file dialog the S-Net dialog opens, for the device of the project.
         /// </summary>
-        private static string ChooseSNetFile(XmlNode profisbus, string sDevice, XmlPropertiesUpdateIndicator indicator)
+        private static string ChooseSNetFile(XmlNode profisbus, string sDevice)
         {
             string sProject = Path.GetDirectoryName(Path.GetDirectoryName(sDevice));
             File.Copy("data/Network.snet", Path.Combine(sProject, "Network.snet"), true);
@@ -248,7 +281,7 @@ namespace ElveRo.Tests
             {
                 d.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(sProject, "Network.snet");
                 CloseMessageBox();
-            }, indicator, sDevice);
+            }, sDevice);
         }
 
         private static string shownMessage;
@@ -273,10 +306,9 @@ namespace ElveRo.Tests
         public void SNetConfigFileIsKeptRelativeAndCopiesTheBusSettings()
         {
             var profisbus = Properties("pcd3.comm.profisbus");
-            var indicator = new XmlPropertiesUpdateIndicator();
-            string s = ChooseSNetFile(profisbus, Path.Combine(NewFolder(), "Device1", "Device1.saiadev"), indicator);
+            string s = ChooseSNetFile(profisbus, Path.Combine(NewFolder(), "Device1", "Device1.saiadev"));
             Assert.Equal(Path.Combine("..", "Network.snet"), s);
-            Assert.True(indicator.PropertyUpdated);
+            Assert.Equal(new[] { "snetfilename" }, changed);
             Assert.Equal("5", Value(profisbus, "address"));
             Assert.Equal("1", Value(profisbus, "slaveprofisbus"));
             Assert.Equal("sbus", Value(profisbus, "busprofile"));
@@ -290,12 +322,11 @@ namespace ElveRo.Tests
         public void SNetConfigFileWithoutTheDeviceIsRefused()
         {
             var profisbus = Properties("pcd3.comm.profisbus");
-            var indicator = new XmlPropertiesUpdateIndicator();
             shownMessage = null;
-            string s = ChooseSNetFile(profisbus, Path.Combine(NewFolder(), "Device2", "Device2.saiadev"), indicator);
+            string s = ChooseSNetFile(profisbus, Path.Combine(NewFolder(), "Device2", "Device2.saiadev"));
             Assert.Equal(string.Empty, s);
             Assert.Equal("S-Net configuration", shownMessage);
-            Assert.False(indicator.PropertyUpdated);
+            Assert.Empty(changed);
             Assert.Equal("0", Value(profisbus, "address"));
         }
     }

@@ -20,7 +20,7 @@ namespace ElveRo.PG5.DynamicMediaAllocationDialog
 
         public MediaAllocationDialog() : base("MediaAllocationDialog")
         {
-            gridMedias = AddRow("labelMedias", new DataGridView { Width = 460, Height = 250, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false });
+            gridMedias = AddRow("labelMedias", new DataGridView { Width = 540, Height = 250, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false });
             foreach (string sColumn in new string[] { "Media", "First", "Last", "Limit", "Used" })
             {
                 gridMedias.Columns.Add(sColumn, languageManager.GetMessage("@MediaAllocation_" + sColumn));
