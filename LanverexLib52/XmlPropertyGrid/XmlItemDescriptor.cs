@@ -85,7 +85,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
 
 		/// <summary>
 		/// The "..." of a "callback" item: the property dialog PropertyEditor.{Settings/@method}Dialog
-		/// (SPropEditors52 in the program folder), which returns the new value. A dialog that
+		/// (SPropEditors52 in the program folder), which returns the new value (of a read-only
+		/// row, only shown). A dialog that
 		/// changed items of the list itself tells it through the update indicator.
 		/// </summary>
 		private class CallbackEditor : UITypeEditor
@@ -113,7 +114,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 				{
 					row.owner.Write(row.xItem, sValue);
 				}
-				return sValue;
+				return row.bReadOnly ? value : sValue;
 			}
 		}
 
