@@ -291,6 +291,8 @@ namespace ElveRo.Tests
             File.Copy("data/Network.snet", Path.Combine(sProject, "Network.snet"), true);
             return Edit<Form>(profisbus, "snetfilename", d =>
             {
+                // the picker opens in the project folder
+                Assert.Equal(Path.GetFileName(sProject), d.Controls.Cast<Control>().Single(c => c.GetType().Name == "DirComboBox").Text);
                 d.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(sProject, "Network.snet");
                 CloseMessageBox();
             }, sDevice);

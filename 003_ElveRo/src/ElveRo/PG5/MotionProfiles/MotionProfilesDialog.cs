@@ -14,7 +14,7 @@ namespace ElveRo.PG5.MotionProfiles
 
         public MotionProfilesDialog() : base("MotionProfilesDialog")
         {
-            textBoxProfiles = AddRow("labelProfiles", new TextBox { Multiline = true, ScrollBars = ScrollBars.Vertical, Width = 300, Height = 120 });
+            textBoxProfiles = AddRow("labelProfiles", new TextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical, Width = 300, Height = 120 });
             Button buttonDefault = AddRow("labelDefault", new Button { Name = "buttonDefault" });
             buttonDefault.Click += delegate { MotionProfiles = DefaultMotionProfiles; };
         }

@@ -132,9 +132,9 @@ namespace ElveRo.PG5.SNetConfigFileDlg
       try
       {
         string sDeviceDirectoryPath = LanverexLib.GetParentDir(sDeviceFilePath);
-        // LastIndexOf returns -1 when there is no backslash, so Remove throws and null is
+        // LastIndexOf returns -1 when there is no separator, so Remove throws and null is
         // returned.
-        string sProjectDirectoryPath = sDeviceDirectoryPath.Remove(sDeviceDirectoryPath.LastIndexOf("\\"));
+        string sProjectDirectoryPath = sDeviceDirectoryPath.Remove(sDeviceDirectoryPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 
         return sProjectDirectoryPath;
       }
