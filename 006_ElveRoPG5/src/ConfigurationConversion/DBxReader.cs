@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using ElveRo.PG5;
 using ElveRo.PG5.DBxBinaryReaders;
 using ElveRo.PG5.SymbolDefinitionBuilder;
+using Lanverex;
 
 namespace ElveRo.PG5.ConfigurationConversion
 {
@@ -500,7 +501,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 					uint	iDestinationAddress = binaryReader.ReadUInt32();
 					uint	regNo;
 
-					if (!SaiaLib.TryToConvertRegisterNumberFromAddress(iDestinationAddress, out regNo))
+					if (!LanverexLib.TryToConvertRegisterNumberFromAddress(iDestinationAddress, out regNo))
 					{
 						Trace.WriteLineIf(DBxReaderSwitch.TraceWarning, string.Format("Warning : unable to read transfer definition (destination address: unable to convert address to register number)."));
 						return false;
@@ -535,7 +536,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 				try
 				{
 					uint flgNo;
-					if (!SaiaLib.TryToConvertFlagNumberFromAddress(binaryReader.ReadUInt32(), out flgNo))
+					if (!LanverexLib.TryToConvertFlagNumberFromAddress(binaryReader.ReadUInt32(), out flgNo))
 					{
 						Trace.WriteLineIf(DBxReaderSwitch.TraceWarning, string.Format("Warning : unable to read transfer definition (destination address: unable to convert address to flag number)."));
 						return false;
@@ -597,7 +598,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 				try
 				{
 					uint regNo;
-					if (!SaiaLib.TryToConvertRegisterNumberFromAddress(binaryReader.ReadUInt32(), out regNo))
+					if (!LanverexLib.TryToConvertRegisterNumberFromAddress(binaryReader.ReadUInt32(), out regNo))
 					{
 						Trace.WriteLineIf(DBxReaderSwitch.TraceWarning, string.Format("Warning : unable to read transfer definition (source address: unable to convert address to register number)."));
 						return false;
@@ -626,7 +627,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 				try
 				{
 					uint flgNo;
-					if (!SaiaLib.TryToConvertFlagNumberFromAddress(binaryReader.ReadUInt32(), out flgNo))
+					if (!LanverexLib.TryToConvertFlagNumberFromAddress(binaryReader.ReadUInt32(), out flgNo))
 					{
 						Trace.WriteLineIf(DBxReaderSwitch.TraceWarning, string.Format("Warning : unable to read transfer definition (source address: unable to convert address to flag number)."));
 						return false;
@@ -683,7 +684,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 				Trace.WriteLineIf(DBxReaderSwitch.TraceWarning, string.Format("Warning : unable to read peripheral address definition ('{0}').", e.Message));
 				return false;
 			}
-			peripheralAddressDef = (byAddressMode == 1)?PeripheralAddressDefinitionType.BSB: PeripheralAddressDefinitionType.VP;
+			peripheralAddressDef = (byAddressMode == 1)?PeripheralAddressDefinitionType.auto: PeripheralAddressDefinitionType.userdef;
 			return true;
 		}
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.XmlTemplateManager;
+using Lanverex;
 
 namespace ElveRo.PG5.UpDownloadManagement
 {
@@ -15,8 +16,8 @@ namespace ElveRo.PG5.UpDownloadManagement
     public class SCFGToXml
     {
 #region Accessors
-        private SaiaObjectManager objectManager;
-        public SaiaObjectManager ObjectManager
+        private LanverexObjectManager objectManager;
+        public LanverexObjectManager ObjectManager
         {
             set { objectManager = value; }
         }

@@ -14,6 +14,7 @@ using System.Windows.Forms;
 using System.Xml;
 using ElveRo.PG5.XMLTools;
 using System.Diagnostics;
+using Lanverex;
 
 namespace ElveRo.PG5.UpDownloadManagement
 {
@@ -64,7 +65,7 @@ namespace ElveRo.PG5.UpDownloadManagement
         /// status bar and cursor are reset only on the final path; an early return leaves them as
         /// set.
         /// </summary>
-        public int UploadDeviceSettingsAndIOHandlingDBx(string sDeviceFilePath, SaiaObjectManager objectManager, IWin32Window ownerForm, HelpManager helpManager, out DevDocument deviceDocument, DevDocument originalDevDocument, string sSCFGPath, string sInfoDeviceFilePath, bool bUploadHWSettings, bool bUploadIOSettings)
+        public int UploadDeviceSettingsAndIOHandlingDBx(string sDeviceFilePath, LanverexObjectManager objectManager, IWin32Window ownerForm, HelpManager helpManager, out DevDocument deviceDocument, DevDocument originalDevDocument, string sSCFGPath, string sInfoDeviceFilePath, bool bUploadHWSettings, bool bUploadIOSettings)
         {
             Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceVerbose, string.Format("Verbose : Upload device settings ({0}).", sDeviceFilePath));
             // Assigned first because it is an out parameter and every early return must leave it
@@ -111,7 +112,7 @@ namespace ElveRo.PG5.UpDownloadManagement
                 // Same base name as the .5hw in the temp folder, with the extension swapped. For
                 // example, PCD.5hw becomes PCD.DBxbin.
                 sTempBinaryFilePath = Path.GetTempPath() + Path.GetFileName(sDeviceFilePath);
-                sTempBinaryFilePath = SaiaLib.ChangeFileExtension(sTempBinaryFilePath, ".DBxbin");
+                sTempBinaryFilePath = LanverexLib.ChangeFileExtension(sTempBinaryFilePath, ".DBxbin");
                 Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceVerbose, string.Format("Verbose : (step 2) Binary file path for IO handling DBx is '{0}'.", sTempBinaryFilePath));
             }
             catch (System.Exception ex)
@@ -214,7 +215,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             }
             else
             {
-                SPM5hwToSaiaXml spm5hwToSaiaXml = new SPM5hwToSaiaXml(objectManager);
+                SPM5hwToLanverexXml spm5hwToSaiaXml = new SPM5hwToLanverexXml(objectManager);
                 deviceDocument = spm5hwToSaiaXml.GetXmlDocumentFromSettingsFile(sTempIniDeviceFilePath, sSCFGPathTemp, ownerForm, helpManager, out bPCDTypeNotSupported);
             }
 
@@ -410,7 +411,7 @@ namespace ElveRo.PG5.UpDownloadManagement
         /// original project. Because there is no original, the compatibility and service-key steps
         /// do nothing. The input files are never deleted.
         /// </summary>
-        public int UploadDeviceSettingsAndIOHandlingDBx_ex(SaiaObjectManager objectManager, HelpManager helpManager, out DevDocument deviceDocument, string s5HwFileName, string dbxFileName, string cfgFileName, string onboardIoFileName)
+        public int UploadDeviceSettingsAndIOHandlingDBx_ex(LanverexObjectManager objectManager, HelpManager helpManager, out DevDocument deviceDocument, string s5HwFileName, string dbxFileName, string cfgFileName, string onboardIoFileName)
         {
             Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceVerbose, "Verbose : Upload device settings");
 
@@ -420,7 +421,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             #region Create XML Document form INI ini file
 
             bool bPCDTypeNotSupported = false;
-            SPM5hwToSaiaXml spm5hwToSaiaXml = new SPM5hwToSaiaXml(objectManager);
+            SPM5hwToLanverexXml spm5hwToSaiaXml = new SPM5hwToLanverexXml(objectManager);
             // ini file --> xml file
             deviceDocument = spm5hwToSaiaXml.GetXmlDocumentFromSettingsFile(s5HwFileName, string.Empty, Form, helpManager, out bPCDTypeNotSupported);
 
@@ -521,7 +522,7 @@ namespace ElveRo.PG5.UpDownloadManagement
         /// Simpler upload of the .5hw only: no DBx, SCFG or onboard info, and no merge with an
         /// original document.
         /// </summary>
-        public int UploadDeviceSettings(string sDeviceFilePath, SaiaObjectManager objectManager, IWin32Window ownerForm, HelpManager helpManager, out DevDocument deviceDocument)
+        public int UploadDeviceSettings(string sDeviceFilePath, LanverexObjectManager objectManager, IWin32Window ownerForm, HelpManager helpManager, out DevDocument deviceDocument)
         {
             deviceDocument = null;
             if (!File.Exists(sDeviceFilePath))
@@ -580,7 +581,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 
             // Create XML Document form INI ini file
             bool bPCDTypeNotSupported = false;
-            SPM5hwToSaiaXml spm5hwToSaiaXml = new SPM5hwToSaiaXml(objectManager);
+            SPM5hwToLanverexXml spm5hwToSaiaXml = new SPM5hwToLanverexXml(objectManager);
             // ini file --> xml file
             deviceDocument = spm5hwToSaiaXml.GetXmlDocumentFromSettingsFile(sTempIniDeviceFilePath, string.Empty, ownerForm, helpManager, out bPCDTypeNotSupported);
             if (deviceDocument == null)
@@ -636,7 +637,7 @@ namespace ElveRo.PG5.UpDownloadManagement
         /// <summary>
         /// Update the XmlDocument with the IOHandling binary file.
         /// </summary>
-        private int UpdateXmlDocumentWithIOHandlingSettings(DevDocument deviceDocument, string sIniDeviceFilePath, string sIOHandlingBinFilePath, SaiaObjectManager objectManager)
+        private int UpdateXmlDocumentWithIOHandlingSettings(DevDocument deviceDocument, string sIniDeviceFilePath, string sIOHandlingBinFilePath, LanverexObjectManager objectManager)
         {
             // Reads each module entry found in the DBx binary, using the .5hw file as context.
             DBxReader dbxReader = new DBxReader();
@@ -815,7 +816,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             }
 
             // Update the device from DBx files
-            if (dbxReader.PeripheralAddressDefType == ioHandlingPeripheralAddressDefType.automatic)
+            if (dbxReader.PeripheralAddressDefType == PeripheralAddressDefinitionType.auto)
             {
                 DevTool.SetStringProperty("this", "this", "iohandling", "peripheraladdressdefinition", "auto");
             }
@@ -884,7 +885,7 @@ namespace ElveRo.PG5.UpDownloadManagement
         /// Applies the uploaded .cfg and ecfg files to the document. Its error code is returned
         /// unchanged.
         /// </summary>
-        private int UpdateXmlDocumentFromConfigFiles(DevDocument deviceDocument, string sSCFGPathTemp, SaiaObjectManager objectManager)
+        private int UpdateXmlDocumentFromConfigFiles(DevDocument deviceDocument, string sSCFGPathTemp, LanverexObjectManager objectManager)
         {
             SCFGToXml scfgToXml = new SCFGToXml();
             scfgToXml.ObjectManager = objectManager;
@@ -923,7 +924,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             XmlNodeList mediaMappingNodes = devDocument.XmlDoc.SelectNodes(xPath);
             // The object ID counter is taken from the original, so the IDs reused below do not
             // collide with new ones.
-            DevTool.SetCurrentObjectID((XmlNode)devDocument.XmlDoc["SaiaObjectData"], DevTool.GetCurrentObjectID((XmlNode)originalDevDocument.XmlDoc["SaiaObjectData"]));
+            DevTool.SetCurrentObjectID((XmlNode)devDocument.XmlDoc["LanverexObjectData"], DevTool.GetCurrentObjectID((XmlNode)originalDevDocument.XmlDoc["LanverexObjectData"]));
             foreach (XmlNode mediaMappingNode in mediaMappingNodes)
             {
                 XmlNode objectNode = mediaMappingNode.ParentNode.ParentNode;
@@ -962,7 +963,7 @@ namespace ElveRo.PG5.UpDownloadManagement
                     if (originalMediaMapping.Count == 1)
                     {
                         // 2012/11/08
-                        String mediaObjectId = DevTool.GetObjectId((XmlNode)devDocument.XmlDoc["SaiaObjectData"], originalMediaMapping[0].ParentNode.ParentNode, true);
+                        String mediaObjectId = DevTool.GetObjectId((XmlNode)devDocument.XmlDoc["LanverexObjectData"], originalMediaMapping[0].ParentNode.ParentNode, true);
                         // Gives the uploaded object the original's ID, so references to it stay
                         // valid.
                         DevTool.SetObjectId(null, objectNode, mediaObjectId);
@@ -1100,7 +1101,7 @@ namespace ElveRo.PG5.UpDownloadManagement
         /// Sets the firmware version bounds and the MAC address from the onboard info ini. A
         /// missing or unparsable version is treated as 0.0.0.1.
         /// </summary>
-        private void UpdateXmlDocumentFromOnboardInfo(string sInfoDeviceFilePathTemp, DevDocument deviceDocument, SaiaObjectManager objectManager)
+        private void UpdateXmlDocumentFromOnboardInfo(string sInfoDeviceFilePathTemp, DevDocument deviceDocument, LanverexObjectManager objectManager)
         {
             IniFile ini = new IniFile();
             ini.Read(sInfoDeviceFilePathTemp);

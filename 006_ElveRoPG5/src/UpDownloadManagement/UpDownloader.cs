@@ -31,6 +31,31 @@ namespace ElveRo.PG5.UpDownloadManagement
 		}
 
 		/// <summary>
+		/// The upload results (UDL_Global's codes).
+		/// </summary>
+		public enum ErrorCode
+		{
+			NoError					= UDL_Global.iUPLOAD_OK,
+			FileNotFound			= UDL_Global.iUPLOAD_DEVICEFILENOTFOUND,
+			CannotCopy5hwFile		= UDL_Global.iUPLOAD_ERRORCOPYTEMP,
+			DeviceTypeNotSupported	= UDL_Global.iUPLOAD_PCDTYPENOTSUPPORTED,
+			CannotOpenXMLDevice		= UDL_Global.iUPLOAD_ERRORONGENERATINGXMLDATAFILE,
+			CannotSetDBxFileName	= UDL_Global.iUPLOAD_ERRORCREATINGBINFILENAME,
+			IoSettingsNotFoundInDBx	= UDL_Global.iUPLOAD_NOCONFIGURATIONINDBX,
+			IncoherentRIOTypeIM350	= UDL_Global.iUPLOAD_PCDTYPERIONOTEXPECTED,
+			IncoherentTypeIM350		= UDL_Global.iUPLOAD_PCDTYPERIOREQUIRED,
+			UploadCancelledByUser	= UDL_Global.iSLOAD5_ACTIONCANCELLED,
+		}
+
+		/// <summary>
+		/// The upload options, by the data block they upload with the settings.
+		/// </summary>
+		public enum UploadOptions
+		{
+			all_except_PGES_online	= ElveRo.PG5.SourceCodeCreater.SCC_Global.iDBX_IOCONFIGURATION,
+		}
+
+		/// <summary>
 		/// Download in download onboard memory area (Swap on reset).
 		/// </summary>
 		public static int DownloadDeviceSettings( string sDeviceFilePath, UpDownloader.DownloadOptions downloadOptions )
