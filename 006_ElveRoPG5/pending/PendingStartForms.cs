@@ -6,7 +6,6 @@
 //   CreateDeviceCommandManager     src/ConfigurationConversion/CreateDeviceCommandManager.cs (DevConfAuto, issue 11)
 //   DownloadConfigCommandManager   src/ConfigurationConversion/DownloadConfigCommandManager.cs (DevConfAuto, issue 11)
 //   UpdateSNetCommandManager       src/SNetConfigUpdater/UpdateSNetCommandManager.cs (SNetConfigReader, DevConfAuto, issue 11)
-//   UpDownloadManager              src/UpDownloadManagement/UpDownloadManager.cs (the loader's error codes, DBxReader, issue 10)
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
@@ -70,20 +69,6 @@ namespace ElveRo.PG5.SNetConfigUpdater
         public static bool IsUpdateSNetConfigCommand(string[] commandArguments)
         {
             return commandArguments.Length == 2 && commandArguments[1] == "/snetupdate";
-        }
-    }
-}
-
-namespace ElveRo.PG5.UpDownloadManagement
-{
-    public class UpDownloadManager
-    {
-        /// <returns>-6 (the controller type is not supported by this build)</returns>
-        public int UploadDeviceSettingsAndIOHandlingDBx(string sDeviceFilePath, LanverexObjectManager objectManager, IWin32Window ownerForm, HelpManager helpManager, out DevDocument deviceDocument, DevDocument originalDevDocument, string sSCFGPath, string sInfoDeviceFilePath, bool bUploadHWSettings, bool bUploadIOSettings)
-        {
-            deviceDocument = null;
-            ElveRo.PG5.ConfigurationConversion.PendingStartForm.NotAvailable("/sconf");
-            return -6;
         }
     }
 }

@@ -141,7 +141,8 @@ namespace Sload52
 
         private static string ControllerFolder()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            // the program folder, also when this program was started as "folder\Sload52.exe"
+            string dir = Path.GetDirectoryName(typeof(Loader).Assembly.Location.Replace('\\', Path.DirectorySeparatorChar));
             return Path.Combine(dir, Setting(ReadIni(Path.Combine(dir, "Sload52.ini")), "Controller", "Folder"));
         }
 

@@ -283,6 +283,66 @@ namespace ElveRo.PG5.DeviceConfigurator
             }
         }
 
+        /// <summary>
+        /// Saves the device of the view, whose settings file (.5hw) names the connection to its
+        /// controller, unless its settings may not be moved that way (a message says so).
+        /// </summary>
+        /// <returns>the settings file, null when refused or not saved</returns>
+        private string SavedSettingsFile(ViewForm view, UpDownloadOptions refused, string sRefusedId)
+        {
+            UpDownloadOptions allowed = view.Document.CanUpDownloadSettings();
+            if (allowed == UpDownloadOptions.NoAccess || allowed == refused)
+            {
+                languageManager.Show(this, sRefusedId, Title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return null;
+            }
+            view.SaveProperties();
+            if (view.Document.Save(false, false) != DevDocument.SaveResult.SUCCESS || view.Document.FilePath == null)
+            {
+                return null;
+            }
+            return LanverexLib.ChangeFileExtension(view.Document.FilePath, ".5hw");
+        }
+
+        /// <summary>
+        /// Downloads the settings of the active device to its controller: E-line and IRM
+        /// controllers take their configuration files (ElineDownloadForm), the others the chosen
+        /// settings (DownloadForm).
+        /// </summary>
+        private void menuDeviceDownload_Click(object sender, EventArgs e)
+        {
+            ViewForm view = ActiveView;
+            string sIniFile = view == null ? null : SavedSettingsFile(view, UpDownloadOptions.UploadOnly, "@Download_NotAllowed");
+            if (sIniFile == null)
+            {
+                return;
+            }
+            ControllerCategory category = DevDocument.GetControllerCategory(view.Document.GetDeviceElement());
+            Form form;
+            if (category == ControllerCategory.Eline || category == ControllerCategory.Irm)
+            {
+                form = new Main.ElineDownloadForm(helpManager, sIniFile, category == ControllerCategory.Eline ? Main.ElineDownloadForm.ElineCompatibleType.Eline : Main.ElineDownloadForm.ElineCompatibleType.Irm);
+            }
+            else
+            {
+                form = new DownloadForm(view.Document.FilePath, sIniFile, view.Document.GetDeviceElement()) { HelpManager = helpManager };
+            }
+            using (form)
+            {
+                form.ShowDialog(this);
+            }
+        }
+
+        private void menuDeviceUpload_Click(object sender, EventArgs e)
+        {
+            ViewForm view = ActiveView;
+            string sIniFile = view == null ? null : SavedSettingsFile(view, UpDownloadOptions.DownloadOnly, "@Upload_NotAllowed");
+            if (sIniFile != null)
+            {
+                view.Upload(sIniFile);
+            }
+        }
+
         private void MainForm_MdiChildActivate(object sender, EventArgs e)
         {
             ViewForm view = ActiveView;
@@ -494,8 +554,8 @@ namespace ElveRo.PG5.DeviceConfigurator
             AddMenu(menuDevice, "&Labels...", null);
             AddMenu(menuDevice, "&Online Values", null);
             menuDevice.DropDownItems.Add(new ToolStripSeparator());
-            AddMenu(menuDevice, "&Download Settings...", null);
-            AddMenu(menuDevice, "&Upload Settings...", null);
+            AddMenu(menuDevice, "&Download Settings...", menuDeviceDownload_Click);
+            AddMenu(menuDevice, "&Upload Settings...", menuDeviceUpload_Click);
 
             ToolStripMenuItem menuHelp = new ToolStripMenuItem("&Help");
             AddMenu(menuHelp, "&Contents", (s, e) => helpManager.ShowTopic(this, sHELPTOPIC));

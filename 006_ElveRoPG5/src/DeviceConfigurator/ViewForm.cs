@@ -470,6 +470,31 @@ namespace ElveRo.PG5.DeviceConfigurator
             return true;
         }
 
+        /// <summary>
+        /// Uploads the controller's settings into a new document that takes this one's place
+        /// (UploadForm), the one before kept by an undo record.
+        /// </summary>
+        /// <param name="sIniFile">the device's settings file (.5hw), which names the connection</param>
+        /// <returns>true when the settings were uploaded</returns>
+        public bool Upload(string sIniFile)
+        {
+            SaveProperties();
+            string sDir = Path.GetDirectoryName(sIniFile);
+            using (UploadForm form = new UploadForm(sIniFile, document, Path.Combine(sDir, "PCD.SCFG"), Path.Combine(sDir, "OnboardSysInfo.ini"), ObjectManager))
+            {
+                form.HelpManager = mainForm.helpManager;
+                if (form.ShowDialog(mainForm) != DialogResult.OK)
+                {
+                    return false;
+                }
+                DevDocument after = Snapshot(form.DeviceDocument);
+                form.DeviceDocument.Close();
+                historyStack.AddAction(new ActionUpload(Snapshot(document), after, document.IsModified, UndoDeviceAction, RedoDeviceAction));
+                Restore(after, true);
+            }
+            return true;
+        }
+
         #endregion
 
         #region Title, validation, closing
