@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using ElveRo.PG5;
@@ -85,13 +86,14 @@ namespace ElveRo.Tests
         }
 
         /// <summary>
-        /// Each slot of the device with its module, and each module's settings.
+        /// Each slot of the device with its module, and each module's settings (but the name shown
+        /// for an IRM's time zone, which reading its configuration back fills in).
         /// </summary>
         private static List<string> ModulesAndSettings(XmlDocument device)
         {
             return device.SelectNodes("//Slot").Cast<XmlElement>().Select(slot => string.Join("/", slot.SelectNodes("ancestor-or-self::Slot/@name").Cast<XmlNode>().Select(n => n.Value))
                 + "=" + slot.SelectSingleNode("Object/@name")?.Value
-                + string.Concat(slot.SelectNodes("Object/PropertyList//Item").Cast<XmlElement>().Select(i => " " + i.GetAttribute("name") + ":" + i.InnerText))).ToList();
+                + string.Concat(slot.SelectNodes("Object/PropertyList//Item[@name!='timezonename']").Cast<XmlElement>().Select(i => " " + i.GetAttribute("name") + ":" + i.InnerText))).ToList();
         }
 
         /// <summary>
@@ -103,14 +105,14 @@ namespace ElveRo.Tests
         }
 
         /// <summary>
-        /// Acts on the dialog of the type once a command shows it.
+        /// Acts on the dialog of the type once a command shows it (the one on top).
         /// </summary>
         private void WhenShown<T>(Action<T> act) where T : Form
         {
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.Modal);
                 if (form != null)
                 {
                     timer.Stop();
@@ -167,6 +169,102 @@ namespace ElveRo.Tests
             Assert.Equal("@Device_Upload", action);
             view.HistoryStack.Undo();
             Assert.Equal(changed, ModulesAndSettings(view.Document.XmlDoc));
+        }
+
+        private static string Property(ViewForm view, string slotPath, string name)
+        {
+            DevTool.xDeviceRoot = view.Document.GetDeviceElement();
+            return DevTool.GetPropertyValueStringFromSlot(DevTool.GetSlotObject(slotPath), name);
+        }
+
+        [Fact]
+        public void OnlyTheSettingsTickedAreDownloaded()
+        {
+            ViewForm view = NewSavedDevice(Classic, v => Set(v, "this.this", "sbusstation", "42"));
+            WhenShown<DownloadForm>(form => Click(form, "buttonDownload"));
+            Menu("&Download Settings...");
+
+            Set(view, "this.this", "sbusstation", "43");
+            bool warned = false;
+            WhenShown<DownloadForm>(form =>
+            {
+                Tick(form, "checkBoxCommunication", false);
+                WhenShown<Form>(message => { warned = message.GetType().Name == "MessageBoxForm"; message.Close(); });
+                Click(form, "buttonDownload");
+                Tick(form, "checkBoxMemoryAllocation", true);
+                Click(form, "buttonDownload");
+            });
+            Menu("&Download Settings...");
+            Assert.True(warned);
+
+            WhenShown<UploadForm>(form => Click(form, "buttonUpload"));
+            Menu("&Upload Settings...");
+            Assert.Equal("42", Property(view, "this.this", "sbusstation"));
+        }
+
+        [Fact]
+        public void ADeviceWhoseSettingsStayOnThePCIsNeitherDownloadedNorUploaded()
+        {
+            ViewForm view = NewSavedDevice("pcd3.controllerxx7.pcd3m6340", v => { });
+            List<string> shown = new List<string>();
+            foreach (string command in new[] { "&Download Settings...", "&Upload Settings..." })
+            {
+                WhenShown<Form>(form => { shown.Add(form.GetType().Name); form.Close(); });
+                Menu(command);
+            }
+            Assert.Equal(new[] { "MessageBoxForm", "MessageBoxForm" }, shown);
+            Assert.False(Directory.Exists(Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), "SimulatedController")));
+        }
+
+        [Fact]
+        public void StartedWithASettingsFileAndSconfTheControllersDeviceIsUploadedSavedAndOpened()
+        {
+            ViewForm view = NewSavedDevice(Classic, v =>
+            {
+                Insert(v, "onboardslots.slot2", "pcd3.module.pcd3w340");
+                Set(v, "this.this", "sbusstation", "42");
+            });
+            List<string> downloaded = ModulesAndSettings(view.Document.XmlDoc);
+            WhenShown<DownloadForm>(form => Click(form, "buttonDownload"));
+            Menu("&Download Settings...");
+            string device = view.Document.FilePath;
+            view.Close();
+            File.Delete(device);
+
+            // SDevConf52 "Plant.5hw" /sconf: Program.Main keeps the file and the command, which its
+            // idle handler then runs.
+            Type program = typeof(MainForm).Assembly.GetType("ElveRo.PG5.DeviceConfigurator.Program");
+            BindingFlags field = BindingFlags.NonPublic | BindingFlags.Static;
+            program.GetField("filePath", field).SetValue(null, Path.ChangeExtension(device, ".5hw"));
+            program.GetField("bOpenFromSconf", field).SetValue(null, true);
+            program.GetMethod("Application_Idle", field).Invoke(null, new object[] { null, EventArgs.Empty });
+
+            Assert.True(File.Exists(device));
+            ViewForm opened = mainForm.ActiveView;
+            Assert.Equal(device, opened.Document.FilePath);
+            Assert.Equal(downloaded, ModulesAndSettings(opened.Document.XmlDoc));
+        }
+
+        [Theory]
+        [InlineData("pcd1eline.controllereline.pcd1g1100", "onboardcomms.snet", "tndelay")]
+        [InlineData("pcd7irm.controllerirm.irm100", "this.this", "sbusstation")]
+        public void AnELineOrIRMConfigurationIsDownloadedAndUploadedAgain(string type, string slotPath, string setting)
+        {
+            ViewForm view = NewSavedDevice(type, v => Set(v, slotPath, setting, "7"));
+            List<string> downloaded = ModulesAndSettings(view.Document.XmlDoc);
+            string status = null;
+            WhenShown<ElveRo.PG5.DeviceConfigurator.Main.ElineDownloadForm>(form =>
+            {
+                Click(form, "buttonOK");
+                status = form.Controls.Find("labelStatusText", true).Single().Text;
+            });
+            Menu("&Download Settings...");
+            Assert.Equal("Download complete", status);
+
+            Set(view, slotPath, setting, "3");
+            WhenShown<UploadForm>(form => Click(form, "buttonUpload"));
+            Menu("&Upload Settings...");
+            Assert.Equal(downloaded, ModulesAndSettings(view.Document.XmlDoc));
         }
     }
 }
