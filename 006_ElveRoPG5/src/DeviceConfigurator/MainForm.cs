@@ -284,11 +284,12 @@ namespace ElveRo.PG5.DeviceConfigurator
         }
 
         /// <summary>
-        /// Saves the device of the view, whose settings file (.5hw) names the connection to its
-        /// controller, unless its settings may not be moved that way (a message says so).
+        /// The settings file (.5hw) of the view's device, which names the connection to its
+        /// controller, unless its settings may not be moved that way (a message says so). The
+        /// device is saved first when bSave asks, or when it has no settings file yet.
         /// </summary>
         /// <returns>the settings file, null when refused or not saved</returns>
-        private string SavedSettingsFile(ViewForm view, UpDownloadOptions refused, string sRefusedId)
+        private string SettingsFile(ViewForm view, UpDownloadOptions refused, string sRefusedId, bool bSave)
         {
             UpDownloadOptions allowed = view.Document.CanUpDownloadSettings();
             if (allowed == UpDownloadOptions.NoAccess || allowed == refused)
@@ -296,23 +297,27 @@ namespace ElveRo.PG5.DeviceConfigurator
                 languageManager.Show(this, sRefusedId, Title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return null;
             }
-            view.SaveProperties();
-            if (view.Document.Save(false, false) != DevDocument.SaveResult.SUCCESS || view.Document.FilePath == null)
+            string sIniFile = view.Document.FilePath == null ? null : LanverexLib.ChangeFileExtension(view.Document.FilePath, ".5hw");
+            if (bSave || sIniFile == null || !File.Exists(sIniFile))
             {
-                return null;
+                view.SaveProperties();
+                if (view.Document.Save(false, false) != DevDocument.SaveResult.SUCCESS || view.Document.FilePath == null)
+                {
+                    return null;
+                }
             }
             return LanverexLib.ChangeFileExtension(view.Document.FilePath, ".5hw");
         }
 
         /// <summary>
-        /// Downloads the settings of the active device to its controller: E-line and IRM
+        /// Downloads the settings of the active device, saved, to its controller: E-line and IRM
         /// controllers take their configuration files (ElineDownloadForm), the others the chosen
         /// settings (DownloadForm).
         /// </summary>
         private void menuDeviceDownload_Click(object sender, EventArgs e)
         {
             ViewForm view = ActiveView;
-            string sIniFile = view == null ? null : SavedSettingsFile(view, UpDownloadOptions.UploadOnly, "@Download_NotAllowed");
+            string sIniFile = view == null ? null : SettingsFile(view, UpDownloadOptions.UploadOnly, "@Download_NotAllowed", true);
             if (sIniFile == null)
             {
                 return;
@@ -336,7 +341,7 @@ namespace ElveRo.PG5.DeviceConfigurator
         private void menuDeviceUpload_Click(object sender, EventArgs e)
         {
             ViewForm view = ActiveView;
-            string sIniFile = view == null ? null : SavedSettingsFile(view, UpDownloadOptions.DownloadOnly, "@Upload_NotAllowed");
+            string sIniFile = view == null ? null : SettingsFile(view, UpDownloadOptions.DownloadOnly, "@Upload_NotAllowed", false);
             if (sIniFile != null)
             {
                 view.Upload(sIniFile);
