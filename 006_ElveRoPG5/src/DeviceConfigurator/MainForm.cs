@@ -309,20 +309,24 @@ namespace ElveRo.PG5.DeviceConfigurator
             return LanverexLib.ChangeFileExtension(view.Document.FilePath, ".5hw");
         }
 
-        /// <summary>
-        /// Downloads the settings of the active device, saved, to its controller: E-line and IRM
-        /// controllers take their configuration files (ElineDownloadForm), the others the chosen
-        /// settings (DownloadForm).
-        /// </summary>
         private void menuDeviceDownload_Click(object sender, EventArgs e)
         {
             ViewForm view = ActiveView;
             string sIniFile = view == null ? null : SettingsFile(view, UpDownloadOptions.UploadOnly, "@Download_NotAllowed", true);
-            if (sIniFile == null)
+            if (sIniFile != null)
             {
-                return;
+                ShowDownloadForm(this, helpManager, view.Document, sIniFile);
             }
-            ControllerCategory category = DevDocument.GetControllerCategory(view.Document.GetDeviceElement());
+        }
+
+        /// <summary>
+        /// Downloads the settings of a saved device to its controller: E-line and IRM controllers
+        /// take their configuration files (ElineDownloadForm), the others the settings chosen
+        /// (DownloadForm).
+        /// </summary>
+        internal static void ShowDownloadForm(IWin32Window owner, HelpManager helpManager, DevDocument document, string sIniFile)
+        {
+            ControllerCategory category = DevDocument.GetControllerCategory(document.GetDeviceElement());
             Form form;
             if (category == ControllerCategory.Eline || category == ControllerCategory.Irm)
             {
@@ -330,11 +334,11 @@ namespace ElveRo.PG5.DeviceConfigurator
             }
             else
             {
-                form = new DownloadForm(view.Document.FilePath, sIniFile, view.Document.GetDeviceElement()) { HelpManager = helpManager };
+                form = new DownloadForm(document.FilePath, sIniFile, document.GetDeviceElement()) { HelpManager = helpManager };
             }
             using (form)
             {
-                form.ShowDialog(this);
+                form.ShowDialog(owner);
             }
         }
 
