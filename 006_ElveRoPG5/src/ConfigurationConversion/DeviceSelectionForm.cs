@@ -333,6 +333,7 @@ namespace ElveRo.PG5.ConfigurationConversion
             this.selectorWindow2.Size = new System.Drawing.Size(234, 184);
             this.selectorWindow2.TabIndex = 7;
             this.selectorWindow2.SelectorHelpRequestEvent += new ElveRo.PG5.SelectorWindow.SelectorWindow.SelectorHelpRequest_Event(this.selectorWindow2_HelpRequested);
+            this.selectorWindow2.DoubleClickEvent += new ElveRo.PG5.SelectorWindow.SelectorWindow.DoubleClick_Event(this.selectorWindow2_DoubleClickEvent);
             // 
             // DeviceSelectionForm
             // 
