@@ -4,11 +4,11 @@ using ElveRo.PG5.XmlTemplateManager;
 
 namespace ElveRo.PG5.SelectorWindow
 {
-	/// <summary>
-	/// The object a selector event is about.
-	/// </summary>
 	public class SelectorEventArgs : EventArgs
 	{
+		/// <summary>
+		/// The object double-clicked, null for a category.
+		/// </summary>
 		public LanverexObjectData ObjectData;
 
 		public SelectorEventArgs(LanverexObjectData objectData)
@@ -18,9 +18,8 @@ namespace ElveRo.PG5.SelectorWindow
 	}
 
 	/// <summary>
-	/// A tree of template objects grouped under categories: a category node and each object node
-	/// carry their LanverexObjectData in Tag. An object is chosen by selecting it, double-clicking
-	/// it, or (with AllowCopy) dragging a copy of it out.
+	/// A tree of template objects under their categories to pick one from: double-click raises
+	/// DoubleClickEvent, and with AllowCopy an object is dragged out as its LanverexObjectData.
 	/// </summary>
 	public class SelectorWindow : UserControl
 	{
@@ -30,111 +29,103 @@ namespace ElveRo.PG5.SelectorWindow
 		public event DoubleClick_Event DoubleClickEvent;
 		public event SelectorHelpRequest_Event SelectorHelpRequestEvent;
 
+		private readonly TreeView treeView = new TreeView();
+
 		/// <summary>
-		/// Whether an object may be dragged out of the tree as a copy.
+		/// Objects may be dragged out (as a copy).
 		/// </summary>
 		public bool AllowCopy { get; set; }
 
-		private readonly TreeView tree = new TreeView();
-
 		public SelectorWindow()
 		{
-			tree.Dock = DockStyle.Fill;
-			tree.HideSelection = false;
-			tree.ContextMenu = new ContextMenu(new MenuItem[] { new MenuItem("Expand all", menuItemExpand_Click) });
-			tree.NodeMouseDoubleClick += delegate (object sender, TreeNodeMouseClickEventArgs e)
+			treeView.Dock = DockStyle.Fill;
+			treeView.HideSelection = false;
+			treeView.NodeMouseDoubleClick += (s, e) =>
 			{
-				if (DoubleClickEvent != null && e.Node.Parent != null)
+				if (DoubleClickEvent != null)
 				{
-					DoubleClickEvent(this, new SelectorEventArgs((LanverexObjectData)e.Node.Tag));
+					DoubleClickEvent(this, new SelectorEventArgs(e.Node.Tag as LanverexObjectData));
 				}
 			};
-			tree.ItemDrag += delegate (object sender, ItemDragEventArgs e)
+			treeView.ItemDrag += (s, e) =>
 			{
-				TreeNode node = (TreeNode)e.Item;
-				if (AllowCopy && node.Parent != null)
+				LanverexObjectData data = ((TreeNode)e.Item).Tag as LanverexObjectData;
+				if (AllowCopy && data != null)
 				{
-					DoDragDrop(node.Tag, DragDropEffects.Copy);
+					treeView.DoDragDrop(data, DragDropEffects.Copy);
 				}
 			};
-			tree.HelpRequested += delegate (object sender, HelpEventArgs e)
+			treeView.HelpRequested += (s, e) =>
 			{
 				if (SelectorHelpRequestEvent != null)
 				{
 					SelectorHelpRequestEvent(this, e);
 				}
 			};
-			Controls.Add(tree);
+			Controls.Add(treeView);
 		}
 
 		public void BeginUpdate()
 		{
-			tree.BeginUpdate();
+			treeView.BeginUpdate();
 		}
 
 		public void EndUpdate()
 		{
-			tree.EndUpdate();
+			treeView.EndUpdate();
+		}
+
+		/// <summary>
+		/// Removes every category and object.
+		/// </summary>
+		public void Clear()
+		{
+			treeView.Nodes.Clear();
 		}
 
 		/// <returns>the node of the category, null when it was not added</returns>
-		public TreeNode GetCategory(LanverexObjectData category)
+		public TreeNode GetCategory(LanverexObjectData categoryData)
 		{
-			foreach (TreeNode node in tree.Nodes)
-			{
-				if (((LanverexObjectData)node.Tag).Name == category.Name)
-				{
-					return node;
-				}
-			}
-			return null;
+			TreeNode[] nodes = treeView.Nodes.Find(categoryData.Name, false);
+			return nodes.Length == 0 ? null : nodes[0];
 		}
 
-		public TreeNode AddCategory(LanverexObjectData category)
+		public TreeNode AddCategory(LanverexObjectData categoryData)
 		{
-			TreeNode node = tree.Nodes.Add(category.Desc);
-			node.Tag = category;
-			return node;
+			return treeView.Nodes.Add(categoryData.Name, categoryData.Desc);
 		}
 
 		public TreeNode AddObject(TreeNode category, LanverexObjectData objectData)
 		{
-			TreeNode node = category.Nodes.Add(objectData.Desc);
+			TreeNode node = category.Nodes.Add(objectData.Name, objectData.Desc);
 			node.Tag = objectData;
 			return node;
 		}
 
 		/// <summary>
-		/// Selects the object of that name, if the tree holds it.
+		/// Selects the object of that name, if it is in the tree.
 		/// </summary>
 		public void SelectObject(string sName)
 		{
-			foreach (TreeNode category in tree.Nodes)
+			TreeNode[] nodes = treeView.Nodes.Find(sName, true);
+			if (nodes.Length > 0)
 			{
-				foreach (TreeNode node in category.Nodes)
-				{
-					if (((LanverexObjectData)node.Tag).Name == sName)
-					{
-						tree.SelectedNode = node;
-						return;
-					}
-				}
+				treeView.SelectedNode = nodes[0];
 			}
 		}
 
 		/// <returns>the selected object, null when none or a category is selected</returns>
 		public LanverexObjectData GetSelectedObject()
 		{
-			TreeNode node = tree.SelectedNode;
-			return node == null || node.Parent == null ? null : (LanverexObjectData)node.Tag;
+			return treeView.SelectedNode == null ? null : treeView.SelectedNode.Tag as LanverexObjectData;
 		}
 
 		/// <summary>
-		/// Expands every category (the handler of the tree's "Expand all" menu item).
+		/// Expands every category.
 		/// </summary>
 		public void menuItemExpand_Click(object sender, EventArgs e)
 		{
-			tree.ExpandAll();
+			treeView.ExpandAll();
 		}
 	}
 }
