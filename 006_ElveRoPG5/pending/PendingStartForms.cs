@@ -3,7 +3,6 @@
 // (SDevConf52.csproj) until its issue brings in what it lacks; that issue deletes this class. Each
 // recognises its command line as its own file does and reports that the form is not available, so
 // such a start ends with exit code 1 instead of opening a window.
-//   CreateDeviceCommandManager     src/ConfigurationConversion/CreateDeviceCommandManager.cs (DevConfAuto, issue 11)
 //   DownloadConfigCommandManager   src/ConfigurationConversion/DownloadConfigCommandManager.cs (DevConfAuto, issue 11)
 //   UpdateSNetCommandManager       src/SNetConfigUpdater/UpdateSNetCommandManager.cs (SNetConfigReader, DevConfAuto, issue 11)
 //   UpDownloadManager              src/UpDownloadManagement/UpDownloadManager.cs (the loader's error codes, DBxReader, issue 10)
@@ -17,23 +16,6 @@ using ElveRo.PG5.XmlTemplateManager;
 
 namespace ElveRo.PG5.ConfigurationConversion
 {
-    class CreateDeviceCommandManager
-    {
-        public CreateDeviceCommandManager(CommClient commClient)
-        {
-        }
-
-        public bool Create(string sDeviceFilePath)
-        {
-            return PendingStartForm.NotAvailable("/create");
-        }
-
-        public static bool IsCreateCommand(string[] commandArguments)
-        {
-            return commandArguments.Length == 2 && commandArguments[1] == "/create";
-        }
-    }
-
     class DownloadConfigCommandManager
     {
         public bool DownloadConfiguration(string sDeviceFilePath)
@@ -65,6 +47,11 @@ namespace ElveRo.PG5.SNetConfigUpdater
         public bool UpdateInFiles(string sSNetFileName)
         {
             return ElveRo.PG5.ConfigurationConversion.PendingStartForm.NotAvailable("/snetupdate");
+        }
+
+        public bool UpdateInViewOrFiles(string sSNetFileName, Form[] forms)
+        {
+            return UpdateInFiles(sSNetFileName);
         }
 
         public static bool IsUpdateSNetConfigCommand(string[] commandArguments)

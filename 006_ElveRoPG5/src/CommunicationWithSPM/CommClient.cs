@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
@@ -58,7 +60,14 @@ namespace ElveRo.PG5.CommunicationWithSPM
             try
             {
                 // Get the current process name.
-                int iProcessCount = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length;
+                Process current = Process.GetCurrentProcess();
+                int iProcessCount = Process.GetProcessesByName(current.ProcessName).Length;
+                // Under Mono another program's process bears the runtime's name: an instance is
+                // found by its command line, which names this program.
+                if (iProcessCount < 2 && Directory.Exists("/proc"))
+                {
+                    iProcessCount += Process.GetProcesses().Count(p => p.Id != current.Id && RunsProgram(p.Id, current.ProcessName + ".exe"));
+                }
 
                 // Verify if other process instance exists
                 if (iProcessCount > 1)
@@ -74,6 +83,18 @@ namespace ElveRo.PG5.CommunicationWithSPM
             {
                 Trace.WriteLineIf(CW_Global.ComSPMSwitch.TraceInfo, 
                     string.Format("Info: Unable to retrieve process information ({0}).", Ex.Message));
+                return false;
+            }
+        }
+
+        static private bool RunsProgram(int iProcessId, string sProgramFileName)
+        {
+            try
+            {
+                return File.ReadAllText("/proc/" + iProcessId + "/cmdline").Split('\0').Any(s => Path.GetFileName(s) == sProgramFileName);
+            }
+            catch (Exception)
+            {
                 return false;
             }
         }

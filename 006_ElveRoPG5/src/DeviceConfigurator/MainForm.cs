@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ElveRo.PG5.CommunicationWithSPM;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
+using ElveRo.PG5.SNetConfigUpdater;
 using ElveRo.PG5.XmlTemplateManager;
 
 namespace ElveRo.PG5.DeviceConfigurator
@@ -145,6 +146,11 @@ namespace ElveRo.PG5.DeviceConfigurator
 
         private ViewForm ShowDocument(DevDocument document)
         {
+            if (commWithSPM != null)
+            {
+                document.SendFileModified = commWithSPM.SendFileModified;
+                document.SendFileSaved = commWithSPM.SendFileSaved;
+            }
             ViewForm view = new ViewForm(this, document);
             view.MdiParent = this;
             view.WindowState = FormWindowState.Maximized;
@@ -365,6 +371,40 @@ namespace ElveRo.PG5.DeviceConfigurator
         #endregion
 
         #region Project manager requests (CommunicationWndWithSPM)
+
+        /// <summary>
+        /// Opens the window the project manager talks to, which also serves the command lines of
+        /// later starts of the program.
+        /// </summary>
+        public void InitCommunicationWithSPM()
+        {
+            commWithSPM = new CommunicationWndWithSPM(this);
+            commWithSPM.IsDeviceOpenRequestEvent += commWithSPM_IsDeviceOpenRequestEvent;
+            commWithSPM.OpenDeviceRequestEvent += commWithSPM_OpenDeviceRequestEvent;
+            commWithSPM.UpdateSNetConfigRequestEvent += commWithSPM_UpdateSNetConfigRequestEvent;
+        }
+
+        // The requests come on the remoting thread: they are handled on the window's.
+        private WindowMessageResult commWithSPM_IsDeviceOpenRequestEvent(object sender, MessageFromSPMEventArg args)
+        {
+            return (WindowMessageResult)Invoke(new Func<WindowMessageResult>(() =>
+            {
+                ViewForm view = FindView(args.Message);
+                return view == null ? WindowMessageResult.NO : view.Document.IsModified ? WindowMessageResult.MODIFIED : WindowMessageResult.YES;
+            }));
+        }
+
+        private WindowMessageResult commWithSPM_OpenDeviceRequestEvent(object sender, MessageFromSPMEventArg args)
+        {
+            BeginInvoke(new Action(() => OpenFile(args.Message)));
+            return WindowMessageResult.OK;
+        }
+
+        private WindowMessageResult commWithSPM_UpdateSNetConfigRequestEvent(object sender, MessageFromSPMEventArg args)
+        {
+            BeginInvoke(new Action(() => new UpdateSNetCommandManager().UpdateInViewOrFiles(args.Message, MdiChildren)));
+            return WindowMessageResult.OK;
+        }
 
         private ViewForm FindView(string sFilePath)
         {

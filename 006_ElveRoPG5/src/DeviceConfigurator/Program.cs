@@ -126,6 +126,7 @@ namespace ElveRo.PG5.DeviceConfigurator
             MainForm.Enabled = false;
             MainForm.Show();
             MainForm.Update();
+            MainForm.InitCommunicationWithSPM();
 
             // Only "file", "reference device" or "file /sconf" are valid forms; more than two
             // arguments is reported, and nothing is opened.

@@ -490,6 +490,13 @@ namespace ElveRo.PG5.DeviceConfigurator
         /// </summary>
         public DeviceValidationResult ValidateDeviceConfiguration()
         {
+            int iLastIO = GetLastIO(document);
+            return document.MaxIOs > 0 && iLastIO - 1 > document.MaxIOs ? DeviceValidationResult.Errors : DeviceValidationResult.Ok;
+        }
+
+        /// <returns>the IO after the last one the IO modules of the device take</returns>
+        public static int GetLastIO(DevDocument document)
+        {
             int iLastIO = 0;
             foreach (XmlElement xSlot in document.GetDeviceElement().SelectNodes(".//Slot[@baseaddress and Object[@name!='' and @name!='reserved']]"))
             {
@@ -497,9 +504,9 @@ namespace ElveRo.PG5.DeviceConfigurator
                 string sSlotPath = document.GetNameAttribute(xSlot.ParentNode) + "." + xSlot.GetAttribute("name");
                 int iBase;
                 int.TryParse(xSlot.GetAttribute("baseaddress"), out iBase);
-                iLastIO = Math.Max(iLastIO, iBase + ObjectManager.GetNumberOfIOs(sContainer, sSlotPath));
+                iLastIO = Math.Max(iLastIO, iBase + document.ObjectManager.GetNumberOfIOs(sContainer, sSlotPath));
             }
-            return document.MaxIOs > 0 && iLastIO - 1 > document.MaxIOs ? DeviceValidationResult.Errors : DeviceValidationResult.Ok;
+            return iLastIO;
         }
 
         private void ViewForm_FormClosing(object sender, FormClosingEventArgs e)
