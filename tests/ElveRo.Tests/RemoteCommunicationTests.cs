@@ -8,6 +8,7 @@ using Xunit;
 
 namespace ElveRo.Tests
 {
+    [Collection("IPCServerChannel")]
     public class RemoteCommunicationTests
     {
         // The running instance's side, registered as 006's CommServer does it.

@@ -239,16 +239,16 @@ namespace ElveRo.PG5.DevConfAuto
 		}
 
 		/// <summary>
-		/// With checkPowerConsumption, an object that makes the device draw more power than it
-		/// supplies is taken out again and false returned.
+		/// The slot must be empty. With checkPowerConsumption, an object that makes the device draw
+		/// more power than it supplies is taken out again and false returned.
 		/// </summary>
 		public bool PutObjectInSlot(DevDocument deviceDocument, string sObjectName, string sCompleteSlotPath, bool checkPowerConsumption)
 		{
-			if (!IsObjectAllowedInSlot(deviceDocument, sObjectName, sCompleteSlotPath))
+			XmlNode xSlot = GetSlot(deviceDocument, sCompleteSlotPath);
+			if (xSlot == null || DevTool.GetObjectNameFromSlot(xSlot).Length > 0 || !IsObjectAllowedInSlot(deviceDocument, sObjectName, sCompleteSlotPath))
 			{
 				return false;
 			}
-			XmlNode xSlot = GetSlot(deviceDocument, sCompleteSlotPath);
 			XmlNode xOldObject = xSlot.SelectSingleNode("Object").CloneNode(true);
 			deviceDocument.SetSlotContents(xSlot, objectManager.GetObjectData(sObjectName), null, null, null, true,
 				DevTool.GetNextObjectID(deviceDocument.XmlDoc));
