@@ -4,7 +4,6 @@
 // recognises its command line as its own file does and reports that the form is not available, so
 // such a start ends with exit code 1 instead of opening a window.
 //   DownloadConfigCommandManager   src/ConfigurationConversion/DownloadConfigCommandManager.cs (DevConfAuto, issue 11)
-//   UpdateSNetCommandManager       src/SNetConfigUpdater/UpdateSNetCommandManager.cs (SNetConfigReader, DevConfAuto, issue 11)
 //   UpDownloadManager              src/UpDownloadManagement/UpDownloadManager.cs (the loader's error codes, DBxReader, issue 10)
 using System;
 using System.Diagnostics;
@@ -36,27 +35,6 @@ namespace ElveRo.PG5.ConfigurationConversion
             Trace.WriteLine(string.Format("Error : the start form '{0}' is not in this build.", sCommand));
             Console.Error.WriteLine("The start form '{0}' is not in this build.", sCommand);
             return false;
-        }
-    }
-}
-
-namespace ElveRo.PG5.SNetConfigUpdater
-{
-    class UpdateSNetCommandManager
-    {
-        public bool UpdateInFiles(string sSNetFileName)
-        {
-            return ElveRo.PG5.ConfigurationConversion.PendingStartForm.NotAvailable("/snetupdate");
-        }
-
-        public bool UpdateInViewOrFiles(string sSNetFileName, Form[] forms)
-        {
-            return UpdateInFiles(sSNetFileName);
-        }
-
-        public static bool IsUpdateSNetConfigCommand(string[] commandArguments)
-        {
-            return commandArguments.Length == 2 && commandArguments[1] == "/snetupdate";
         }
     }
 }

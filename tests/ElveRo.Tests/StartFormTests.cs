@@ -62,10 +62,51 @@ namespace ElveRo.Tests
         /// </summary>
         private string CreateDevice(string name)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, name)));
             File.WriteAllText(Path.Combine(folder, name + ".5hw"), "[Pcd]\r\nPcdType=1\r\n");
             string path = Path.Combine(folder, name + ".saiadev");
             Assert.Equal(0, Run(path, "/create"));
             return path;
+        }
+
+        private static XmlNode Property(XmlDocument doc, string name)
+        {
+            return doc.SelectSingleNode("//Slot[@name='profisbus']/Object/PropertyList/Category/Item[@name='" + name + "']");
+        }
+
+        private static string Property(string path, string name)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            return Property(doc, name).InnerText;
+        }
+
+        /// <summary>
+        /// The sample S-Net file's master and slave, whose Profi-S-Bus slots use it.
+        /// </summary>
+        private string CreateNetwork()
+        {
+            foreach (string name in new[] { "Master", "Device1" })
+            {
+                string path = CreateDevice(Path.Combine(name, name));
+                XmlDocument doc = new XmlDocument();
+                doc.Load(path);
+                Property(doc, "snetfilename").InnerText = "../Network.snet";
+                doc.Save(path);
+            }
+            string network = Path.Combine(folder, "Network.snet");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Network.snet"), network);
+            return network;
+        }
+
+        [Fact]
+        public void SNetUpdateGivesEachDeviceOfTheNetworkItsAddressAndTheBusSettings()
+        {
+            string network = CreateNetwork();
+            Assert.Equal(0, Run(network, "/snetupdate"));
+            Assert.Equal("1", Property(Path.Combine(folder, "Master", "Master.saiadev"), "address"));
+            Assert.Equal("5", Property(Path.Combine(folder, "Device1", "Device1.saiadev"), "address"));
+            Assert.Equal("1500000", Property(Path.Combine(folder, "Device1", "Device1.saiadev"), "baudrateprofisbus"));
         }
 
         [Fact]
@@ -85,17 +126,15 @@ namespace ElveRo.Tests
         }
 
         /// <summary>
-        /// Asks the running instance, as CommClient does, until it answers.
+        /// Waits up to a minute for what the running instance does.
         /// </summary>
-        private static bool IsOpenInRunningInstance(string path, bool expected)
+        private static bool Eventually(Func<bool> condition)
         {
-            RemoteCommServer server = (RemoteCommServer)Activator.GetObject(typeof(RemoteCommServer), "ipc://IPCServerChannel/RemoteCommServer");
             for (int i = 0; i < 120; i++)
             {
                 try
                 {
-                    bool open;
-                    if (server.IsDeviceOpen(path, out open) && open == expected)
+                    if (condition())
                     {
                         return true;
                     }
@@ -108,10 +147,22 @@ namespace ElveRo.Tests
             return false;
         }
 
+        /// <summary>
+        /// Asks the running instance, as CommClient does.
+        /// </summary>
+        private static bool IsOpenInRunningInstance(string path)
+        {
+            bool open;
+            RemoteCommServer server = (RemoteCommServer)Activator.GetObject(typeof(RemoteCommServer), "ipc://IPCServerChannel/RemoteCommServer");
+            return server.IsDeviceOpen(path, out open) && open;
+        }
+
         [Fact]
         public void ASecondStartHandsItsCommandLineToTheRunningInstance()
         {
-            string path = CreateDevice("Plant");
+            string network = CreateNetwork();
+            string path = Path.Combine(folder, "Master", "Master.saiadev");
+            string slave = Path.Combine(folder, "Device1", "Device1.saiadev");
             // this process leaves the port to the running instance
             foreach (IChannel channel in ChannelServices.RegisteredChannels)
             {
@@ -122,9 +173,13 @@ namespace ElveRo.Tests
             Process first = Launch();
             try
             {
-                Assert.True(IsOpenInRunningInstance(path, false));
+                Assert.True(Eventually(() => !IsOpenInRunningInstance(path)));
                 Assert.Equal(0, Run(path));
-                Assert.True(IsOpenInRunningInstance(path, true));
+                Assert.True(Eventually(() => IsOpenInRunningInstance(path)));
+                // the running instance updates the open device in its view, the other in its file
+                Assert.Equal(0, Run(network, "/snetupdate"));
+                Assert.True(Eventually(() => Property(slave, "address") == "5"));
+                Assert.Equal("0", Property(path, "address"));
             }
             finally
             {

@@ -33,9 +33,12 @@ namespace ElveRo.PG5.DevConfAuto
 			objectManager.LoadIndex(LanverexLib.GetAppLanguage(), Program.TemplateVersionStruct, Program.TemplateVersionContent);
 		}
 
+		/// <summary>
+		/// The version of the configurator that serves this interface.
+		/// </summary>
 		public string Version
 		{
-			get { return typeof(DevConfAuto).Assembly.GetName().Version.ToString(); }
+			get { return VERSION_INFO.PG5_MAJOR_DOT_MINOR_DOT_BUILD; }
 		}
 
 		public VersionEx TemplateVersionStruct

@@ -249,11 +249,12 @@ namespace ElveRo.PG5.DeviceConfigurator
 
         /// <summary>
         /// Shows again the slots and the properties after the document's properties were changed
-        /// outside the grid.
+        /// outside the grid, which modified the document.
         /// </summary>
         public void UpdateAfterPropertiesChange()
         {
             PropertiesModified = false;
+            document.IsModified = true;
             AfterDocumentChange();
         }
 
@@ -468,6 +469,52 @@ namespace ElveRo.PG5.DeviceConfigurator
             historyStack.AddAction(new ActionChangeDeviceType(before, after, bWasModified, UndoDeviceAction, RedoDeviceAction));
             Restore(after, true);
             return true;
+        }
+
+        /// <summary>
+        /// The device's IO handling is on: the settings of its IO modules are downloaded with its
+        /// program.
+        /// </summary>
+        public bool IOHandlingEnabled
+        {
+            get
+            {
+                DevTool.xDeviceRoot = document.GetDeviceElement();
+                return DevTool.GetBoolProperty("this", "this", "iohandling", "iohandlingenabled");
+            }
+        }
+
+        /// <summary>
+        /// Turns the IO handling of the device on or off, where it supports it and may turn it off.
+        /// </summary>
+        /// <returns>true when it changed</returns>
+        public bool SetIOHandlingEnable(bool bEnable)
+        {
+            SaveProperties();
+            DevTool.xDeviceRoot = document.GetDeviceElement();
+            if (!DevTool.GetBoolProperty("this", "this", "iohandling", "iohandlingsupported") || IOHandlingEnabled == bEnable
+                || ObjectManager.IsIOHandlingAlwaysEnabled(DevTool.GetObjectNameFromSlot(DevTool.GetSlotObject("this.this"))))
+            {
+                return false;
+            }
+            bool bWasModified = document.IsModified;
+            historyStack.AddAction(bEnable ? (ActionData)new ActionEnableIoHandling(bWasModified, UndoIoHandling, RedoIoHandling) : new ActionDisableIoHandling(bWasModified, UndoIoHandling, RedoIoHandling));
+            RedoIoHandling(bEnable);
+            return true;
+        }
+
+        private void UndoIoHandling(bool bEnable, bool isModified)
+        {
+            RedoIoHandling(bEnable);
+            document.IsModified = isModified;
+        }
+
+        private void RedoIoHandling(bool bEnable)
+        {
+            DevTool.xDeviceRoot = document.GetDeviceElement();
+            DevTool.SetPropertyValueStringOfSlot(DevTool.GetSlotObject("this.this"), "iohandlingenabled", bEnable ? "1" : "0");
+            document.IsModified = true;
+            AfterDocumentChange();
         }
 
         #endregion
