@@ -120,6 +120,23 @@ namespace ElveRo.Tests
             // TCP/IP is always on for this Ethernet port
             Assert.True(auto.SetTCPIP(doc, "onboardcomms", "ethernet", true));
             Assert.False(auto.SetTCPIP(doc, "onboardcomms", "ethernet", false));
+            Assert.True(auto.SetTCPIPSettings(doc, "onboardcomms", "ethernet", 2, false, "10.1.1.2", "255.255.0.0", "10.1.1.1", true));
+            Assert.Equal("10.1.1.2", Value(doc, "onboardcomms.ethernet", "tcpip", "ipaddress"));
+            Assert.True(auto.SetTCPIPGatewaySettings(doc, "onboardcomms", "ethernet", 1, 20, 500));
+
+            Assert.Equal(new[] { "onboardcomms.profisbus" }, auto.GetProfiSBusSlotsName(doc));
+            Assert.True(auto.SetProfiSBus(doc, "onboardcomms", "profisbus", true, false, 7, true, "Net.snet", 500000, "dp"));
+            // a baud rate the bus doesn't offer: nothing is written
+            Assert.False(auto.SetProfiSBus(doc, "onboardcomms", "profisbus", true, false, 9, true, "Net.snet", 12345, "dp"));
+            bool enabled, pgu, useSNet;
+            uint address;
+            string snetFile, profile;
+            int baudRate;
+            Assert.True(auto.GetProfiSBus(doc, "onboardcomms", "profisbus", out enabled, out pgu, out address, out useSNet, out snetFile, out baudRate, out profile));
+            Assert.Equal(7u, address);
+            Assert.Equal(500000, baudRate);
+            Assert.Equal("dp", profile);
+            Assert.False(auto.GetProfiSBus(doc, "onboardcomms", "ethernet", out enabled, out pgu, out address, out useSNet, out snetFile, out baudRate, out profile));
         }
 
         [Fact]

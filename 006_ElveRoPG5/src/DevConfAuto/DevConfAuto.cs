@@ -373,40 +373,44 @@ namespace ElveRo.PG5.DevConfAuto
 		#region Communication settings
 
 		/// <summary>
-		/// Writes a property of the object in the slot, when the object has it, the template lets
-		/// it change (a read-only property only keeps its value) and, for a property with a list of
-		/// values, the value is one of them.
+		/// A property of the object in the slot may take the value when the object has it, the
+		/// template lets it change (a read-only property only keeps its value) and, for a property
+		/// with a list of values, the value is one of them.
 		/// </summary>
-		private bool SetValue(DevDocument doc, XmlNode xSlot, string sCategory, string sProperty, string sValue)
+		private bool CanSetValue(XmlNode xSlot, string sCategory, string sProperty, string sValue)
 		{
 			XmlNode xItem = GetItem(xSlot, sCategory, sProperty);
-			string sObjectName = DevTool.GetObjectNameFromSlot(xSlot);
-			XmlNode xTemplateItem = xItem == null ? null : objectManager.GetTemplateNode(sObjectName, string.Format("PropertyList/Category[@name='{0}']/Item[@name='{1}']", sCategory, sProperty));
-			if (xItem == null || (xItem.InnerText != sValue && objectManager.IsPropertyReadOnly(sObjectName, sCategory, sProperty))
-				|| (xTemplateItem != null && xTemplateItem.SelectSingleNode(".//StringItem") != null && xTemplateItem.SelectSingleNode(string.Format(".//StringItem[@value='{0}']", sValue)) == null))
+			if (xItem == null)
 			{
 				return false;
 			}
-			if (xItem.InnerText != sValue)
-			{
-				xItem.InnerText = sValue;
-				doc.IsModified = true;
-			}
-			return true;
+			string sObjectName = DevTool.GetObjectNameFromSlot(xSlot);
+			XmlNode xTemplateItem = objectManager.GetTemplateNode(sObjectName, string.Format("PropertyList/Category[@name='{0}']/Item[@name='{1}']", sCategory, sProperty));
+			return (xItem.InnerText == sValue || !objectManager.IsPropertyReadOnly(sObjectName, sCategory, sProperty))
+				&& (xTemplateItem == null || xTemplateItem.SelectSingleNode(".//StringItem") == null || xTemplateItem.SelectSingleNode(string.Format(".//StringItem[@value='{0}']", sValue)) != null);
 		}
 
 		/// <summary>
-		/// Writes the values (category, property, value, ...) into the object of the slot; false as
-		/// soon as one can't be written.
+		/// Writes the values (category, property, value, ...) into the object of the slot when each
+		/// can be written (see CanSetValue), else none.
 		/// </summary>
 		private bool SetValues(DevDocument doc, string sSlotFullPath, params string[] values)
 		{
 			XmlNode xSlot = GetSlot(doc, sSlotFullPath);
 			for (int i = 0; i < values.Length; i += 3)
 			{
-				if (!SetValue(doc, xSlot, values[i], values[i + 1], values[i + 2]))
+				if (!CanSetValue(xSlot, values[i], values[i + 1], values[i + 2]))
 				{
 					return false;
+				}
+			}
+			for (int i = 0; i < values.Length; i += 3)
+			{
+				XmlNode xItem = GetItem(xSlot, values[i], values[i + 1]);
+				if (xItem.InnerText != values[i + 2])
+				{
+					xItem.InnerText = values[i + 2];
+					doc.IsModified = true;
 				}
 			}
 			return true;
@@ -644,17 +648,16 @@ namespace ElveRo.PG5.DevConfAuto
 			return SetPropertyValue(deviceDocument, sSlotFullPath, sPropertyCategory, sProperty, sPropertyValue, true);
 		}
 
-		/// <returns>false when the value can't be written (see SetValue)</returns>
+		/// <returns>false when the value can't be written (see CanSetValue)</returns>
 		public bool SetPropertyValue(DevDocument deviceDocument, string sSlotFullPath, string sPropertyCategory, string sProperty, string sPropertyValue, bool bRunNotificationScript)
 		{
-			XmlNode xSlot = GetSlot(deviceDocument, sSlotFullPath);
-			if (!SetValue(deviceDocument, xSlot, sPropertyCategory, sProperty, sPropertyValue))
+			if (!SetValues(deviceDocument, sSlotFullPath, sPropertyCategory, sProperty, sPropertyValue))
 			{
 				return false;
 			}
 			if (bRunNotificationScript)
 			{
-				deviceDocument.RunNotificationScriptForUpdatingObjectProperties(xSlot, DevTool.GetSlotCategoryFromSlotFullPath(sSlotFullPath),
+				deviceDocument.RunNotificationScriptForUpdatingObjectProperties(GetSlot(deviceDocument, sSlotFullPath), DevTool.GetSlotCategoryFromSlotFullPath(sSlotFullPath),
 					DevTool.GetSlotFromSlotFullPath(sSlotFullPath), sProperty);
 			}
 			return true;
