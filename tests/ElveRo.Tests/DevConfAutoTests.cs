@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using ElveRo.PG5.DevConfAuto;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.IOMap;
@@ -197,6 +199,43 @@ namespace ElveRo.Tests
             Assert.True(auto.GetMasterParameters(controller, out address, out mask));
             Assert.Equal("192.168.10.100", address);
             Assert.Equal("255.255.255.0", mask);
+        }
+
+        [Fact]
+        public void DownloadConfigShowsTheDownloadDialogAndTheSettingsComeBackByUpload()
+        {
+            string controller = Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), "SimulatedController");
+            if (Directory.Exists(controller))
+            {
+                Directory.Delete(controller, true);
+            }
+            DevDocument doc = auto.CreateDevice(Classic);
+            auto.SetSBusSettings(doc, true, 42);
+            string path = Path.Combine(folder, "Plant.saiadev");
+            auto.Save(doc, path, true, false);
+            File.AppendAllText(Path.Combine(folder, "Plant.5hw"), "[GoOnline]\r\nChannel=S-Bus USB\r\nStation=10\r\n");
+
+            // SDevConf52 Plant.saiadev /downloadconfig, its dialog's Download clicked
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                DownloadForm form = Application.OpenForms.OfType<DownloadForm>().FirstOrDefault(f => f.Visible);
+                if (form != null)
+                {
+                    timer.Stop();
+                    ((Button)form.Controls.Find("buttonDownload", true).Single()).PerformClick();
+                }
+            };
+            timer.Start();
+            MethodInfo main = typeof(MainForm).Assembly.GetType("ElveRo.PG5.DeviceConfigurator.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.Equal(0, main.Invoke(null, new object[] { new[] { path, "/downloadconfig" } }));
+            timer.Dispose();
+            Assert.Contains("Station=42", File.ReadAllText(Path.Combine(controller, "Device.5hw")));
+
+            DevDocument uploaded;
+            int error;
+            Assert.True(auto.UploadDeviceSettings(path, out uploaded, out error));
+            Assert.Equal("42", Value(uploaded, "this.this", "sbus", "sbusstation"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
@@ -739,32 +740,66 @@ namespace ElveRo.PG5.DevConfAuto
 		#region Download and upload
 
 		/// <summary>
+		/// The settings file (.5hw) of a device file, written first when it is missing.
+		/// </summary>
+		/// <returns>null when the device can't be opened, or its settings can't go that way (refused)</returns>
+		private string GetSettingsFile(string sDeviceFilePath, UpDownloadOptions refused, out DevDocument doc)
+		{
+			doc = Open(sDeviceFilePath);
+			UpDownloadOptions allowed = doc == null ? UpDownloadOptions.NoAccess : doc.CanUpDownloadSettings();
+			if (allowed == UpDownloadOptions.NoAccess || allowed == refused)
+			{
+				return null;
+			}
+			string sIniFile = LanverexLib.ChangeFileExtension(sDeviceFilePath, ".5hw");
+			return File.Exists(sIniFile) || Save(doc, sDeviceFilePath, true, false) ? sIniFile : null;
+		}
+
+		/// <summary>
 		/// Downloads the settings of the device file through the loader; iErrorNumber is the
 		/// loader's result, 0 on success.
 		/// </summary>
 		public bool DownloadDeviceSettings(string sDeviceFilePath, UpDownloader.DownloadOptions downloadOptions, out int iErrorNumber)
 		{
-			DevDocument doc = Open(sDeviceFilePath);
-			if (doc == null)
+			DevDocument doc;
+			string sIniFile = GetSettingsFile(sDeviceFilePath, UpDownloadOptions.UploadOnly, out doc);
+			if (sIniFile == null)
 			{
-				iErrorNumber = UDL_Global.iSLOAD5_DEVICEFILENOTFOUND;
+				iErrorNumber = (int)UpDownloader.ErrorCode.FileNotFound;
 				return false;
 			}
 			DevTool.xDeviceRoot = doc.GetDeviceElement();
-			iErrorNumber = UpDownloader.DownloadDeviceSettings(LanverexLib.ChangeFileExtension(sDeviceFilePath, ".5hw"), downloadOptions);
+			iErrorNumber = new UpDownloadManager().DownloadDeviceSettings(sIniFile, downloadOptions);
 			return iErrorNumber == 0;
 		}
 
+		/// <summary>
+		/// Uploads the controller's settings into a new document (unsaved) of the controller's type.
+		/// </summary>
 		public bool UploadDeviceSettings(string sDeviceFilePath, out DevDocument deviceDocument, out int iErrorNumber)
 		{
+			DevDocument doc;
+			string sIniFile = GetSettingsFile(sDeviceFilePath, UpDownloadOptions.DownloadOnly, out doc);
 			deviceDocument = null;
-			iErrorNumber = -1;
-			return false;
+			iErrorNumber = sIniFile == null ? (int)UpDownloader.ErrorCode.FileNotFound
+				: new UpDownloadManager().UploadDeviceSettings(sIniFile, objectManager, null, null, out deviceDocument);
+			return iErrorNumber == 0;
 		}
 
+		/// <summary>
+		/// Shows the configurator's download dialog of the device file (no owner window).
+		/// </summary>
+		/// <returns>false when the dialog can't be shown for it</returns>
 		public bool DownloadDeviceSettingsWithDialog(string sDeviceFilePath)
 		{
-			return false;
+			DevDocument doc;
+			string sIniFile = GetSettingsFile(sDeviceFilePath, UpDownloadOptions.UploadOnly, out doc);
+			if (sIniFile == null)
+			{
+				return false;
+			}
+			MainForm.ShowDownloadForm(new NativeWindow(), null, doc, sIniFile);
+			return true;
 		}
 
 		#endregion
