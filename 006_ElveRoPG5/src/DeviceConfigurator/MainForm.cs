@@ -12,6 +12,7 @@ using ElveRo.PG5.DeviceConfigurator.Main.Export;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.Printing;
+using ElveRo.PG5.SNetConfigUpdater;
 using ElveRo.PG5.XmlTemplateManager;
 
 namespace ElveRo.PG5.DeviceConfigurator
@@ -152,6 +153,11 @@ namespace ElveRo.PG5.DeviceConfigurator
 
         private ViewForm ShowDocument(DevDocument document)
         {
+            if (commWithSPM != null)
+            {
+                document.SendFileModified = commWithSPM.SendFileModified;
+                document.SendFileSaved = commWithSPM.SendFileSaved;
+            }
             ViewForm view = new ViewForm(this, document);
             view.MdiParent = this;
             view.WindowState = FormWindowState.Maximized;
@@ -313,6 +319,75 @@ namespace ElveRo.PG5.DeviceConfigurator
             }
         }
 
+        /// <summary>
+        /// The settings file (.5hw) of the view's device, which names the connection to its
+        /// controller, unless its settings may not be moved that way (a message says so). The
+        /// device is saved first when bSave asks, or when it has no settings file yet.
+        /// </summary>
+        /// <returns>the settings file, null when refused or not saved</returns>
+        private string SettingsFile(ViewForm view, UpDownloadOptions refused, string sRefusedId, bool bSave)
+        {
+            UpDownloadOptions allowed = view.Document.CanUpDownloadSettings();
+            if (allowed == UpDownloadOptions.NoAccess || allowed == refused)
+            {
+                languageManager.Show(this, sRefusedId, Title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return null;
+            }
+            string sIniFile = view.Document.FilePath == null ? null : LanverexLib.ChangeFileExtension(view.Document.FilePath, ".5hw");
+            if (bSave || sIniFile == null || !File.Exists(sIniFile))
+            {
+                view.SaveProperties();
+                if (view.Document.Save(false, false) != DevDocument.SaveResult.SUCCESS || view.Document.FilePath == null)
+                {
+                    return null;
+                }
+            }
+            return LanverexLib.ChangeFileExtension(view.Document.FilePath, ".5hw");
+        }
+
+        private void menuDeviceDownload_Click(object sender, EventArgs e)
+        {
+            ViewForm view = ActiveView;
+            string sIniFile = view == null ? null : SettingsFile(view, UpDownloadOptions.UploadOnly, "@Download_NotAllowed", true);
+            if (sIniFile != null)
+            {
+                ShowDownloadForm(this, helpManager, view.Document, sIniFile);
+            }
+        }
+
+        /// <summary>
+        /// Downloads the settings of a saved device to its controller: E-line and IRM controllers
+        /// take their configuration files (ElineDownloadForm), the others the settings chosen
+        /// (DownloadForm).
+        /// </summary>
+        internal static void ShowDownloadForm(IWin32Window owner, HelpManager helpManager, DevDocument document, string sIniFile)
+        {
+            ControllerCategory category = DevDocument.GetControllerCategory(document.GetDeviceElement());
+            Form form;
+            if (category == ControllerCategory.Eline || category == ControllerCategory.Irm)
+            {
+                form = new Main.ElineDownloadForm(helpManager, sIniFile, category == ControllerCategory.Eline ? Main.ElineDownloadForm.ElineCompatibleType.Eline : Main.ElineDownloadForm.ElineCompatibleType.Irm);
+            }
+            else
+            {
+                form = new DownloadForm(document.FilePath, sIniFile, document.GetDeviceElement()) { HelpManager = helpManager };
+            }
+            using (form)
+            {
+                form.ShowDialog(owner);
+            }
+        }
+
+        private void menuDeviceUpload_Click(object sender, EventArgs e)
+        {
+            ViewForm view = ActiveView;
+            string sIniFile = view == null ? null : SettingsFile(view, UpDownloadOptions.DownloadOnly, "@Upload_NotAllowed", false);
+            if (sIniFile != null)
+            {
+                view.Upload(sIniFile);
+            }
+        }
+
         private void MainForm_MdiChildActivate(object sender, EventArgs e)
         {
             ViewForm view = ActiveView;
@@ -409,6 +484,40 @@ namespace ElveRo.PG5.DeviceConfigurator
         #endregion
 
         #region Project manager requests (CommunicationWndWithSPM)
+
+        /// <summary>
+        /// Opens the window the project manager talks to, which also serves the command lines of
+        /// later starts of the program.
+        /// </summary>
+        public void InitCommunicationWithSPM()
+        {
+            commWithSPM = new CommunicationWndWithSPM(this);
+            commWithSPM.IsDeviceOpenRequestEvent += commWithSPM_IsDeviceOpenRequestEvent;
+            commWithSPM.OpenDeviceRequestEvent += commWithSPM_OpenDeviceRequestEvent;
+            commWithSPM.UpdateSNetConfigRequestEvent += commWithSPM_UpdateSNetConfigRequestEvent;
+        }
+
+        // The requests come on the remoting thread: they are handled on the window's.
+        private WindowMessageResult commWithSPM_IsDeviceOpenRequestEvent(object sender, MessageFromSPMEventArg args)
+        {
+            return (WindowMessageResult)Invoke(new Func<WindowMessageResult>(() =>
+            {
+                ViewForm view = FindView(args.Message);
+                return view == null ? WindowMessageResult.NO : view.Document.IsModified ? WindowMessageResult.MODIFIED : WindowMessageResult.YES;
+            }));
+        }
+
+        private WindowMessageResult commWithSPM_OpenDeviceRequestEvent(object sender, MessageFromSPMEventArg args)
+        {
+            BeginInvoke(new Action(() => OpenFile(args.Message)));
+            return WindowMessageResult.OK;
+        }
+
+        private WindowMessageResult commWithSPM_UpdateSNetConfigRequestEvent(object sender, MessageFromSPMEventArg args)
+        {
+            BeginInvoke(new Action(() => new UpdateSNetCommandManager().UpdateInViewOrFiles(args.Message, MdiChildren)));
+            return WindowMessageResult.OK;
+        }
 
         private ViewForm FindView(string sFilePath)
         {
@@ -540,8 +649,8 @@ namespace ElveRo.PG5.DeviceConfigurator
             AddMenu(menuDevice, "&Labels...", menuDeviceLabels_Click);
             AddMenu(menuDevice, "&Online Values", null);
             menuDevice.DropDownItems.Add(new ToolStripSeparator());
-            AddMenu(menuDevice, "&Download Settings...", null);
-            AddMenu(menuDevice, "&Upload Settings...", null);
+            AddMenu(menuDevice, "&Download Settings...", menuDeviceDownload_Click);
+            AddMenu(menuDevice, "&Upload Settings...", menuDeviceUpload_Click);
 
             ToolStripMenuItem menuHelp = new ToolStripMenuItem("&Help");
             AddMenu(menuHelp, "&Contents", (s, e) => helpManager.ShowTopic(this, sHELPTOPIC));

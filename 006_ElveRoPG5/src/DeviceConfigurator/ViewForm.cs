@@ -250,11 +250,12 @@ namespace ElveRo.PG5.DeviceConfigurator
 
         /// <summary>
         /// Shows again the slots and the properties after the document's properties were changed
-        /// outside the grid.
+        /// outside the grid, which modified the document.
         /// </summary>
         public void UpdateAfterPropertiesChange()
         {
             PropertiesModified = false;
+            document.IsModified = true;
             AfterDocumentChange();
         }
 
@@ -496,6 +497,31 @@ namespace ElveRo.PG5.DeviceConfigurator
         }
 
         /// <summary>
+        /// Uploads the controller's settings into a new document that takes this one's place
+        /// (UploadForm), the one before kept by an undo record.
+        /// </summary>
+        /// <param name="sIniFile">the device's settings file (.5hw), which names the connection</param>
+        /// <returns>true when the settings were uploaded</returns>
+        public bool Upload(string sIniFile)
+        {
+            SaveProperties();
+            string sDir = Path.GetDirectoryName(sIniFile);
+            using (UploadForm form = new UploadForm(sIniFile, document, Path.Combine(sDir, "PCD.SCFG"), Path.Combine(sDir, "OnboardSysInfo.ini"), ObjectManager))
+            {
+                form.HelpManager = mainForm.helpManager;
+                if (form.ShowDialog(mainForm) != DialogResult.OK)
+                {
+                    return false;
+                }
+                DevDocument after = Snapshot(form.DeviceDocument);
+                form.DeviceDocument.Close();
+                historyStack.AddAction(new ActionUpload(Snapshot(document), after, document.IsModified, UndoDeviceAction, RedoDeviceAction));
+                Restore(after, true);
+            }
+            return true;
+        }
+
+        /// <summary>
         /// The device's IO handling is on: the settings of its IO modules are downloaded with its
         /// program.
         /// </summary>
@@ -561,6 +587,13 @@ namespace ElveRo.PG5.DeviceConfigurator
         /// </summary>
         public DeviceValidationResult ValidateDeviceConfiguration()
         {
+            int iLastIO = GetLastIO(document);
+            return document.MaxIOs > 0 && iLastIO - 1 > document.MaxIOs ? DeviceValidationResult.Errors : DeviceValidationResult.Ok;
+        }
+
+        /// <returns>the IO after the last one the IO modules of the device take</returns>
+        public static int GetLastIO(DevDocument document)
+        {
             int iLastIO = 0;
             foreach (XmlElement xSlot in document.GetDeviceElement().SelectNodes(".//Slot[@baseaddress and Object[@name!='' and @name!='reserved']]"))
             {
@@ -568,9 +601,9 @@ namespace ElveRo.PG5.DeviceConfigurator
                 string sSlotPath = document.GetNameAttribute(xSlot.ParentNode) + "." + xSlot.GetAttribute("name");
                 int iBase;
                 int.TryParse(xSlot.GetAttribute("baseaddress"), out iBase);
-                iLastIO = Math.Max(iLastIO, iBase + ObjectManager.GetNumberOfIOs(sContainer, sSlotPath));
+                iLastIO = Math.Max(iLastIO, iBase + document.ObjectManager.GetNumberOfIOs(sContainer, sSlotPath));
             }
-            return document.MaxIOs > 0 && iLastIO - 1 > document.MaxIOs ? DeviceValidationResult.Errors : DeviceValidationResult.Ok;
+            return iLastIO;
         }
 
         private void ViewForm_FormClosing(object sender, FormClosingEventArgs e)
