@@ -59,7 +59,7 @@ namespace ElveRo.Tests
         /// <summary>
         /// Runs act on the first visible form that matches, once a modal dialog shows it.
         /// </summary>
-        private static void WhenShown(Func<Form, bool> match, Action<Form> act)
+        internal static void WhenShown(Func<Form, bool> match, Action<Form> act)
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>

@@ -47,7 +47,6 @@ namespace ElveRo.PG5.ModuleLabelEditor
 
 		public Label()
 		{
-			DoubleBuffered = true;
 			NumberOfLabelPerColumnForPrintPCD2Labels = LE_Global.iPRINTPCD2LABEL_DEFAULTNUMBEROFLABELSPERCOULUMN;
 		}
 
