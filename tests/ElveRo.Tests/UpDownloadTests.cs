@@ -212,7 +212,9 @@ namespace ElveRo.Tests
                 WhenShown<Form>(form => { shown.Add(form.GetType().Name); form.Close(); });
                 Menu(command);
             }
-            Assert.Equal(new[] { "MessageBoxForm", "MessageBoxForm" }, shown);
+            WhenShown<Form>(form => { shown.Add(form.GetType().Name); form.Close(); });
+            Assert.False(DownloadConfigCommand(view.Document.FilePath));
+            Assert.Equal(new[] { "MessageBoxForm", "MessageBoxForm", "MessageBoxForm" }, shown);
             Assert.False(Directory.Exists(Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), "SimulatedController")));
         }
 
@@ -243,6 +245,33 @@ namespace ElveRo.Tests
             ViewForm opened = mainForm.ActiveView;
             Assert.Equal(device, opened.Document.FilePath);
             Assert.Equal(downloaded, ModulesAndSettings(opened.Document.XmlDoc));
+        }
+
+        /// <summary>
+        /// SDevConf52 "file" /downloadconfig, as Program.Main runs it.
+        /// </summary>
+        private static bool DownloadConfigCommand(string file)
+        {
+            Type manager = typeof(MainForm).Assembly.GetType("ElveRo.PG5.ConfigurationConversion.DownloadConfigCommandManager");
+            Assert.True((bool)manager.GetMethod("IsDownloadConfigCommand").Invoke(null, new object[] { new[] { file, "/downloadconfig" } }));
+            return (bool)manager.GetMethod("DownloadConfiguration").Invoke(Activator.CreateInstance(manager), new object[] { file });
+        }
+
+        [Fact]
+        public void StartedWithADeviceFileAndDownloadconfigItsSettingsAreDownloadedThroughTheForm()
+        {
+            ViewForm view = NewSavedDevice(Classic, v => Set(v, "this.this", "sbusstation", "42"));
+            string device = view.Document.FilePath;
+            view.Close();
+
+            WhenShown<DownloadForm>(form => Click(form, "buttonDownload"));
+            Assert.True(DownloadConfigCommand(device));
+
+            view = mainForm.OpenFile(device);
+            Set(view, "this.this", "sbusstation", "43");
+            WhenShown<UploadForm>(form => Click(form, "buttonUpload"));
+            Menu("&Upload Settings...");
+            Assert.Equal("42", Property(view, "this.this", "sbusstation"));
         }
 
         [Theory]

@@ -762,9 +762,27 @@ namespace ElveRo.PG5.DevConfAuto
 			return false;
 		}
 
+		/// <summary>
+		/// Shows the download form of the saved device file (MainForm.ShowDownloadForm), which
+		/// reports how the download went.
+		/// </summary>
+		/// <returns>false when the file can't be opened or its settings may not be downloaded
+		/// (a message says so)</returns>
 		public bool DownloadDeviceSettingsWithDialog(string sDeviceFilePath)
 		{
-			return false;
+			DevDocument doc = Open(sDeviceFilePath);
+			if (doc == null)
+			{
+				return false;
+			}
+			UpDownloadOptions allowed = doc.CanUpDownloadSettings();
+			if (allowed == UpDownloadOptions.NoAccess || allowed == UpDownloadOptions.UploadOnly)
+			{
+				new LanguageManagement.LanguageManager(null).Show(null, "@Download_NotAllowed", "@Download", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return false;
+			}
+			MainForm.ShowDownloadForm(null, new HelpManagement.HelpManager(), doc, LanverexLib.ChangeFileExtension(sDeviceFilePath, ".5hw"));
+			return true;
 		}
 
 		#endregion
