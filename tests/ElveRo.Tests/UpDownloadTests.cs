@@ -60,11 +60,12 @@ namespace ElveRo.Tests
 
         /// <summary>
         /// A new device of the type, saved, its settings file naming the connection to the
-        /// controller (as the project manager writes it).
+        /// controller (as the project manager writes it). Its name is the folder's, as an upload's
+        /// temporary files are named after the device.
         /// </summary>
         private ViewForm NewSavedDevice(string type, Action<ViewForm> edit)
         {
-            ViewForm view = mainForm.NewFile(type, Path.Combine(folder, "Plant.saiadev"));
+            ViewForm view = mainForm.NewFile(type, Path.Combine(folder, Path.GetFileName(folder) + ".saiadev"));
             Application.DoEvents();
             edit(view);
             Assert.Equal(DevDocument.SaveResult.SUCCESS, view.Document.Save(false, false));
