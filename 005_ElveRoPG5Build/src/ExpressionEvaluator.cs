@@ -25,6 +25,7 @@ namespace ElveRo.PG5.Build
         [Flags]
         public enum ControlFlag
         {
+            Normal = 0x00,
             ALLOWCOMPAREOPS = 0x01,
             ALLOWSYMBOLS = 0x02,
         }

@@ -822,6 +822,7 @@ namespace ElveRo.PG5.Build
             /// key.
             /// </summary>
             SYMBOL =			0,	        /* Search by symbol name */
+            PCD_SEARCHBY_NAME =	SYMBOL,
             TYPEVALUE =			1		/* Search by type,value */
         }
 
@@ -837,6 +838,7 @@ namespace ElveRo.PG5.Build
             VALUE =			1,		/* Sort by symbol value */
             SYMBOL =			2,		/* Sort by symbol name */
             MODULE =			3,		    /* Sort by module name */
+            PCD_SORTBY_NONE =	-1,		    /* Keep the order of the program file */
         }
 
         /*
@@ -1036,7 +1038,7 @@ namespace ElveRo.PG5.Build
         }
 
         /// <summary>
-        /// Packed layout of 81 + 81 + 4 + 4 + 2 + 4 + 4 = 180 bytes. It is shared by
+        /// Packed layout of 81 + 81 + 4 + 4 + 2 + 4 + 4 + 256 = 436 bytes. It is shared by
         /// PcdDataListGet, PcdDataListFind, PcdSym2ToStr and PcdCreateXrefDlg, so its field order
         /// and types must not change.
         /// </summary>
@@ -1081,6 +1083,8 @@ namespace ElveRo.PG5.Build
             /// is not rebuilt or resorted.
             /// </summary>
             public uint Index;		/* Out: Index of this symbol into the datalist. */
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            public string sExpression;	/* Out: Expression of the symbol's definition */
         }
 
         /// <summary>

@@ -41,7 +41,10 @@ namespace ElveRo.PG5.Build
 		/// before it and raise LAST to match.
 		/// </summary>
 		CALL        = 27,
-		LAST        = 28,
+		Int8        = 28,       // data types of a built program's symbols
+		Int10       = 29,
+		Int32       = 30,
+		LAST        = 31,
 	}
 	public enum DataUnits
 	{

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the assembler's native library Sasm32.dll, built with gcc into libSasm32.so,
  * the file Mono loads for "Sasm32.dll". It holds only the functions the code calls:
- * the symbol name checks and the IEEE float text.
+ * the symbol name checks, the IEEE float text and the data list of a built program's symbols.
  *
  * A symbol name (rules of Utils.IsValidSymbol) starts with a letter or '_' (a user symbol not
  * with '_'), then holds letters, digits, '_' and single dots (a group path, only where groups
@@ -144,4 +144,139 @@ void PcdIEEEFloatToA(float f, char *pszValue)
 	sprintf(pszValue, "%.7G", f);
 	if (strpbrk(pszValue, ".EN") == NULL)
 		strcat(pszValue, ".0");
+}
+
+/*
+ * The data list of a built program. The program file comes from the build tool outside this
+ * project; here a plain text file stands for it, one public symbol a line:
+ *     NAME  TYPE  VALUE  [COMMENT]
+ * TYPE is a media letter (F, R, K, T, C, I, O), VALUE its decimal address or value; empty lines
+ * and lines starting with ';' are skipped.
+ */
+enum { PCDDATALIST_OK = 0, PCDDATALIST_CANTOPEN = -1, PCDDATALIST_BADFILE = -2, PCDDATALIST_NOTFOUND = -5,
+	PCDDATALIST_BADPARAM = -11 };
+enum { PCD_SORTBY_NONE = -1, PCD_SEARCHBY_NAME = 0 };
+#define PCDSCOPEFLAG_PUBLIC 0x20
+#define PCDSYMFLG_PUBLIC 0x01
+
+#pragma pack(push, 1)
+typedef struct
+{
+	char SymbolName[PCD_MAXSYMBOLLEN + 1];
+	char Comment[81];
+	unsigned char Module, Type, Units, Flags;
+	unsigned int Value;
+	unsigned short ArraySize;
+	unsigned int XrefOffset, Index;
+	char sExpression[256];
+} PCDSYM2;
+
+typedef struct
+{
+	char symbolName[PCD_MAXSYMBOLLEN + 1];
+	char moduleName[260];
+	unsigned int typeFlags, scopeFlags, byValue, value;
+} PCDDATAFILTER;
+#pragma pack(pop)
+
+/* Media letter, its TYPE code (PCD_IOTYPE, PCD_FTYPE, PCD_TCTYPE, PCD_RTYPE, PCD_KTYPE) and its PCDTYPEFLAG bit. */
+static const struct { const char *letter; unsigned char type; unsigned int typeFlag; } mediaTypes[] = {
+	{ "I", 2, 0x10 }, { "O", 2, 0x20 }, { "F", 3, 0x08 }, { "T", 4, 0x02 }, { "C", 4, 0x04 }, { "R", 5, 0x01 },
+	{ "K", 6, 0x10000000 }, { NULL, 0, 0 }
+};
+
+typedef struct { PCDSYM2 sym; unsigned int typeFlag; } DataEntry;
+typedef struct { DataEntry *entries; int nEntries; int *built; int nBuilt; } DataList;
+
+void *PcdDataListOpen(const char *pcdFilename, int *pErrorNo)
+{
+	char line[1024];
+	FILE *f = fopen(pcdFilename, "r");
+	DataList *list;
+
+	if (!f)
+	{
+		*pErrorNo = PCDDATALIST_CANTOPEN;
+		return NULL;
+	}
+	list = calloc(1, sizeof(DataList));
+	while (fgets(line, sizeof(line), f))
+	{
+		char *name = strtok(line, " \t\r\n"), *type, *value, *end, *comment;
+		DataEntry e;
+		int t;
+
+		if (!name || *name == ';')
+			continue;
+		type = strtok(NULL, " \t\r\n");
+		value = strtok(NULL, " \t\r\n");
+		comment = strtok(NULL, "\r\n");
+		for (t = 0; type && mediaTypes[t].letter && strcasecmp(type, mediaTypes[t].letter) != 0; t++)
+			;
+		if (!type || !mediaTypes[t].letter || !value || strlen(name) > PCD_MAXSYMBOLLEN)
+			break;
+		memset(&e, 0, sizeof(e));
+		e.sym.Value = strtoul(value, &end, 10);
+		if (*end != 0)
+			break;
+		strcpy(e.sym.SymbolName, name);
+		while (comment && isspace((unsigned char)*comment))
+			comment++;
+		snprintf(e.sym.Comment, sizeof(e.sym.Comment), "%s", comment ? comment : "");
+		snprintf(e.sym.sExpression, sizeof(e.sym.sExpression), "%s", value);
+		e.sym.Type = mediaTypes[t].type;
+		e.sym.Flags = PCDSYMFLG_PUBLIC;
+		e.typeFlag = mediaTypes[t].typeFlag;
+		list->entries = realloc(list->entries, (list->nEntries + 1) * sizeof(DataEntry));
+		list->entries[list->nEntries++] = e;
+	}
+	*pErrorNo = feof(f) ? PCDDATALIST_OK : PCDDATALIST_BADFILE;
+	fclose(f);
+	if (*pErrorNo != PCDDATALIST_OK)
+	{
+		free(list->entries);
+		free(list);
+		return NULL;
+	}
+	return list;
+}
+
+/* Lists the public symbols of the types in the filter, in the order of the file. */
+int PcdDataListBuild(DataList *list, const PCDDATAFILTER *pFilter, int sortBy)
+{
+	int i;
+
+	if (!list || sortBy != PCD_SORTBY_NONE)
+		return PCDDATALIST_BADPARAM;
+	list->built = realloc(list->built, (list->nEntries + 1) * sizeof(int));
+	list->nBuilt = 0;
+	for (i = 0; i < list->nEntries; i++)
+		if ((pFilter->scopeFlags & PCDSCOPEFLAG_PUBLIC) && (pFilter->typeFlags & list->entries[i].typeFlag))
+			list->built[list->nBuilt++] = i;
+	return list->nBuilt;
+}
+
+int PcdDataListGet(DataList *list, PCDSYM2 *pSym, int index)
+{
+	if (!list || index < 0 || index >= list->nBuilt)
+		return PCDDATALIST_BADPARAM;
+	*pSym = list->entries[list->built[index]].sym;
+	pSym->Index = index;
+	return PCDDATALIST_OK;
+}
+
+/* Finds a symbol of the built list by name, ignoring case, from startIndex on (or back). */
+int PcdDataListFind(DataList *list, PCDSYM2 *pSym, int searchBy, int startIndex, int searchBackwards)
+{
+	int i, step = searchBackwards ? -1 : 1;
+
+	if (!list || searchBy != PCD_SEARCHBY_NAME)
+		return PCDDATALIST_BADPARAM;
+	for (i = startIndex; i >= 0 && i < list->nBuilt; i += step)
+		if (strcasecmp(list->entries[list->built[i]].sym.SymbolName, pSym->SymbolName) == 0)
+		{
+			PcdDataListGet(list, pSym, i);
+			return i;
+		}
+	return PCDDATALIST_NOTFOUND;
 }

@@ -24,9 +24,9 @@ namespace CyclicComm.access
             // object.
             switch (symbol.SymType)
             {
-                case PcdSymbol.Type.F:
+                case PcdSymbol.Type.Flag:
                     return new FlagAccess(symbol);
-                case PcdSymbol.Type.R:
+                case PcdSymbol.Type.Register:
                     return new RegisterAccess(symbol);
             }
             return null;

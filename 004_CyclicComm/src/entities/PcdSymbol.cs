@@ -15,7 +15,9 @@ namespace CyclicComm.entities
         {
             // F-Flag, R-Register
             F,
-            R
+            R,
+            Flag = F,
+            Register = R
         }
 
         // ---------------------------------------------------------------------------
@@ -82,7 +84,7 @@ namespace CyclicComm.entities
     {
         public void AddFlag(uint address, bool value)
         {
-            var symbol = new PcdSymbol(address, PcdSymbol.Type.F,
+            var symbol = new PcdSymbol(address, PcdSymbol.Type.Flag,
                 (uint) (value ? 1 : 0));
             symbol.PcdAccess = new FlagAccess(symbol);
             // A duplicate is not added, so the first value for an address and type wins.
@@ -94,7 +96,7 @@ namespace CyclicComm.entities
 
         public void AddRegister(uint address, uint value)
         {
-            var symbol = new PcdSymbol(address, PcdSymbol.Type.R, value);
+            var symbol = new PcdSymbol(address, PcdSymbol.Type.Register, value);
             symbol.PcdAccess = new RegisterAccess(symbol);
             if (!Contains(symbol))
             {

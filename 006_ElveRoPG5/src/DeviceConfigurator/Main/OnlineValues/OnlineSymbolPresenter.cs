@@ -36,7 +36,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues
             _symReader = new SymbolReader(projectPcdFilePath, devDoc);
             _translator = new SymbolTranslator();
 
-            _symMgr = new SymbolManager(new HwPcdConnection(LanverexLib.GetLanverexPG5ApplicationDirectory(), matTableFilePath));
+            _symMgr = new SymbolManager(new PcdConnection(LanverexLib.GetLanverexPG5ApplicationDirectory(), matTableFilePath));
             _symMgr.ReadCompleted += ReadWriteCompleted;
             _symMgr.WriteCompleted += ReadWriteCompleted;
 
@@ -79,7 +79,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues
             var symCol = _translator.ToSymbolCollection(_slots.GetVisibleSymobls());
 
             _symMgr.RegisterRead(symCol);
-            _symMgr.StartInforming(1000);
+            _symMgr.StartInforming();
         }
 
         internal void StopCycling()

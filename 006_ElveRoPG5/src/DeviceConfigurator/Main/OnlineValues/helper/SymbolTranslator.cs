@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CyclicComm.entities;
-using CyclicComm.interfaces;
 using ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.cmds;
 
 namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.helper
