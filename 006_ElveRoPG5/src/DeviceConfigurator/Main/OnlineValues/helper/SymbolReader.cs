@@ -57,7 +57,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.helper
             {
                 string s = DevTool.GetObjectNameFromSlot( slot );
 
-                OBJECT o = _devDoc.ObjectManager.GetObjectData(s);
+                XmlTemplateManager.LanverexObjectData o = _devDoc.ObjectManager.GetObjectData(s);
 
                 // Add the MediaMapping symbols
                 var newSlot = new Slot(o.Desc);
