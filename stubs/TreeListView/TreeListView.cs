@@ -447,7 +447,12 @@ namespace TreeListView
             focusCell = cell.index;
             Invalidate(true);
             if (ShowsButtBox(cell) && cell.ButtBox.Enabled && ButtBoxBounds(cell.ButtBox, text).Contains(e.Location))
+            {
+                // the press is for the row clicked, which Mono selects only after this hook
+                if (!node.row.Selected)
+                    FocusedNode = node;
                 Press(cell);
+            }
             else if (again && e.Clicks == 1)
                 BeginEdit(cell, null);
         }
