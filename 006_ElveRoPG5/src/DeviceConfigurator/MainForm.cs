@@ -6,9 +6,14 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ElveRo.PG5.CommunicationWithSPM;
+using ElveRo.PG5.DeviceConfigurator.Main;
+using ElveRo.PG5.DeviceConfigurator.Main.OnlineValues;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.XmlTemplateManager;
+using ElveRo.SCommWrapper;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ElveRo.Tests")]
 
 namespace ElveRo.PG5.DeviceConfigurator
 {
@@ -335,6 +340,44 @@ namespace ElveRo.PG5.DeviceConfigurator
 
         #endregion
 
+        /// <summary>
+        /// Shows the flags and registers of the device's media mapping as the controller holds them,
+        /// in a window of its own: the device goes online through the loader with the [GoOnline]
+        /// settings of its .5hw file, and the symbols of its expanded slots are read about once a
+        /// second. Closing the window stops the reading and goes offline.
+        /// </summary>
+        /// <returns>the window, null when the device can't go online</returns>
+        public Form ShowOnlineValues(ViewForm view)
+        {
+            string sCpuPath = LanverexLib.ChangeFileExtension(view.Document.FilePath, ".5hw");
+            uint conn = 0;
+            tagPCDOPENDATA openData = new tagPCDOPENDATA();
+            tagPCDINTERNALDATA internalData = new tagPCDINTERNALDATA();
+            int n = SloadWrapper.PcdGoOnline(ref conn, sCpuPath, Handle, (uint)SloadWrapper.PcdGoOnlineFlg.None, ref openData, ref internalData);
+            if (n != 0)
+            {
+                SetStatusBarMessage(string.Format(GetMessage("@Online_Failed", "The device can't go online (error {0})."), n), true);
+                return null;
+            }
+
+            OnlineValueView valueView = new OnlineValueView { Dock = DockStyle.Fill };
+            valueView.SetLanguage();
+            OnlineSymbolPresenter presenter = new OnlineSymbolPresenter(valueView, view.Document);
+            presenter.ConnectionInterrupted += (s, e) => SetStatusBarMessage(GetMessage("@Online_Interrupted", "The connection to the controller is interrupted."), true);
+            Form form = new Form { Text = Path.GetFileName(view.Document.FilePath) + " - Online Values", ClientSize = new Size(520, 400), ShowInTaskbar = false };
+            form.Controls.Add(valueView);
+            form.FormClosed += (s, e) =>
+            {
+                presenter.StopCycling();
+                presenter.ClearSymbols();
+                SloadWrapper.PcdGoOffline(ref conn, sCpuPath, Handle, 0);
+            };
+            presenter.LoadSymbols();
+            presenter.StartCycling();
+            form.Show(this);
+            return form;
+        }
+
         #region Messages and status bar
 
         /// <returns>the text of a message id ("@Upload_Updating"), sDefault when there is none</returns>
@@ -492,7 +535,7 @@ namespace ElveRo.PG5.DeviceConfigurator
             AddMenu(menuDevice, "&Renumber Media Addresses...", menuDeviceRenumber_Click);
             menuDevice.DropDownItems.Add(new ToolStripSeparator());
             AddMenu(menuDevice, "&Labels...", null);
-            AddMenu(menuDevice, "&Online Values", null);
+            AddMenu(menuDevice, "&Online Values", OnView(v => ShowOnlineValues(v)));
             menuDevice.DropDownItems.Add(new ToolStripSeparator());
             AddMenu(menuDevice, "&Download Settings...", null);
             AddMenu(menuDevice, "&Upload Settings...", null);
