@@ -261,7 +261,7 @@ namespace ElveRo.PG5.SNetConfigUpdater
             // DevTool works on a static root element, so it must point at this document before
             // GetSlotList is called. It stays set after this method returns.
             DevTool.xDeviceRoot = viewForm.Document.GetDeviceElement();
-            List<XmlNode> slotList = DevTool.GetSlotList("onboardcomms");
+            XmlNodeList slotList = DevTool.GetSlotList("onboardcomms");
             foreach (XmlNode slot in slotList)
             {
                 // The property is checked for presence first, so slots without Profi-S-Bus are
