@@ -4,12 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using ElveRo.PG5;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.IniHandler;
 using ElveRo.PG5.PropertyScript;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.XmlTemplateManager;
 using Xunit;
 
 namespace ElveRo.Tests
@@ -32,21 +30,12 @@ namespace ElveRo.Tests
         public DeviceConfiguratorTests()
         {
             Directory.CreateDirectory(folder);
-            mainForm = new MainForm();
-            mainForm.objectManager = new LanverexObjectManager();
-            Assert.True(mainForm.objectManager.LoadIndex(mainForm.languageManager.CurrentLanguage, VersionEx.Parse("2.0.101", '.'), VersionEx.Parse("2.0.113", '.')));
-            mainForm.Show();
-            Application.DoEvents();
+            mainForm = ProgramStart.MainWindow();
         }
 
         public void Dispose()
         {
-            foreach (ViewForm view in mainForm.Views.ToList())
-            {
-                view.Document.IsModified = false;
-                view.Close();
-            }
-            mainForm.Dispose();
+            ProgramStart.Close(mainForm);
             Directory.Delete(folder, true);
         }
 

@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using ElveRo.PG5;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.XmlTemplateManager;
 using TreeListView;
 using Xunit;
 
@@ -20,26 +18,18 @@ namespace ElveRo.Tests
     public class MediaMappingTests : IDisposable
     {
         private const string Classic = "pcd3.controller.pcd3m5540";
-        private readonly MainForm mainForm = new MainForm();
+        private readonly MainForm mainForm = ProgramStart.MainWindow();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "i8-" + Guid.NewGuid().ToString("N"));
         private ViewForm view;
 
         public MediaMappingTests()
         {
             Directory.CreateDirectory(folder);
-            mainForm.objectManager = new LanverexObjectManager();
-            mainForm.objectManager.LoadIndex(mainForm.languageManager.CurrentLanguage, VersionEx.Parse("2.0.101", '.'), VersionEx.Parse("2.0.113", '.'));
-            mainForm.Show();
         }
 
         public void Dispose()
         {
-            foreach (ViewForm open in mainForm.Views.ToList())
-            {
-                open.Document.IsModified = false;
-                open.Close();
-            }
-            mainForm.Dispose();
+            ProgramStart.Close(mainForm);
             Directory.Delete(folder, true);
         }
 

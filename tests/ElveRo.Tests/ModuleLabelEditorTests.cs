@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using ElveRo.PG5;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.ModuleLabelEditor;
 using ElveRo.PG5.XmlTemplateManager;
@@ -24,12 +23,11 @@ namespace ElveRo.Tests
     [Collection("DevTool")]
     public class ModuleLabelEditorTests
     {
-        private readonly LanverexObjectManager templates = new LanverexObjectManager();
+        private readonly LanverexObjectManager templates = ProgramStart.Templates();
         private readonly XmlDocument device = new XmlDocument();
 
         public ModuleLabelEditorTests()
         {
-            templates.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113));
             device.AppendChild(device.CreateElement("LanverexObjectData"));
             XmlNode controller = templates.CreateObjectNode("pcd3.controller.pcd3m5540", device.DocumentElement);
             templates.SetObjectInSlotNode(controller.SelectSingleNode("SlotList/Category[@name='onboardslots']/Slot[@name='slot0']"), "pcd3.module.pcd3e110");
@@ -227,12 +225,7 @@ namespace ElveRo.Tests
             }
             finally
             {
-                foreach (ViewForm view in mainForm.Views.ToList())
-                {
-                    view.Document.IsModified = false;
-                    view.Close();
-                }
-                mainForm.Dispose();
+                ProgramStart.Close(mainForm);
                 Directory.Delete(folder, true);
             }
         }

@@ -6,11 +6,9 @@ using System.Threading;
 using System.Windows.Forms;
 using CyclicComm;
 using CyclicComm.entities;
-using ElveRo.PG5;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.DeviceConfigurator.Main;
 using ElveRo.PG5.DeviceConfigurator.Main.OnlineValues;
-using ElveRo.PG5.XmlTemplateManager;
 using TreeListView;
 using Xunit;
 
@@ -41,10 +39,7 @@ namespace ElveRo.Tests
             // the context Application.Run gives the program's window thread
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             Directory.CreateDirectory(folder);
-            mainForm = new MainForm();
-            mainForm.objectManager = new LanverexObjectManager();
-            mainForm.objectManager.LoadIndex(mainForm.languageManager.CurrentLanguage, VersionEx.Parse("2.0.101", '.'), VersionEx.Parse("2.0.113", '.'));
-            mainForm.Show();
+            mainForm = ProgramStart.MainWindow();
             string path = Path.Combine(folder, "Plant.saiadev");
             device = mainForm.NewFile("pcd3.controller.pcd3m5540", path);
             device.SelectedSlotFullPath = "onboardslots.slot0";
@@ -66,9 +61,7 @@ namespace ElveRo.Tests
             {
                 form.Close();
             }
-            device.Document.IsModified = false;
-            device.Close();
-            mainForm.Dispose();
+            ProgramStart.Close(mainForm);
             SynchronizationContext.SetSynchronizationContext(previousContext);
             Directory.Delete(folder, true);
         }

@@ -5,12 +5,10 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using ElveRo.PG5;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.DeviceConfigurator.Main.Export;
 using ElveRo.PG5.Printing;
 using ElveRo.PG5.Serialization;
-using ElveRo.PG5.XmlTemplateManager;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Xunit;
@@ -35,10 +33,7 @@ namespace ElveRo.Tests
         public PrintAndExportTests()
         {
             Directory.CreateDirectory(Path.Combine(folder, "Proj", "Plant"));
-            mainForm = new MainForm();
-            mainForm.objectManager = new LanverexObjectManager();
-            mainForm.objectManager.LoadIndex("en", VersionEx.Parse("2.0.101", '.'), VersionEx.Parse("2.0.113", '.'));
-            mainForm.Show();
+            mainForm = ProgramStart.MainWindow();
             view = mainForm.NewFile("pcd3.controller.pcd3m5540", Path.Combine(folder, "Proj", "Plant", "Plant.saiadev"));
             Application.DoEvents();
             view.SelectedSlotFullPath = "onboardslots.slot0";
@@ -50,9 +45,7 @@ namespace ElveRo.Tests
 
         public void Dispose()
         {
-            view.Document.IsModified = false;
-            view.Close();
-            mainForm.Dispose();
+            ProgramStart.Close(mainForm);
             Directory.Delete(folder, true);
         }
 

@@ -6,9 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using ElveRo.PG5;
 using ElveRo.PG5.XmlPropertyGrid;
-using ElveRo.PG5.XmlTemplateManager;
 using Xunit;
 using Editor = ElveRo.PG5.PropertyEditor.PropertyEditor;
 
@@ -25,9 +23,7 @@ namespace ElveRo.Tests
     {
         private static XmlNode Properties(string sObject)
         {
-            var templates = new LanverexObjectManager();
-            templates.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113));
-            return templates.MergePropertiesAndData(sObject, null);
+            return ProgramStart.Templates().MergePropertiesAndData(sObject, null);
         }
 
         private static XmlNode Item(XmlNode list, string sName)

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
-using ElveRo.PG5;
 using ElveRo.PG5.ConfigurationConversion;
 using ElveRo.PG5.IOHandlingDBxScript;
 using ElveRo.PG5.IniHandler;
@@ -22,14 +21,7 @@ namespace ElveRo.Tests
     [Collection("DevTool")]
     public class SourceCodeCreaterTests
     {
-        private static readonly LanverexObjectManager templates = LoadTemplates();
-
-        private static LanverexObjectManager LoadTemplates()
-        {
-            var manager = new LanverexObjectManager();
-            Assert.True(manager.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113)));
-            return manager;
-        }
+        private static readonly LanverexObjectManager templates = ProgramStart.Templates();
 
         /// <summary>
         /// A new device document of the type, as the configurator makes it.

@@ -5,10 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using ElveRo.PG5;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.XmlTemplateManager;
 using Xunit;
 
 namespace ElveRo.Tests
@@ -38,23 +36,14 @@ namespace ElveRo.Tests
             {
                 Directory.Delete(controller, true);
             }
-            mainForm = new MainForm();
-            mainForm.objectManager = new LanverexObjectManager();
-            Assert.True(mainForm.objectManager.LoadIndex(mainForm.languageManager.CurrentLanguage, VersionEx.Parse("2.0.101", '.'), VersionEx.Parse("2.0.113", '.')));
-            typeof(MainForm).Assembly.GetType("ElveRo.PG5.DeviceConfigurator.Program").GetField("MainForm").SetValue(null, mainForm);
-            mainForm.Show();
-            Application.DoEvents();
+            mainForm = ProgramStart.MainWindow();
+            Program.MainForm = mainForm;
         }
 
         public void Dispose()
         {
             timers.ForEach(t => t.Dispose());
-            foreach (ViewForm view in mainForm.Views.ToList())
-            {
-                view.Document.IsModified = false;
-                view.Close();
-            }
-            mainForm.Dispose();
+            ProgramStart.Close(mainForm);
             Directory.Delete(folder, true);
         }
 

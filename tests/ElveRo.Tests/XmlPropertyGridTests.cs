@@ -3,10 +3,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using ElveRo.PG5;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.XmlPropertyGrid;
-using ElveRo.PG5.XmlTemplateManager;
 using Xunit;
 
 namespace ElveRo.Tests
@@ -22,8 +20,7 @@ namespace ElveRo.Tests
         [Fact]
         public void AnEditWritesTheXmlValueRaisesItsEventAndUndoes()
         {
-            var templates = new LanverexObjectManager();
-            templates.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113));
+            var templates = ProgramStart.Templates();
             var doc = new XmlDocument();
             doc.AppendChild(doc.CreateElement("LanverexObjectData"));
             var device = (XmlElement)templates.CreateObjectNode("pcd3.controller.pcd3m5540", doc.DocumentElement);

@@ -1,7 +1,5 @@
 using System.Xml;
-using ElveRo.PG5;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.XmlTemplateManager;
 using Xunit;
 
 namespace ElveRo.Tests
@@ -19,8 +17,7 @@ namespace ElveRo.Tests
         [Fact]
         public void ModulesGoOnlyIntoTheSlotsThatAllowThem()
         {
-            var templates = new LanverexObjectManager();
-            templates.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113));
+            var templates = ProgramStart.Templates();
 
             Assert.True(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.pcd3e110", null, null));
             Assert.False(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.pcd3c100", null, null));
@@ -35,8 +32,7 @@ namespace ElveRo.Tests
         [Fact]
         public void EditedFullPropertiesSplitBackIntoTheDocumentValues()
         {
-            var templates = new LanverexObjectManager();
-            templates.LoadIndex("en", new VersionEx(2, 0, 101), new VersionEx(2, 0, 113));
+            var templates = ProgramStart.Templates();
             var doc = new XmlDocument();
             doc.AppendChild(doc.CreateElement("LanverexObjectData"));
             DevTool.xDeviceRoot = (XmlElement)templates.CreateObjectNode(Device, doc.DocumentElement);
