@@ -269,6 +269,7 @@ namespace ElveRo.Tests
             Edit(Symbol(0).ValidateMethod, "Pump extn");
             Edit(Symbol(1).cellAddress.ValidateMethod, "Pump+1");
             Edit(Symbol(2).ValidateMethod, "Valve");
+            Edit(Symbol(3).cellAddress.ValidateMethod, "Pumpy + 1");
             view.Document.Save(false, false);
             view.Close();
             string changes = Path.Combine(folder, "__saiadev.saiachg");
@@ -280,7 +281,7 @@ namespace ElveRo.Tests
 
             view = mainForm.OpenFile(path);
             Assert.Equal(new[] { "MainPump", "IO.Slot1.Analog1", "Valve", "IO.Slot1.Analog3" }, Enumerable.Range(0, 4).Select(i => Field("registersymbols0", i, 0)));
-            Assert.Equal("MainPump+1", Field("registeraddress0", 1, 0));
+            Assert.Equal(new[] { "MainPump+1", "Pumpy + 1" }, new[] { 1, 3 }.Select(i => Field("registeraddress0", i, 0)));
         }
     }
 }

@@ -796,7 +796,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 				int index = Expression.Length - 1;
 				// Scans backwards from the end, so a replacement never shifts the positions still
 				// to be scanned; a match at the start ends the scan for this key.
-				while ((index = Expression.LastIndexOf(symb.Key, index)) >= 0)
+				while (index >= 0 && (index = Expression.LastIndexOf(symb.Key, index)) >= 0)
 				{
 					// A match counts only if it is not part of a longer name: a letter, digit, '.'
 					// or '_' on either side rejects it. For example, with key "In1", "In1+2"
@@ -834,7 +834,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 						bIsChanged = true;
 					}
 					// Stepping back one character lets LastIndexOf look for an earlier occurrence;
-					// on a rejected match this skips the current one.
+					// on a rejected match this skips the current one, and one rejected at the start ends the scan.
 					--index;
 				}
 			}
