@@ -2,9 +2,9 @@
 // here. One simulated controller keeps what is downloaded to it as files in the folder that
 // Sload52.ini beside this program names ([Controller] Folder, relative to the program folder):
 // Device.5hw (its hardware settings), DBX<n>.bin (the data blocks of its user program), Config\
-// (its configuration files), Files\ (the files downloaded one by one), PCD.saiadev (the copy of
-// the device file) and OnboardSysInfo.ini (its firmware version). libSload52.so (Sload52.c)
-// answers the online calls from the same folder.
+// (its configuration files), Files\ (the files downloaded one by one) and PCD.saiadev (the copy
+// of the device file). Its firmware version is [Controller] Firmware of Sload52.ini.
+// libSload52.so (Sload52.c) answers the online calls from the same folder.
 //
 // Start: Sload52 "DEVICE.5hw" switches. /ONLINE=5HW: the connection is the [GoOnline] section of
 // the .5hw; without a Channel entry the controller can't be reached.
@@ -15,17 +15,19 @@
 //                          with the program: here the DBX blocks of the generated source __DEVICE.src
 //   /DELSCFG="pattern"     deletes configuration files; /DNSCFG="file" stores one
 //   /DNLDFILE="file",type,id  stores a file
-//   /CHKFWVER=version[,max]   the controller runs the firmware the device is made for
+//   /CHKFWVER=version[,max]   the controller runs the firmware the device is made for: the
+//                          version (none: any) or a later one, and not later than max; else
+//                          the download stores nothing
 //   /ZIPSAIADEV            keeps a copy of DEVICE.saiadev (a download without it drops the copy)
 // Upload:
 //   /UPHW                  writes the stored settings into the .5hw, the stored files beside it
 //   /UPLDBLK=DBXn,"file"   writes a data block (empty when the program has none)
 //   /UPSCFG="name","dir"   writes a configuration file, if there is one
-//   /RDONBOARDINFO="file"  writes the onboard information
+//   /RDONBOARDINFO="file"  writes the onboard information (the firmware version)
 //   /ZIPSAIADEV            puts the device file copy, if there is one, into %TEMP%\SBC\PCD.saiadev
 // /PASSWORD=ASK, /SILENT, /WARN and /RESTART change nothing: the simulated controller has no
-// password and needs no restart. Exit code 0 when done, 5 when the controller can't be reached
-// or holds nothing to upload.
+// password and needs no restart. Exit code 0 when done, 5 when the controller can't be reached,
+// runs another firmware than the device is made for or holds nothing to upload.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,19 +52,21 @@ namespace Sload52
             string hw = args[0];
             var switches = args.Skip(1).Select(a => a.Split(new[] { '=' }, 2)).ToList();
             Func<string, string> value = name => switches.Where(s => s[0] == name).Select(s => s.Length > 1 ? s[1] : "").FirstOrDefault();
-            string folder = ControllerFolder();
+            string firmware;
+            string folder = ControllerFolder(out firmware);
             Directory.CreateDirectory(Path.Combine(folder, "Config"));
             Directory.CreateDirectory(Path.Combine(folder, "Files"));
 
             if (value("/ONLINE") != null && Setting(ReadIni(hw), "GoOnline", "Channel") == "")
                 return Fail("No online channel in " + hw);
+            string[] asked = value("/CHKFWVER")?.Split(',');
+            Version runs = Version.Parse(firmware);
+            if (asked != null && (asked[0] != "" && Version.Parse(asked[0]) > runs || asked.Length > 1 && Version.Parse(asked[1]) < runs))
+                return Fail("The controller runs the firmware " + firmware + ", the device is made for " + value("/CHKFWVER"));
             bool download = value("/DNHW") != null || value("/DNLDFILE") != null || value("/DNSCFG") != null;
             if (download)
             {
                 StoreSettings(hw, Path.Combine(folder, "Device.5hw"), value("/DNHW"));
-                string firmware = value("/CHKFWVER");
-                if (firmware != null)
-                    File.WriteAllText(Path.Combine(folder, "OnboardSysInfo.ini"), "[OnboardSysInfo]\r\nszFWVersion=" + firmware.Split(',')[0] + "\r\n");
                 string saiadev = Path.Combine(folder, "PCD.saiadev");
                 File.Delete(saiadev);
                 if (value("/ZIPSAIADEV") != null && File.Exists(Path.ChangeExtension(hw, ".saiadev")))
@@ -120,8 +124,8 @@ namespace Sload52
                     File.Copy(stored, Path.Combine(parts[1], parts[0]), true);
             }
             string info = value("/RDONBOARDINFO");
-            if (info != null && File.Exists(Path.Combine(folder, "OnboardSysInfo.ini")))
-                File.Copy(Path.Combine(folder, "OnboardSysInfo.ini"), info, true);
+            if (info != null)
+                File.WriteAllText(info, "[OnboardSysInfo]\r\nszFWVersion=" + firmware + "\r\n");
             if (value("/UPHW") != null && value("/ZIPSAIADEV") != null)
             {
                 string copy = Path.Combine(Path.GetTempPath(), "SBC", "PCD.saiadev");
@@ -139,11 +143,13 @@ namespace Sload52
             return TransferFailed;
         }
 
-        private static string ControllerFolder()
+        private static string ControllerFolder(out string firmware)
         {
             // the program folder, also when this program was started as "folder\Sload52.exe"
             string dir = Path.GetDirectoryName(typeof(Loader).Assembly.Location.Replace('\\', Path.DirectorySeparatorChar));
-            return Path.Combine(dir, Setting(ReadIni(Path.Combine(dir, "Sload52.ini")), "Controller", "Folder"));
+            var settings = ReadIni(Path.Combine(dir, "Sload52.ini"));
+            firmware = Setting(settings, "Controller", "Firmware");
+            return Path.Combine(dir, Setting(settings, "Controller", "Folder"));
         }
 
         /// <summary>

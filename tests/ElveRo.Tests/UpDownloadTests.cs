@@ -193,6 +193,27 @@ namespace ElveRo.Tests
         }
 
         [Fact]
+        public void ADeviceMadeForAFirmwareTheControllerDoesNotRunIsNotDownloaded()
+        {
+            // the controller runs 1.24.67 (Sload52.ini)
+            NewSavedDevice(Classic, v =>
+            {
+                Set(v, "this.this", "firmwareversion", "1.08.0");
+                Set(v, "this.this", "maxfirmwareversion", "1.20.0");
+            });
+            bool refused = false;
+            WhenShown<DownloadForm>(form =>
+            {
+                Click(form, "buttonDownload");
+                refused = form.Controls.Find("buttonDownload", true).Single().Enabled;
+                form.Close();
+            });
+            Menu("&Download Settings...");
+            Assert.True(refused);
+            Assert.False(File.Exists(Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), "SimulatedController", "Device.5hw")));
+        }
+
+        [Fact]
         public void ADeviceWhoseSettingsStayOnThePCIsNeitherDownloadedNorUploaded()
         {
             ViewForm view = NewSavedDevice("pcd3.controllerxx7.pcd3m6340", v => { });
