@@ -163,8 +163,13 @@ static class Program
 		Console.WriteLine();
 		string recPath = Path.Combine(Path.GetTempPath(), "BuildExample.sdf");
 		Console.WriteLine("== Record file {0}", recPath);
+		if (!File.Exists(device))
+		{
+			Console.WriteLine("no device file {0}", device);
+			return 1;
+		}
 		RecFile rec = new RecFile(false);
-		byte[] text = Encoding.ASCII.GetBytes("Main.src\n");
+		byte[] text = Encoding.ASCII.GetBytes(Path.GetFileName(source) + "\n");
 		byte[] data = File.ReadAllBytes(device);
 		bool written = rec.Create(recPath, RecFile.FILETYPE.SDF, 1, "BuildExample")
 			&& rec.WriteRec(RecFile.RECTYPE.SDF_INFO, RecFile.RECFLAG.TEXT, text, (uint)text.Length)
