@@ -168,9 +168,25 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			return null;
 		}
 
+		/// <summary>
+		/// The category's text; where a row of the list has that text too, a space follows it:
+		/// Mono's PropertyGrid looks a category up by its label among the rows first, puts the
+		/// category's rows under a row of that label and shows no category.
+		/// </summary>
 		public override string Category
 		{
-			get { return Text((XmlElement)xItem.ParentNode); }
+			get
+			{
+				string sCategory = Text((XmlElement)xItem.ParentNode);
+				foreach (XmlElement xRow in xItem.SelectNodes("../../Category/Item[not(@type='symbols')]"))
+				{
+					if (Text(xRow) == sCategory)
+					{
+						return sCategory + " ";
+					}
+				}
+				return sCategory;
+			}
 		}
 
 		public override string DisplayName

@@ -142,6 +142,31 @@ namespace ElveRo.Tests
             Assert.Equal("4", Property(view, "onboardslots.slot0", "filter"));
         }
 
+        /// <summary>
+        /// The names of the rows the main window's grid shows under the category of the text, in
+        /// alphabetical order.
+        /// </summary>
+        private string[] ShownRows(string sCategory)
+        {
+            GridItem root = mainForm.xmlPropertyGrid1.Controls.OfType<PropertyGrid>().Single().SelectedGridItem;
+            while (root.Parent != null)
+            {
+                root = root.Parent;
+            }
+            GridItem category = root.GridItems.Cast<GridItem>().Single(c => c.GridItemType == GridItemType.Category && c.Label.TrimEnd() == sCategory);
+            return category.GridItems.Cast<GridItem>().Select(row => row.PropertyDescriptor.Name).OrderBy(name => name).ToArray();
+        }
+
+        [Fact]
+        public void ACategoryNamedAsOneOfItsRowsIsShownWithItsRows()
+        {
+            ViewForm view = Show(mainForm.NewFile(Classic, null));
+            view.SelectedSlotFullPath = "onboardcomms.ethernet";
+            Assert.Equal(new[] { "aclipdesc0", "aclipdesc1", "aclipdialog", "aclipip0", "aclipip1", "aclipmask0", "aclipmask1", "aclippolicy" }, ShownRows("IP access list"));
+            view.SelectedSlotFullPath = "this.this";
+            Assert.Equal(new[] { "modemname" }, ShownRows("Modem"));
+        }
+
         [Fact]
         public void TheDeviceTypeChangesKeepingItsModules()
         {
