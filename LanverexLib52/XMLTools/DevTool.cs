@@ -451,14 +451,15 @@ namespace ElveRo.PG5.XMLTools
 		}
 
 		/// <summary>
-		/// Renumbers the default symbol names of the slot's media mappings ("IO.Slot2.Input0") to
-		/// the module index; names the user gave keep their text.
+		/// Renumbers the default symbol names of the slot's media mappings ("IO.Slot2.Input0"), and
+		/// the addresses made of them ("IO.Slot2.Inputs + 0"), to the module index; names the user
+		/// gave keep their text.
 		/// </summary>
 		public static void UpdateIOSymbolNames(XmlNode xSlot, int moduleIndex)
 		{
 			Regex defaultName = new Regex(@"^IO\.Slot\d+\.");
 			string sNew = string.Format("IO.Slot{0}.", moduleIndex);
-			foreach (XmlNode item in xSlot.SelectNodes("Object/PropertyList/Category[starts-with(@name,'mediamapping')]/Item[contains(@name,'symbols')]"))
+			foreach (XmlNode item in xSlot.SelectNodes("Object/PropertyList/Category[starts-with(@name,'mediamapping')]/Item[contains(@name,'symbols') or starts-with(@name,'flagaddress') or starts-with(@name,'registeraddress')]"))
 			{
 				string[] values = item.InnerText.Split('\t');
 				bool bNames = item.Attributes["name"].Value.StartsWith("basesymbols");

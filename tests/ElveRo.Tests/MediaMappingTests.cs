@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ElveRo.PG5.DeviceConfigurator;
+using ElveRo.PG5.DeviceConfigurator.Main.Export;
+using ElveRo.PG5.Printing;
 using ElveRo.PG5.XMLTools;
 using TreeListView;
 using Xunit;
@@ -129,7 +132,7 @@ namespace ElveRo.Tests
             UndoRedo(() => Field("registersymbols0", 0, 0), "IO.Slot1.Analog0", "Level");
 
             Assert.Null(Edit(Symbol(0).cellAddress.ValidateMethod, "300"));
-            UndoRedo(() => Field("registeraddress0", 0, 0), "100", "300");
+            UndoRedo(() => Field("registeraddress0", 0, 0), "IO.Slot1.Analogs + 0", "300");
             Assert.Null(Edit(Symbol(0).cellComment.ValidateMethod, "Tank level"));
             UndoRedo(() => Field("registersymbols0", 0, 1), "", "Tank level");
             Assert.Null(Edit(Symbol(0).cellTag.ValidateMethod, "Tanks"));
@@ -182,6 +185,28 @@ namespace ElveRo.Tests
         }
 
         [Fact]
+        public void ThePrintoutAndTheExportGiveTheAddressesOfTheMovedFlags()
+        {
+            NewDevice("pcd3.module.pcd3a400");
+            Edit(Slot.ChildNodes.OfType<BaseAddressTLVNode>().Single().cellAddress.ValidateMethod, "2100");
+            // a cut undone puts back the address the row shows
+            Select(Symbol(1));
+            Tree.EditCut_Click(null, EventArgs.Empty);
+            view.HistoryStack.Undo();
+
+            var printed = new List<PrimitiveTreeRow>();
+            view.Document.FormatPrintout(printed, new DevConfSpecificPrintSettings { FontName = "Arial" });
+            var exported = new List<string[]>();
+            view.Document.FormatExport(exported, new ExportOptions { IoSymbols = true, Addresses = true });
+            for (int i = 0; i < 8; i++)
+            {
+                Assert.Equal("IO.Slot1.Outputs + " + i, Symbol(i).cellAddress.Text);
+                Assert.Contains(printed, r => r.Cells.Count == 5 && r.Cells[0].Text == Symbol(i).Text && r.Cells[2].Text == Symbol(i).cellAddress.Text);
+                Assert.Contains(exported, r => r[5] == Symbol(i).Text && r[7] == Symbol(i).cellAddress.Text);
+            }
+        }
+
+        [Fact]
         public void DefaultSymbolNamesAreSetForTheModulesSlot()
         {
             // IO slot 1 holds module 2
@@ -207,7 +232,7 @@ namespace ElveRo.Tests
 
             Assert.Equal("register", Property("typemedia0"));
             Assert.Equal("R", Symbol(7).cellType.Text);
-            Assert.Equal("207", Symbol(7).cellAddress.Text);
+            Assert.Equal("IO.Slot1.Inputs + 7", Symbol(7).cellAddress.Text);
             UndoRedo(() => Property("typemedia0"), "flag", "register");
             Select(Slot);
             Tree.SetTypeOfSymbols(false);

@@ -138,13 +138,13 @@ namespace ElveRo.Tests
             Assert.Contains(new[] { "Input filter (ms)", "8" }, all);
             // the symbol tables: name, media type, address, comment, tag
             Assert.Contains(new[] { "Flag symbols:" }, all);
-            Assert.Contains(new[] { "IO.Slot1.Input0", "F", "1000", "", "" }, all);
+            Assert.Contains(new[] { "IO.Slot1.Input0", "F", "IO.Slot1.Inputs + 0", "", "" }, all);
             Assert.Contains(all, r => r.Length == 5 && r[1] == "R");
 
             List<string[]> enabled = Printout(Settings(true, false, "Arial"));
             Assert.DoesNotContain(new[] { "Base address", "16" }, enabled);
             Assert.Contains(new[] { "Input filter (ms)", "8" }, enabled);
-            Assert.Contains(new[] { "IO.Slot1.Input0", "F", "1000", "", "" }, enabled);
+            Assert.Contains(new[] { "IO.Slot1.Input0", "F", "IO.Slot1.Inputs + 0", "", "" }, enabled);
 
             List<string[]> slotsOnly = Printout(Settings(false, true, "Arial"));
             Assert.Contains(new[] { "PCD3.E110" }, slotsOnly);
