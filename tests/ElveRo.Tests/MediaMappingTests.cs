@@ -207,6 +207,23 @@ namespace ElveRo.Tests
         }
 
         [Fact]
+        public void TheSourcesDefineARegisterAtItsOwnAddressAndAnExternalOneWithout()
+        {
+            string path = Path.Combine(folder, "Plant.saiadev");
+            NewDevice("pcd3.module.pcd3w340", path);
+            Edit(Symbol(1).ValidateMethod, "Pressure");
+            Edit(Symbol(1).cellAddress.ValidateMethod, "300");
+            Edit(Symbol(2).cellScope.ValidateMethod, "External");
+
+            Assert.Equal(DevDocument.SaveResult.SUCCESS, view.Document.Save(false, false));
+
+            string[] inc = File.ReadAllLines(Path.Combine(folder, "__Plant.inc"));
+            Assert.Contains("Pressure EQU R 300", inc);
+            Assert.Contains("EXTN IO.Slot1.Analog2 R", inc);
+            Assert.Contains("IO.Slot1.Analog3 EQU R 103", inc);
+        }
+
+        [Fact]
         public void DefaultSymbolNamesAreSetForTheModulesSlot()
         {
             // IO slot 1 holds module 2
