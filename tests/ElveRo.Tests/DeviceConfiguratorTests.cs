@@ -184,6 +184,9 @@ namespace ElveRo.Tests
             string[] addresses, used, scopes;
             DevTool.GetPropertyValueSymbolsAddrFromSlot(DevTool.GetSlotObject("onboardslots.slot1"), "registeraddress0", out addresses, out used, out scopes);
             Assert.Equal("27", addresses[7]);
+            // a flag stays its block's base symbol + index
+            DevTool.GetPropertyValueSymbolsAddrFromSlot(DevTool.GetSlotObject("onboardslots.slot0"), "flagaddress0", out addresses, out used, out scopes);
+            Assert.Equal("IO.Slot1.Inputs + 7", addresses[7]);
         }
 
         [Fact]

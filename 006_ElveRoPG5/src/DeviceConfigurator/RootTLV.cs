@@ -735,7 +735,8 @@ namespace ElveRo.PG5.DeviceConfigurator
         /// Gives the enabled mapping blocks, in their rows' order, consecutive base addresses: those
         /// of flag inputs from firsts[0], flag outputs from firsts[1], register inputs from
         /// firsts[2], register outputs from firsts[3] (-1: left empty). With bAssignEachAddress each
-        /// symbol also gets its address, base + index. Each change is undone on its own.
+        /// register symbol also gets its address, base + index (a flag's is its block's base symbol
+        /// + index). Each change is undone on its own.
         /// </summary>
         public void RenumberAddresses(int[] firsts, bool bAssignEachAddress)
         {
@@ -751,7 +752,7 @@ namespace ElveRo.PG5.DeviceConfigurator
                     viewForm.HistoryStack.AddAction(new ActionUpdateSymbolBaseAddress(new SymbolInfo(slot.slotIndex, i, 0, sBase, slot.sBaseAddress[i]), document.IsModified, UndoUpdateBaseAddress, RedoUpdateBaseAddress));
                     baseNode.SetBaseAddressSpec(sBase);
                 }
-                if (bAssignEachAddress && next[block.Item3] >= 0)
+                if (bAssignEachAddress && next[block.Item3] >= 0 && slot.sTypeMedia[i] == "register")
                 {
                     foreach (SymbolTLVNode symbol in slot.ChildNodes.OfType<SymbolTLVNode>().Where(n => n.indexMediaMapping == i).ToList())
                     {
