@@ -244,27 +244,38 @@ namespace ElveRo.Tests
             DevDocument doc = auto.CreateDevice(Classic);
             auto.PutObjectInSlot(doc, "pcd3.module.pcd3e110", 0);
             auto.PutObjectInSlot(doc, "pcd3.module.pcd3a400", 1);
+            auto.PutObjectInSlot(doc, "pcd3.module.pcd3w340", 2);
             var slot = new SlotInfo
             {
                 SlotFullPath = "onboardslots.slot0",
                 Module = "pcd3.module.pcd3e110",
                 IoSymbols = new List<IOSymbolInfo> { new IOSymbolInfo { Name = "DoorOpen", Type = "F", Address = "1500", Comment = "door" } },
             };
+            // a flag's address is its block's base symbol + index
+            Assert.False(auto.SetIOSymbolsForSlot(doc, slot));
+            slot.IoSymbols[0].Address = null;
             Assert.True(auto.SetIOSymbolsForSlot(doc, slot));
             slot.Module = "pcd3.module.pcd3a400";
             Assert.False(auto.SetIOSymbolsForSlot(doc, slot));
+            Assert.True(auto.SetIOSymbolsForSlot(doc, new SlotInfo { SlotFullPath = "onboardslots.slot2", IoSymbols = new List<IOSymbolInfo> { new IOSymbolInfo { Name = "Level", Address = "1200" } } }));
 
             var inputs = new List<IOMapping>();
             var outputs = new List<IOMapping>();
             Assert.True(auto.GetIOMapping(doc, ref inputs, ref outputs));
-            Assert.Equal(4 + 8, inputs.Count);
+            Assert.Equal(4 + 8 + 8, inputs.Count);
             Assert.Equal(8, outputs.Count);
             IOMapping door = inputs.Single(m => m.Symbol == "DoorOpen");
             Assert.Equal("onboardslots.slot0", door.SlotFullPath);
             Assert.Equal(0, door.IONumber);
-            Assert.Equal("1500", door.Address);
+            Assert.Equal("IO.Slot1.Inputs + 0", door.Address);
             Assert.Equal("door", door.Comment);
+            Assert.Equal("1200", inputs.Single(m => m.Symbol == "Level").Address);
             Assert.Equal("IO.Slot2.Output7", outputs.Last().Symbol);
+            // the sources define them there
+            Assert.True(auto.Save(doc, Path.Combine(folder, "Plant.saiadev")));
+            string[] inc = File.ReadAllLines(Path.Combine(folder, "__Plant.inc"));
+            Assert.Contains("DoorOpen EQU F 1000\t;door", inc);
+            Assert.Contains("Level EQU R 1200", inc);
 
             string dbx;
             int size;

@@ -275,7 +275,8 @@ namespace ElveRo.PG5.DevConfAuto
 		/// <summary>
 		/// The symbols go in their order to the IOs of the slot's media mappings, one mapping after
 		/// the other; a symbol's Type ("F"/"flag", "R"/"register"), when given, must be the mapping's.
-		/// An empty Address keeps the IO's address.
+		/// An empty Address keeps the IO's address; a flag's address is its block's base symbol +
+		/// index, as the media mapping shows it, so another one is refused.
 		/// </summary>
 		public bool SetIOSymbolsForSlot(DevDocument deviceDocument, SlotInfo slotInfo)
 		{
@@ -295,7 +296,8 @@ namespace ElveRo.PG5.DevConfAuto
 				for (int i = 0; i < info.NbIos && iSymbol < symbols.Count; i++, iSymbol++)
 				{
 					IOSymbolInfo symbol = symbols[iSymbol];
-					if (!string.IsNullOrEmpty(symbol.Type) && char.ToUpper(symbol.Type[0]) != info.SymbolType[0])
+					if ((!string.IsNullOrEmpty(symbol.Type) && char.ToUpper(symbol.Type[0]) != info.SymbolType[0])
+						|| (info.SymbolType == "F" && !string.IsNullOrEmpty(symbol.Address) && symbol.Address != addresses[3 * i]))
 					{
 						return false;
 					}
