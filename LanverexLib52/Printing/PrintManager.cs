@@ -1,4 +1,5 @@
 using System;
+using System.Drawing.Printing;
 using System.Windows.Forms;
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.Serialization;
@@ -49,6 +50,9 @@ namespace ElveRo.PG5.Printing
 
 		public void ShowPrintPreview(IWin32Window owner)
 		{
+			// from the document's own controller and output: Mono leaves those of the last preview or print on it
+			Document.PrintController = new StandardPrintController();
+			Document.PrinterSettings.PrintToFile = false;
 			using (PrintPreviewDialog dialog = new PrintPreviewDialog())
 			{
 				dialog.Document = Document;
@@ -62,6 +66,8 @@ namespace ElveRo.PG5.Printing
 		/// </summary>
 		public void ShowPrintDialog()
 		{
+			Document.PrintController = new StandardPrintController();
+			Document.PrinterSettings.PrintToFile = false;
 			using (PrintDialog dialog = new PrintDialog())
 			{
 				dialog.Document = Document;
