@@ -47,7 +47,7 @@ namespace ElveRo.Tests
             ((Button)form.Controls.Find(sButton, true)[0]).PerformClick();
         }
 
-        private static IEnumerable<Control> All(Control parent)
+        internal static IEnumerable<Control> All(Control parent)
         {
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }

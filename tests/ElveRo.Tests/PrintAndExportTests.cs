@@ -79,15 +79,21 @@ namespace ElveRo.Tests
         }
 
         /// <returns>the document File > Print Preview shows, once its dialog is closed</returns>
-        private DevConfPrintDocument PreviewFromMenu()
+        /// <param name="drawn">the preview as its dialog draws it</param>
+        private DevConfPrintDocument PreviewFromMenu(out Bitmap drawn)
         {
             DevConfPrintDocument document = null;
+            Bitmap preview = null;
             WhenShown(f => f is PrintPreviewDialog, f =>
             {
                 document = (DevConfPrintDocument)((PrintPreviewDialog)f).Document;
+                Control control = ((PrintPreviewDialog)f).PrintPreviewControl;
+                preview = new Bitmap(control.Width, control.Height);
+                control.DrawToBitmap(preview, new Rectangle(Point.Empty, control.Size));
                 f.Close();
             });
             ClickFileMenu("Print Pre&view...");
+            drawn = preview;
             return document;
         }
 
@@ -125,7 +131,7 @@ namespace ElveRo.Tests
         [Fact]
         public void PrintPreviewShowsSlotsModulesPropertiesAndSymbolsWithTheSetupOptions()
         {
-            DevConfPrintDocument document = PreviewFromMenu();
+            DevConfPrintDocument document = PreviewFromMenu(out _);
             Assert.Same(view, document.ViewForm);
             Assert.Equal("Proj", document.PrintInfo.ProjectName);
             Assert.Equal("Plant", document.PrintInfo.CpuName);
@@ -173,7 +179,7 @@ namespace ElveRo.Tests
                 });
                 ClickFileMenu("Page Set&up...");
 
-                DevConfPrintDocument document = PreviewFromMenu();
+                DevConfPrintDocument document = PreviewFromMenu(out _);
                 Assert.True(document.DefaultPageSettings.Landscape);
                 var settings = (DevConfSpecificPrintSettings)document.SpecificPrintSettings;
                 Assert.True(settings.HideProperties);
@@ -192,15 +198,26 @@ namespace ElveRo.Tests
         }
 
         [Fact]
-        public void PrintingToAFileWritesThePages()
+        public void ASecondPreviewDrawsTheSamePagesAndAPrintToAFileAfterThemWritesThePages()
         {
-            string file = Path.Combine(folder, "Plant.ps");
-            var document = new DevConfPrintDocument { ViewForm = view, SpecificPrintSettings = Settings(false, false, "Arial") };
-            document.PrinterSettings.PrintToFile = true;
-            document.PrinterSettings.PrintFileName = file;
-            document.PrintController = new StandardPrintController();
+            PreviewFromMenu(out Bitmap first);
+            PreviewFromMenu(out Bitmap second);
+            // more colours than the background and the paper: the pages' text
+            Assert.True(Enumerable.Range(0, first.Width * first.Height).Select(i => first.GetPixel(i % first.Width, i / first.Width)).Distinct().Count() > 2);
+            Assert.True(SamePixels(first, second));
 
-            document.Print();
+            string file = Path.Combine(folder, "Plant.ps");
+            WhenShown(f => f.Text == "Print", f =>
+            {
+                ModuleLabelEditorTests.All(f).OfType<CheckBox>().First(c => c.Text == "Print to fil&e").Checked = true;
+                f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            });
+            WhenShown(f => f.Text == "Save As", f =>
+            {
+                f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                f.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+            });
+            ClickFileMenu("&Print...");
 
             string[] lines = File.ReadAllLines(file);
             Assert.StartsWith("%!PS", lines[0]);
