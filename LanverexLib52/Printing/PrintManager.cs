@@ -48,11 +48,19 @@ namespace ElveRo.PG5.Printing
 
 		public HelpManager HelpManager { get; set; }
 
-		public void ShowPrintPreview(IWin32Window owner)
+		/// <summary>
+		/// Each preview and print starts from the document's own controller and output: Mono
+		/// leaves those of the last preview or print on it.
+		/// </summary>
+		private void ResetOutput()
 		{
-			// from the document's own controller and output: Mono leaves those of the last preview or print on it
 			Document.PrintController = new StandardPrintController();
 			Document.PrinterSettings.PrintToFile = false;
+		}
+
+		public void ShowPrintPreview(IWin32Window owner)
+		{
+			ResetOutput();
 			using (PrintPreviewDialog dialog = new PrintPreviewDialog())
 			{
 				dialog.Document = Document;
@@ -66,8 +74,7 @@ namespace ElveRo.PG5.Printing
 		/// </summary>
 		public void ShowPrintDialog()
 		{
-			Document.PrintController = new StandardPrintController();
-			Document.PrinterSettings.PrintToFile = false;
+			ResetOutput();
 			using (PrintDialog dialog = new PrintDialog())
 			{
 				dialog.Document = Document;
