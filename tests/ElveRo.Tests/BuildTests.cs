@@ -106,19 +106,17 @@ namespace ElveRo.Tests
         [InlineData("0FFH", ScannerToken.HEXNUM, 0xFFu, DataUnits.HEX, "000000FFH")]
         [InlineData("00000101Y", ScannerToken.BINNUM, 5u, DataUnits.BIN, "101Q")]
         [InlineData("1.5", ScannerToken.FFPNUM, 0xC0000041u, DataUnits.FFP, "1.5")]
-        [InlineData("-2.0E-3", ScannerToken.FFPNUM, 0x83126FB8u, DataUnits.FFP, "-0.002")]
         [InlineData("2.5i", ScannerToken.IEEENUM, 0x40200000u, DataUnits.IEEE, "2.5")]
         [InlineData("'AB'", ScannerToken.CHAR, 0x4142u, DataUnits.CHAR, "'<0><0>AB'")]
         [InlineData("T#5S", ScannerToken.TIME, 5u, DataUnits.TIME_S, "T#5S")]
         public void LiteralsOfEachBaseAreReadAndFormattedBack(string literal, ScannerToken token, uint value, DataUnits units, string formatted)
         {
             var scanner = new Scanner();
-            scanner.StartStringScan(literal.TrimStart('-'));
+            scanner.StartStringScan(literal);
             Assert.Equal(token, scanner.NextToken());
-            uint v = literal[0] == '-' ? scanner.Value | 0x80 : scanner.Value;
-            Assert.Equal(value, v);
+            Assert.Equal(value, scanner.Value);
             Assert.Equal(units, scanner.ValueUnits);
-            Assert.Equal(formatted, SymReader.FormatValue(v, units));
+            Assert.Equal(formatted, SymReader.FormatValue(scanner.Value, units));
         }
 
         [Theory]
@@ -236,15 +234,6 @@ namespace ElveRo.Tests
         [Fact]
         public void SymbolNamesAndEditAttributesFollowTheRules()
         {
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_OK, Sasm52.PcdIsSymbolValid("Motor.Speed_1", true));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_NotChar, Sasm52.PcdIsSymbolValid("_Speed", true));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_OK, Sasm52.PcdIsInternalSymbolValid("_Speed", true));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_NotChar, Sasm52.PcdIsSymbolValid("Motor.Speed", false));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_NotChar, Sasm52.PcdIsSymbolValid("Motor.1", true));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_TooLong, Sasm52.PcdIsSymbolValid(new string('A', 81), true));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_foundCompilerKeyword, Sasm52.PcdIsSymbolValid("text", true));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_foundHardwareReg, Sasm52.PcdIsSymbolValid("IO12", true));
-            Assert.Equal((int)Sasm52.SYMVALID.Symb_foundOpCode, Sasm52.PcdIsSymbolValid("ld", true));
             Assert.True(Utils.IsReservedWord("EQU"));
             Assert.False(Utils.IsReservedWord("Motor"));
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.IniHandler;
-using ElveRo.PG5.PropertyScript;
 using ElveRo.PG5.XMLTools;
 using Xunit;
 
@@ -140,6 +139,12 @@ namespace ElveRo.Tests
             Assert.Equal("8", Property(view, "onboardslots.slot0", "filter"));
             view.HistoryStack.Redo();
             Assert.Equal("4", Property(view, "onboardslots.slot0", "filter"));
+
+            // the notification the grid raises for the media type: the media mapping follows
+            rows = TypeDescriptor.GetProperties(mainForm.xmlPropertyGrid1.Controls.OfType<PropertyGrid>().Single().SelectedObject);
+            rows["typemedia0"].SetValue(null, "Registers");
+            Assert.Equal("register", Property(view, "onboardslots.slot0", "typemedia0"));
+            Assert.Equal("R", MediaMapping.Nodes.OfType<SlotTLVNode>().Last().ChildNodes.OfType<SymbolTLVNode>().First().cellType.Text);
         }
 
         /// <summary>
@@ -271,21 +276,6 @@ namespace ElveRo.Tests
             Assert.Equal("@Device_ObjectMissingInXml", error);
             Assert.False(document.Open(Path.Combine(folder, "Missing.saiadev"), out error));
             Assert.Equal("@Device_XmlDocLoad", error);
-        }
-
-        [Fact]
-        public void APropertyListsNotificationScriptSetsItsValues()
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml("<PropertyList><Category name='c'><Item name='a'><Value>1</Value></Item><Item name='b'><Value /></Item></Category>"
-                + "<Script>if (sModifiedProperty == \"a\") PropTool.SetPropertyValueString(\"b\", sSlotFullPath + \":\" + PropTool.GetPropertyValueString(\"a\"));</Script></PropertyList>");
-            var script = new PropertyScriptManager();
-            script.SetScript(doc.DocumentElement);
-
-            script.RunNotification(doc.DocumentElement, "c", null, "onboardslots", "slot0", "onboardslots.slot0");
-            Assert.Equal("", doc.SelectSingleNode("//Item[@name='b']/Value").InnerText);
-            script.RunNotification(doc.DocumentElement, "a", null, "onboardslots", "slot0", "onboardslots.slot0");
-            Assert.Equal("onboardslots.slot0:1", doc.SelectSingleNode("//Item[@name='b']/Value").InnerText);
         }
     }
 }

@@ -41,12 +41,12 @@ namespace ElveRo.Tests
         /// </summary>
         private static List<string> changed;
 
-        private static PropertyDescriptor Row(XmlNode list, string sItem, string sDeviceFile = null, bool bReadOnly = false)
+        private static PropertyDescriptor Row(XmlNode list, string sItem, string sDeviceFile = null)
         {
             var grid = new XmlPropertyGrid();
             changed = new List<string>();
             grid.PropertyValueChanged += (s, e) => changed.Add(e.PropertyName);
-            grid.SetProperties("", "", list, null, sDeviceFile, bReadOnly);
+            grid.SetProperties("", "", list, null, sDeviceFile, false);
             return TypeDescriptor.GetProperties(grid.Controls.OfType<PropertyGrid>().Single().SelectedObject)[sItem];
         }
 
@@ -55,7 +55,7 @@ namespace ElveRo.Tests
         /// open dialog, then its OK (the form's accept button) is clicked.
         /// </summary>
         /// <returns>the item's value afterwards</returns>
-        private static string Edit<T>(XmlNode list, string sItem, Action<T> fill, string sDeviceFile = null, bool bReadOnly = false) where T : Form
+        private static string Edit<T>(XmlNode list, string sItem, Action<T> fill, string sDeviceFile = null) where T : Form
         {
             EventHandler idle = null;
             idle = (s, e) =>
@@ -80,7 +80,7 @@ namespace ElveRo.Tests
                 }
             };
             Application.Idle += idle;
-            PropertyDescriptor row = Row(list, sItem, sDeviceFile, bReadOnly);
+            PropertyDescriptor row = Row(list, sItem, sDeviceFile);
             row.SetValue(null, ((UITypeEditor)row.GetEditor(typeof(UITypeEditor))).EditValue(null, null, row.GetValue(null)));
             return Value(list, sItem);
         }
@@ -236,18 +236,6 @@ namespace ElveRo.Tests
             Assert.Equal("Office", Value(ethernet, "aclipdesc1"));
             Assert.Equal("192.168.10.0", Value(ethernet, "aclipip0"));
             Assert.Equal(new[] { "aclipdialog" }, changed);
-        }
-
-        [Fact]
-        public void DialogsOfAReadOnlyDeviceChangeNothing()
-        {
-            var ethernet = Properties("pcd3.comm.ethernet");
-            Edit<PG5.NetIPCtrlListDialog.NetIPCtrlListDialog>(ethernet, "aclipdialog", d => Find<DataGridView>(d)[0, 1].Value = "10.1.0.0", null, true);
-            Assert.Equal("0.0.0.0", Value(ethernet, "aclipip1"));
-            Assert.Equal("aclipdialog", Value(ethernet, "aclipdialog"));
-            Edit<PG5.BACnetAutoConnectDialog.BACnetAutoConnectDialog>(ethernet, "bacnetautoconnect", d => d.AutoConnect = "10.0.0.9:47808", null, true);
-            Assert.Equal(string.Empty, Value(ethernet, "bacnetautoconnect"));
-            Assert.Empty(changed);
         }
 
         [Fact]

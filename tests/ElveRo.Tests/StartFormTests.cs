@@ -13,7 +13,7 @@ namespace ElveRo.Tests
     /// <summary>
     /// The start forms of the device configurator, each run as the program itself from a shell.
     /// </summary>
-    // The running instance serves the IPC port "IPCServerChannel", as RemoteCommunicationTests does.
+    // The running instance serves the IPC port "IPCServerChannel".
     [Collection("IPCServerChannel")]
     public class StartFormTests : IDisposable
     {

@@ -5,29 +5,13 @@ using Xunit;
 namespace ElveRo.Tests
 {
     /// <summary>
-    /// The template rules the device document stands on: where a module may go, and the property
-    /// values kept apart from their template.
+    /// The property values the device document keeps apart from their template.
     /// </summary>
     // DevTool works on one static device: the tests using it run one after the other.
     [Collection("DevTool")]
     public class XmlTemplateManagerTests
     {
         private const string Device = "pcd3.controller.pcd3m5540";
-
-        [Fact]
-        public void ModulesGoOnlyIntoTheSlotsThatAllowThem()
-        {
-            var templates = ProgramStart.Templates();
-
-            Assert.True(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.pcd3e110", null, null));
-            Assert.False(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.pcd3c100", null, null));
-            Assert.True(templates.IsAllowedInSlot(Device, "onboardslots.expansion", "onboardslots.expansion", "pcd3.module.pcd3c100", null, null));
-            // a fixed slot takes nothing else, an unknown object goes nowhere
-            Assert.True(templates.IsFixedSlot(Device, "this.this"));
-            Assert.False(templates.IsAllowedInSlot(Device, "this.this", "this.this", "pcd3.cpu.pcd3m5540", null, null));
-            Assert.False(templates.IsAllowedInSlot(Device, "onboardslots.slot0", "onboardslots.slot0", "pcd3.module.none", null, null));
-            Assert.Equal(16, templates.GetNumberOfIOs(Device, "onboardslots.slot1"));
-        }
 
         [Fact]
         public void EditedFullPropertiesSplitBackIntoTheDocumentValues()

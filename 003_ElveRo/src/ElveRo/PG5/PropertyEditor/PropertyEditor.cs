@@ -481,9 +481,6 @@ namespace ElveRo.PG5.PropertyEditor
 
         public static string SNetConfigFileDialog(IWin32Window parentForm, HelpManager helpManager, string sFileName, object DefaultSettings, string sDisplayedPropertyName, XmlNode xPopertyNode, string sDeviceFilePath, bool bReadOnly, XmlPropertiesUpdateIndicator xmlUpdateIndicator)
         {
-            // A read-only device keeps its file and bus settings.
-            if (bReadOnly)
-                return sFileName;
             SNetConfigFileDlg.SNetConfigFileDialog dlg = new SNetConfigFileDlg.SNetConfigFileDialog();
             dlg.RelativeFileName = sFileName;
             dlg.PropertyNode = xPopertyNode;
@@ -571,10 +568,9 @@ namespace ElveRo.PG5.PropertyEditor
             BACnetAutoConnectDialog.BACnetAutoConnectDialog dlg = new ElveRo.PG5.BACnetAutoConnectDialog.BACnetAutoConnectDialog();
             dlg.HelpManager = helpManager;
             dlg.AutoConnect = PropName;
-            dlg.ReadOnly = bReadOnly;
 
             DialogResult result = dlg.ShowDialog(parentForm);
-            if (result != DialogResult.OK || bReadOnly)
+            if (result != DialogResult.OK)
             {
                 return PropName;
             }
@@ -785,9 +781,8 @@ namespace ElveRo.PG5.PropertyEditor
                 dlg.descList[i] = descList.Item(i).FirstChild.Value;
             }
 
-            dlg.ReadOnly = bReadOnly;
             DialogResult result = dlg.ShowDialog(parentForm);
-            if (result == DialogResult.OK && !bReadOnly)
+            if (result == DialogResult.OK)
             {
                 // Only existing nodes are overwritten. Entries the dialog adds beyond the current
                 // count are dropped, and nodes past the dialog's length keep their old text.
