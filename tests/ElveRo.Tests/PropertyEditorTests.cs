@@ -278,7 +278,6 @@ namespace ElveRo.Tests
                 // the picker opens in the project folder
                 Assert.Equal(Path.GetFileName(sProject), d.Controls.Cast<Control>().Single(c => c.GetType().Name == "DirComboBox").Text);
                 d.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(sProject, "Network.snet");
-                CloseMessageBox();
             }, sDevice);
         }
 
@@ -321,6 +320,7 @@ namespace ElveRo.Tests
         {
             var profisbus = Properties("pcd3.comm.profisbus");
             shownMessage = null;
+            CloseMessageBox();
             string s = ChooseSNetFile(profisbus, Path.Combine(NewFolder(), "Device2", "Device2.saiadev"));
             Assert.Equal(string.Empty, s);
             Assert.Equal("S-Net configuration", shownMessage);
