@@ -145,6 +145,15 @@ namespace ElveRo.Tests
             rows["typemedia0"].SetValue(null, "Registers");
             Assert.Equal("register", Property(view, "onboardslots.slot0", "typemedia0"));
             Assert.Equal("R", MediaMapping.Nodes.OfType<SlotTLVNode>().Last().ChildNodes.OfType<SymbolTLVNode>().First().cellType.Text);
+
+            // the first address of an E-line IO's second mapping moves that mapping alone
+            view = Show(mainForm.NewFile("pcd1eline.controllereline.pcd1g1100", null));
+            view.SelectedSlotFullPath = "onboardio.slot0";
+            rows = TypeDescriptor.GetProperties(mainForm.xmlPropertyGrid1.Controls.OfType<PropertyGrid>().Single().SelectedObject);
+            rows["addressmedia1"].SetValue(null, "55");
+            Assert.Equal("500", Property(view, "onboardio.slot0", "addressmedia0"));
+            Assert.Equal("55", Property(view, "onboardio.slot0", "addressmedia1"));
+            Assert.Equal(new[] { "500", "55" }, MediaMapping.Nodes.OfType<SlotTLVNode>().Single().ChildNodes.OfType<BaseAddressTLVNode>().Select(row => row.cellAddress.Text));
         }
 
         /// <summary>

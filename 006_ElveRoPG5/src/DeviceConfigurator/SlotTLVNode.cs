@@ -633,8 +633,8 @@ namespace ElveRo.PG5.DeviceConfigurator
         }
 
         /// <summary>
-        /// Only block 0 is handled. The new base address goes to the first child row, which is a
-        /// BaseAddressTLVNode when block 0 is enabled and a plain row otherwise.
+        /// The new base address goes to the first row of the block whose address changed, which is
+        /// a BaseAddressTLVNode when that block is enabled and a plain row otherwise.
         /// </summary>
         public void DoBaseAddressChange(object obj, PropToolEventArgs propToolEventArgs)
         {
@@ -644,16 +644,20 @@ namespace ElveRo.PG5.DeviceConfigurator
             if (!CheckObjectID(xMediaMappingObject))
                 return;
 
+            int iBlock = propToolEventArgs.iIndexIOHandling;
             string value = ((string)propToolEventArgs.value).Trim();
-            string oldValue = sBaseAddress[0];
+            string oldValue = sBaseAddress[iBlock];
             if (value == oldValue)
                 return;
 
-            sBaseAddress[0] = value;
-            if (this.ChildNodes[0] is BaseAddressTLVNode)
-                (this.ChildNodes[0] as BaseAddressTLVNode).SetBaseAddressSpec(value);
+            sBaseAddress[iBlock] = value;
+            int iRow = 0;
+            while ((int)this.ChildNodes[iRow].Tag != iBlock)
+                iRow++;
+            if (this.ChildNodes[iRow] is BaseAddressTLVNode)
+                (this.ChildNodes[iRow] as BaseAddressTLVNode).SetBaseAddressSpec(value);
             else
-                this.ChildNodes[0].Cells[3].Text = value;
+                this.ChildNodes[iRow].Cells[3].Text = value;
         }
 
         /// <summary>
