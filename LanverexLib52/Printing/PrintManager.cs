@@ -70,7 +70,8 @@ namespace ElveRo.PG5.Printing
 		}
 
 		/// <summary>
-		/// Prints on the printer, or into the file, chosen in the print dialog.
+		/// Prints on the printer, or into the file, chosen in the print dialog. Cancel at the
+		/// file name of a print to file ends that print: Mono throws a plain Exception there.
 		/// </summary>
 		public void ShowPrintDialog()
 		{
@@ -82,7 +83,13 @@ namespace ElveRo.PG5.Printing
 				dialog.UseEXDialog = true;
 				if (dialog.ShowDialog() == DialogResult.OK)
 				{
-					Document.Print();
+					try
+					{
+						Document.Print();
+					}
+					catch (Exception e) when (e.GetType() == typeof(Exception))
+					{
+					}
 				}
 			}
 		}

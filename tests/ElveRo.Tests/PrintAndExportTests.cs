@@ -197,16 +197,8 @@ namespace ElveRo.Tests
             }
         }
 
-        [Fact]
-        public void ASecondPreviewDrawsTheSamePagesAndAPrintToAFileAfterThemWritesThePages()
+        private void PrintToFileFromMenu(string file, string button)
         {
-            PreviewFromMenu(out Bitmap first);
-            PreviewFromMenu(out Bitmap second);
-            // more colours than the background and the paper: the pages' text
-            Assert.True(Enumerable.Range(0, first.Width * first.Height).Select(i => first.GetPixel(i % first.Width, i / first.Width)).Distinct().Count() > 2);
-            Assert.True(SamePixels(first, second));
-
-            string file = Path.Combine(folder, "Plant.ps");
             WhenShown(f => f.Text == "Print", f =>
             {
                 ModuleLabelEditorTests.All(f).OfType<CheckBox>().First(c => c.Text == "Print to fil&e").Checked = true;
@@ -215,9 +207,25 @@ namespace ElveRo.Tests
             WhenShown(f => f.Text == "Save As", f =>
             {
                 f.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-                f.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
             });
             ClickFileMenu("&Print...");
+        }
+
+        [Fact]
+        public void ACancelledPrintToFileThenTwoPreviewsDrawTheSamePagesAndAPrintToAFileWritesThePages()
+        {
+            string file = Path.Combine(folder, "Plant.ps");
+            PrintToFileFromMenu(file, "Cancel");
+            Assert.False(File.Exists(file));
+
+            PreviewFromMenu(out Bitmap first);
+            PreviewFromMenu(out Bitmap second);
+            // more colours than the background and the paper: the pages' text
+            Assert.True(Enumerable.Range(0, first.Width * first.Height).Select(i => first.GetPixel(i % first.Width, i / first.Width)).Distinct().Count() > 2);
+            Assert.True(SamePixels(first, second));
+
+            PrintToFileFromMenu(file, "Save");
 
             string[] lines = File.ReadAllLines(file);
             Assert.StartsWith("%!PS", lines[0]);
