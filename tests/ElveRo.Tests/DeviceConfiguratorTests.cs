@@ -153,6 +153,7 @@ namespace ElveRo.Tests
             rows["addressmedia1"].SetValue(null, "55");
             Assert.Equal("500", Property(view, "onboardio.slot0", "addressmedia0"));
             Assert.Equal("55", Property(view, "onboardio.slot0", "addressmedia1"));
+            Assert.Equal("55\t1\tPublic\t56\t1\tPublic", Property(view, "onboardio.slot0", "registeraddress1"));
             Assert.Equal(new[] { "500", "55" }, MediaMapping.Nodes.OfType<SlotTLVNode>().Single().ChildNodes.OfType<BaseAddressTLVNode>().Select(row => row.cellAddress.Text));
         }
 
