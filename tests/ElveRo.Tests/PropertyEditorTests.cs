@@ -222,6 +222,8 @@ namespace ElveRo.Tests
             // the dialog returns "": after a first edit the item's own value no longer changes,
             // the grid learns of the edit from the dialog's update indicator
             Item(ethernet, "aclipdialog").SelectSingleNode("Value").InnerText = string.Empty;
+            // a description cleared in the grid is read back from the device file as an empty Value
+            Item(ethernet, "aclipdesc1").SelectSingleNode("Value").RemoveAll();
             string s = Edit<PG5.NetIPCtrlListDialog.NetIPCtrlListDialog>(ethernet, "aclipdialog", d =>
             {
                 Assert.True(d.isWhiteList);

@@ -764,21 +764,21 @@ namespace ElveRo.PG5.PropertyEditor
                 return String.Empty;
             }
 
-            // Each Value node must have a text child, or FirstChild.Value throws.
+            // A Value node with no text child is read as an empty string.
             dlg.ipList = new String[ipList.Count];
             for (int i = 0; i < ipList.Count; i++)
             {
-                dlg.ipList[i] = ipList.Item(i).FirstChild.Value;
+                dlg.ipList[i] = ipList.Item(i).InnerText;
             }
             dlg.maskList = new String[maskList.Count];
             for (int i = 0; i < maskList.Count; i++)
             {
-                dlg.maskList[i] = maskList.Item(i).FirstChild.Value;
+                dlg.maskList[i] = maskList.Item(i).InnerText;
             }
             dlg.descList = new String[descList.Count];
             for (int i = 0; i < descList.Count; i++)
             {
-                dlg.descList[i] = descList.Item(i).FirstChild.Value;
+                dlg.descList[i] = descList.Item(i).InnerText;
             }
 
             DialogResult result = dlg.ShowDialog(parentForm);
@@ -788,15 +788,15 @@ namespace ElveRo.PG5.PropertyEditor
                 // count are dropped, and nodes past the dialog's length keep their old text.
                 for (int i = 0; i < Math.Min(ipList.Count, dlg.ipList.Length); i++)
                 {
-                    ipList.Item(i).FirstChild.Value = dlg.ipList[i];
+                    ipList.Item(i).InnerText = dlg.ipList[i];
                 }
                 for (int i = 0; i < Math.Min(maskList.Count, dlg.maskList.Length); i++)
                 {
-                    maskList.Item(i).FirstChild.Value = dlg.maskList[i];
+                    maskList.Item(i).InnerText = dlg.maskList[i];
                 }
                 for (int i = 0; i < Math.Min(descList.Count, dlg.descList.Length); i++)
                 {
-                    descList.Item(i).FirstChild.Value = dlg.descList[i];
+                    descList.Item(i).InnerText = dlg.descList[i];
                 }
 
                 // Tells the grid to reload the XML, because the edit went into sibling Items
