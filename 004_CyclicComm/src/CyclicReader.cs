@@ -33,6 +33,7 @@ namespace CyclicComm
 
         private readonly object _stateLock = new object();
         private bool _readingCycleActive;
+        private int _cycleGeneration;
 
         private readonly PcdChannel _readChannel;
         private readonly PcdSymbolCollection _readCollection;
@@ -91,6 +92,7 @@ namespace CyclicComm
 
             // if we are not reading, set the cycle active, so that we are able 
             // to register symbols and start the reading cycle
+            Interlocked.Increment(ref _cycleGeneration);
             SetCycleActive(true);
             // The first round runs on the caller's thread up to starting the worker task. Later
             // rounds run on pool threads.
@@ -127,11 +129,12 @@ namespace CyclicComm
         // if not -> return
         private void Read()
         {
+            var generation = Volatile.Read(ref _cycleGeneration);
             // process outstanding requests
             ProcessRequests();
 
             // A Stop processed just above ends the cycle here, before any read.
-            if (!IsCycleActive())
+            if (!IsCycleActive() || generation != Volatile.Read(ref _cycleGeneration))
             {
                 return;
             }
@@ -172,12 +175,13 @@ namespace CyclicComm
                 return;
             }
 
+            var generation = Volatile.Read(ref _cycleGeneration);
             // process outstanding requests
             ProcessRequests();
 
             // Checked again after ProcessRequests so that a Stop ends the cycle without another
             // sleep.
-            if (!IsCycleActive())
+            if (!IsCycleActive() || generation != Volatile.Read(ref _cycleGeneration))
             {
                 return;
             }
