@@ -33,6 +33,7 @@ namespace CyclicComm
             if (!IsConnected())
             {
                 // if the channel cannot be opened the exception is thrown outside
+                CloseChannel();
                 CloseRequested = false;
                 uint connPtr = 0;
                 // ConnPtr is set only after the call returns, so a throwing connect leaves it at 0
@@ -47,7 +48,7 @@ namespace CyclicComm
         internal void CloseChannel()
         {
             // close the connection
-            if (IsConnected())
+            if (SComm != null && ConnPtr != 0)
             {
                 SComm.PcdDisconnectChannel(ConnPtr, 0, IntPtr.Zero);
                 // Resetting to 0 makes IsConnected false without querying the wrapper, so a second
