@@ -259,14 +259,14 @@ namespace ElveRo.PG5.Build
                     m_fileStream = new FileStream( m_sFilePath, FileMode.Open, FileAccess.Read );
                 }
                 m_binReader = new BinaryReader( m_fileStream );
-                m_mode = bAppend ? MODE.WRITE : MODE.READ;
+                m_mode = MODE.READ;
 
                 // A file starts with either the 4-byte m_dwFILEID or the m_sFILEID text. For the
                 // text form, the stream is rewound and the text is compared instead.
                 uint u = (uint) m_binReader.ReadInt32();
                 if (u != m_dwFILEID)
                 { 
-                    Rewind();
+                    seek( 0, SeekOrigin.Begin );
                     byte[] data = m_binReader.ReadBytes(m_sFILEID.Length);
                     // If the byte read in place of the final '\0' is 0x1A, the next byte is taken
                     // in its place and the 0x1A is skipped.
@@ -324,6 +324,7 @@ namespace ElveRo.PG5.Build
                     // In append mode, new records go after the last existing one. The position is
                     // left ONHDR so WriteRecBegin accepts it.
                     m_fileStream.Seek(0, SeekOrigin.End);
+                    m_mode = MODE.WRITE;
                 }
                 m_loc = LOC.ONHDR; 
                 return true;
@@ -595,8 +596,8 @@ namespace ElveRo.PG5.Build
         }
 
         /// <summary>
-        /// Every error closes the file. A file open for writing, including one opened to append, is
-        /// deleted before close, since m_mode is still WRITE at that point.
+        /// Every error closes the file. A file open for writing, including one opened to append once
+        /// Open has checked it, is deleted before close, since m_mode is still WRITE at that point.
         /// </summary>
         protected void error( System.Exception e )
         {
@@ -730,6 +731,7 @@ namespace ElveRo.PG5.Build
                     if (!GetRecHeader( out RecHeader )) { rc = false; goto done; }
                     if (!ReadRec( out Data )) { rc = false; goto done; };
                 }
+                if (m_fileStream == null) rc = false;
             }
             catch (Exception)
             { 
@@ -743,9 +745,9 @@ namespace ElveRo.PG5.Build
 
         public bool Dump( string sInPath, string sOutPath )
         {
-            // Forces exceptions for this instance. The inner RecFile also throws, so a corrupt
-            // record aborts the whole dump through the catch below.
-            m_bUseExceptions = true;
+            // The inner RecFile throws, so a corrupt record aborts the whole dump through the
+            // catch below, which returns false.
+            bool bUseExceptions = m_bUseExceptions;
             byte[] linefeed = new byte[1] { 0x0A };                     // unicode 0x0A just works on Windows
 
             try
@@ -823,7 +825,7 @@ namespace ElveRo.PG5.Build
 		        sdfFile.Close();
 		        outFileStream.Close();
             }
-	        catch ( Exception e ) { error(e); return false; }
+	        catch ( Exception e ) { m_bUseExceptions = false; error(e); m_bUseExceptions = bUseExceptions; return false; }
 
 	        return true;
         }

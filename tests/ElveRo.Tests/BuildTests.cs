@@ -321,12 +321,18 @@ namespace ElveRo.Tests
             Assert.Contains("Type=SDF_PCDFILE (3), Flags=0, Length=9, Csum=0xCBF43926", File.ReadAllText(dump));
             Assert.True(rec.Verify(path, RecFile.FILETYPE.SDF));
             Assert.False(rec.Verify(path, RecFile.FILETYPE.BKP));
+            Assert.False(rec.Open(path, RecFile.FILETYPE.BKP, true));
+            Assert.True(File.Exists(path));
 
             byte[] bytes = File.ReadAllBytes(path);
             bytes[bytes.Length - 1] ^= 1;
             File.WriteAllBytes(path, bytes);
             Assert.False(rec.Verify(path, RecFile.FILETYPE.SDF));
             Assert.Equal("Invalid CRC", rec.GetErrMsg());
+            File.WriteAllBytes(path, bytes.Take(bytes.Length - 1).ToArray());
+            Assert.False(rec.Verify(path, RecFile.FILETYPE.SDF));
+            Assert.Equal("Invalid format", rec.GetErrMsg());
+            Assert.False(rec.Dump(path, dump));
         }
 
         [Fact]
