@@ -259,6 +259,7 @@ namespace ElveRo.PG5.Build
         return true;
       switch (Type)
       {
+      case ResWordType.HIGH:
       case ResWordType.NEG:
       case ResWordType.LOW:
         return true;
