@@ -165,7 +165,7 @@ namespace ElveRo.PG5.CommunicationWithSPM
                 serverCommObj.SendCommandLineArguments(sCommandLineArg, out bResult);
 
                 Trace.WriteLineIf (CW_Global.ComSPMSwitch.TraceVerbose, 
-                    string.Format ("Verbose: Send command line to server: '{0}'.", sCommandLineArg));
+                    string.Format ("Verbose: Send command line to server: '{0}'.", string.Join(" ", sCommandLineArg)));
                 
                 // Success only means the call reached the server; the server's own result is
                 // overwritten.
