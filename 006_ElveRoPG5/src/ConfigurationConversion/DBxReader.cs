@@ -113,7 +113,10 @@ namespace ElveRo.PG5.ConfigurationConversion
 
 			dbxIOSlotConfigurationList.Clear();
 			dbxOnboardIOConfigurationList.Clear();
+			dbxSocketConfigurationList.Clear();
 			dbxModuleDescriptionList.Clear();
+
+			moduleConfigurationList = null;
 		}
 
 
