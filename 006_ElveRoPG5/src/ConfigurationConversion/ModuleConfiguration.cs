@@ -136,7 +136,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 
         /// <summary>
         /// Output counterpart of FillXmlFromInput, using iSourceMediaAddress. It has no skip on the
-        /// triple flag and no contiguity break for disabled elements.
+        /// triple flag.
         /// </summary>
         public bool FillXmlFromOutput(XmlNode xSlot, ref int mediaMappingIndex, ref int symbolIndex, string mediaType, int mediaNumber, bool isMediaFunctionUsingArray)
         {
@@ -196,11 +196,11 @@ namespace ElveRo.PG5.ConfigurationConversion
                         }
                         else
                         {
-                            // A disabled element is blanked but does not clear bMediaMappingArray,
-                            // so a contiguous run containing disabled outputs is still written as
-                            // a single start address.
+                            // A disabled element blanks both its symbol and address and breaks
+                            // contiguity, forcing the per-element write.
                             symbol_Strarr[iMediaInput * 3] = string.Empty;
                             address_Strarr[iMediaInput * 3] = string.Empty;
+                            bMediaMappingArray = false;
                         }
                     }
                 }
