@@ -1167,7 +1167,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 
                 // For a stringlist property the stored value is mapped to its StringItem entry. An
                 // unknown value gives an empty column.
-                if (xProperty.Attributes["type"].Value == "stringlist")
+                if (xNodeToUse != null && xProperty.Attributes["type"].Value == "stringlist")
                 {
                     strSelect = string.Format("StringItem[@value='{0}']", xNodeToUse.InnerText);
                     xNodeToUse = xProperty.SelectSingleNode(strSelect);
@@ -1997,6 +1997,10 @@ namespace ElveRo.PG5.DeviceConfigurator
                         for (int i = iNbSlotNeeded; i > 1; i--)
                         {
                             xTempSlot2 = xTempSlot2.NextSibling;
+                            if (xTempSlot2 == null)
+                            {
+                                break;
+                            }
                             XmlNode xBlockObject = xTempSlot2.SelectSingleNode("Object");
                             ((XmlElement)xBlockObject).SetAttribute("name", sSLOT_RESERVED);
                         }
@@ -2389,7 +2393,7 @@ namespace ElveRo.PG5.DeviceConfigurator
             attribute.Value = xStructVersionInfoInFile.ToString('.');
 
             returnString = UpdateContent.UpdateContentVersion(xDeviceVersionInfoInFileContent, xModelVersionInfoInFileContent, this, force);
-            if (string.IsNullOrEmpty(returnString) || returnString != "@File_MinorUpdate" || returnString != "@File_MajorUpdate")
+            if (string.IsNullOrEmpty(returnString) || returnString == "@File_MinorUpdate" || returnString == "@File_MajorUpdate")
             {// Update done and overwrite DEVCONF_VERSIONCONTENT
                 attribute = xsaiaObjectData.Attributes["VersionContent"];
                 attribute.Value = xContentVersionInfoInFile.ToString('.');
@@ -2429,7 +2433,7 @@ namespace ElveRo.PG5.DeviceConfigurator
                 string sNewFullSlotPath = string.Format("{0}.{1}", slotsPath, slotName);
 
                 // Process the properties of the module.
-                UpdateObjectProperties(xDevice, sModuleName, sSlotFullPath, xSlot);
+                UpdateObjectProperties(xDevice, sModuleName, sNewFullSlotPath, xSlot);
 
                 // Process all slots in object state module.
                 if (objectManager.HasSlots(sModuleName))
@@ -2606,6 +2610,10 @@ namespace ElveRo.PG5.DeviceConfigurator
                         for (int i = iNbSlotNeeded; i > 1; i--)
                         {
                             xTempSlot2 = xTempSlot2.NextSibling;
+                            if (xTempSlot2 == null)
+                            {
+                                break;
+                            }
                             XmlNode xBlockObject = xTempSlot2.SelectSingleNode("Object");
                             ((XmlElement)xBlockObject).SetAttribute("name", sSLOT_RESERVED);
                         }
