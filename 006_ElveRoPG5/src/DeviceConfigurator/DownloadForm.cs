@@ -112,13 +112,13 @@ namespace ElveRo.PG5.DeviceConfigurator
 			// Build download options
 			UpDownloader.DownloadOptions eOptions = UpDownloader.DownloadOptions.None;
 			
-			if (this.checkBoxMemoryAllocation.Checked == true)
+			if (this.checkBoxMemoryAllocation.Checked == true && this.checkBoxMemoryAllocation.Enabled)
 				eOptions |= UpDownloader.DownloadOptions.MemoryAllocation;
 
-			if (this.checkBoxCommunication.Checked == true)
+			if (this.checkBoxCommunication.Checked == true && this.checkBoxCommunication.Enabled)
 				eOptions |= UpDownloader.DownloadOptions.CommunicationSettings;
 
-			if (this.checkBoxPassword.Checked == true)
+			if (this.checkBoxPassword.Checked == true && this.checkBoxPassword.Enabled)
 				eOptions |= UpDownloader.DownloadOptions.PasswordSettings;
 
 			// Warn user to select at least one option
