@@ -162,8 +162,8 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.Export
             // The caller's list is kept by reference, so every row that AddRowToTable adds lands
             // in it.
             _table = table;
-            // This value labels every row from here on. LoopSlots overwrites it when it enters an
-            // expansion module and does not restore it.
+            // This value labels every row from here on. LoopSlots overwrites it while it walks an
+            // expansion module and restores it afterwards.
             _cpuOrExtName = _document.ObjectData.Desc;
 
             // if we are here, the device category is already unopened and set as current dev definition
@@ -264,6 +264,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.Export
                     {
                         // This is set before recursing, so rows from the fitted module carry the
                         // expansion's text.
+                        string outerCpuOrExtName = _cpuOrExtName;
                         _cpuOrExtName = GetModuleOrExtText(slotNode, slotData, slotCategoryData, objectName);
 
                         // This relies on GetSlotContents giving a contents node whenever it
@@ -277,6 +278,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.Export
                             // break below then skips the remaining slots of this category.
                             LoopSlots(moduleCategory, firstInModule, module, CategoryIndexForExpansion);
                         }
+                        _cpuOrExtName = outerCpuOrExtName;
                         break;
                     }
                     //For all the normal stuff
