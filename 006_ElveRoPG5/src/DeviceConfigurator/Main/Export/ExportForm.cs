@@ -214,6 +214,8 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.Export
             if (string.IsNullOrEmpty(fileName))
                 return;
 
+            bool writeStarted = false;
+
             try
             {
                 var table = new List<string[]>();                
@@ -240,6 +242,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.Export
                     if (result != DialogResult.Retry)
                         return;
                 }
+                writeStarted = true;
                 // The using block ends the write even when a step throws; the catch then removes
                 // the partly written file.
                 using (var excel = new ExcelDataProvider(fileName, Access.Write))
@@ -256,7 +259,8 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.Export
             catch (Exception ex)
             {
                 // The return value is ignored, so a file that cannot be deleted stays on disk.
-                DeleteFileIfExists(fileName);
+                if (writeStarted)
+                    DeleteFileIfExists(fileName);
                 _languageManager.Show(this, "@Export_Error", ex.Message,
                                       "@Export_ErrorTitle", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
