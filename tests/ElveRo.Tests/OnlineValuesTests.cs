@@ -170,6 +170,10 @@ namespace ElveRo.Tests
             Assert.NotNull(register.Cells[4].ValidateMethod(ref typed, null, 4, true));
             Assert.Equal("", typed);
             Assert.True(WaitFor(() => register.Cells[3].Text == "1234") < 5);
+            Command(view, "IO.Slot2.AnalogOutput1", "DecPointTwoCmd");
+            typed = "0.29";
+            Assert.Null(register.Cells[4].ValidateMethod(ref typed, null, 4, true));
+            Assert.True(WaitFor(() => Read(PcdSymbol.Type.Register, 501) == 29) < 5);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.formatter
 {
@@ -32,11 +33,11 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.formatter
                     // Zero formats the raw integer, so no floating division is involved.
                     return string.Format("{0:F0}", value);
                 case DecimalPlace.One:
-                    return string.Format("{0:F1}", doubleValue);
+                    return string.Format(CultureInfo.InvariantCulture, "{0:F1}", doubleValue);
                 case DecimalPlace.Two:
-                    return string.Format("{0:F2}", doubleValue);
+                    return string.Format(CultureInfo.InvariantCulture, "{0:F2}", doubleValue);
                 case DecimalPlace.Three:
-                    return string.Format("{0:F3}", doubleValue);
+                    return string.Format(CultureInfo.InvariantCulture, "{0:F3}", doubleValue);
                 default:
                     return string.Empty;
             }
@@ -48,7 +49,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.formatter
             // without a point is taken as the raw value, unscaled.
             if (valueStr.Contains("."))
             {
-                return (int)(Convert.ToDouble(valueStr)*(int) DecimalPoint);
+                return (int)(Convert.ToDecimal(valueStr, CultureInfo.InvariantCulture)*(int) DecimalPoint);
             }
 
             return Convert.ToInt32(valueStr);
