@@ -133,10 +133,10 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.helper
             string fwVersionStr = fwVersionNode.InnerText;
 
             VersionEx version;
-            // Both parts are tested separately, so 1.16 and 0.20 give fixed addresses but 1.17 and
+            // Versions up to and including 1.16 give fixed addresses, so 1.16 and 0.20 do but 1.17 and
             // 2.0 do not; an unparsable version gives false.
             if (VersionEx.TryParse(fwVersionStr, '.', out version))
-                if (version.Major <= 1 && version.Minor <= 16) return true;
+                if (version.Major < 1 || (version.Major == 1 && version.Minor <= 16)) return true;
 
             return false;
         }
