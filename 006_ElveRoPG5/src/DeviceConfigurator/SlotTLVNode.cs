@@ -689,9 +689,9 @@ namespace ElveRo.PG5.DeviceConfigurator
 
             for(int i = 0; i < this.ChildNodes.Count; i++)
             {
-				// Base-address rows also pass through here, because only SymbolTLVNode rows are
-				// skipped.
-				if (!(this.ChildNodes[i] is SymbolTLVNode))
+				// Only the placeholder rows of disabled blocks are refreshed here; symbol and
+				// base-address rows are skipped.
+				if (!(this.ChildNodes[i] is SymbolTLVNode) && !(this.ChildNodes[i] is BaseAddressTLVNode))
 					SetSlotNodeMediaMappingDisableText(xModuleTemplate, (int)this.ChildNodes[i].Tag, i);
 			}
             rootTLV.EndUpdate();
