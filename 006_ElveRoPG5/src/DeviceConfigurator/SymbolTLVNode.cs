@@ -1318,7 +1318,7 @@ namespace ElveRo.PG5.DeviceConfigurator
                                     bComment = true;
                                     symbolDefinitionModificationInfo.OldTag = this.cellTag.Text;
                                     symbolDefinitionModificationInfo.Tag = newTag2;
-                                    bComment = false;
+                                    bTag = true;
                                     
                                     if (newName != this.Text || newComment != this.cellComment.Text || newTag2 != this.cellTag.Text)
                                     {
@@ -1364,7 +1364,7 @@ namespace ElveRo.PG5.DeviceConfigurator
                                 newTag = ds[iLine][5 - startColumn];
                                 symbolDefinitionModificationInfo.OldTag = this.cellTag.Text;
                                 symbolDefinitionModificationInfo.Tag = newTag;
-                                bTag = false;
+                                bTag = true;
                                 
                                 if (newTag != this.cellTag.Text)
                                 {
