@@ -56,7 +56,7 @@ namespace ElveRo.PG5.IOHandlingDBxScript
                 }
                 catch ( Exception e )
                 {
-                    System.Diagnostics.Trace.WriteLineIf( IOToDBx_Global.IOToDBx_Switch.TraceError, string.Format( @"Error: run IO handling to DBx failed for '{0}' ({1}) - ({2}).", sName, e.Message, e.InnerException.Message ) );
+                    System.Diagnostics.Trace.WriteLineIf( IOToDBx_Global.IOToDBx_Switch.TraceError, string.Format( @"Error: run IO handling to DBx failed for '{0}' ({1}) - ({2}).", sName, e.Message, e.InnerException != null ? e.InnerException.Message : string.Empty ) );
                     return false;
                 }
             }
