@@ -52,7 +52,7 @@ if ( DevTool.IsPropertyDefined( ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_THIS
 ";
 
 		public const string sSCRIPT_VERSIONTESTMINMAX = @"
-if ( (new ElveRo.PG5.VersionEx({0}) <= firmwareVersion) && (firmwareVersion < new ElveRo.PG5.VersionEx({0})) ) {{
+if ( (new ElveRo.PG5.VersionEx({0}) <= firmwareVersion) && (firmwareVersion < new ElveRo.PG5.VersionEx({1})) ) {{
 ";
 		public const string sSCRIPT_VERSIONTESTMIN = @"
 if (new ElveRo.PG5.VersionEx({0}) <= firmwareVersion) {{
