@@ -94,9 +94,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
             {
               try
               {
-                // InnerXml keeps the markup escaped, so entities such as "&amp;" appear as written
-                // in the XML.
-                sText = xItem.InnerXml;
+                // InnerText resolves escaped markup, so entities such as "&amp;" appear as the
+                // characters they stand for.
+                sText = xItem.InnerText;
                 bTextFound = true;
 
               }
