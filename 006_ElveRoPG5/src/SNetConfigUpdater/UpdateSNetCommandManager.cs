@@ -214,12 +214,12 @@ namespace ElveRo.PG5.SNetConfigUpdater
                         // unchecked, so -1 would become 4294967295.
                         if (IniToXmlTools.GetProfileFromProfileID(snetBusSettings.iProfile.ToString()) == "userdef")
                         {
-                            bResult |= devConfAuto.SetProfiSBusTiming(devDoc, comps[0], comps[1],
+                            bResult &= devConfAuto.SetProfiSBusTiming(devDoc, comps[0], comps[1],
                                                                         (uint)snetBusSettings.iSlotTime, (uint)snetBusSettings.iMinTsdr, (uint)snetBusSettings.iMaxTsdr,
                                                                         (uint)snetBusSettings.iQuietTime, (uint)snetBusSettings.iSetupTime, (uint)snetBusSettings.iGAP,
                                                                         (uint)snetBusSettings.iHSA, (uint)snetBusSettings.iRetries);
                         }
-                        bResult |= devConfAuto.Save(devDoc, sDevicePath);
+                        bResult &= devConfAuto.Save(devDoc, sDevicePath);
 
                         if (bResult)
                         {
