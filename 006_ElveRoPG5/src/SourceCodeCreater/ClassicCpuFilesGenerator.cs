@@ -267,6 +267,7 @@ namespace ElveRo.PG5.SourceCodeCreater
             if (string.IsNullOrEmpty(sPcdType))
             {
                 Trace.WriteLineIf(SCC_Global.SourceCodeCreaterSwitch.TraceError, "Error : PcdType constant not set.");
+                sPcdType = string.Empty;
             }
             else
             {
