@@ -13,7 +13,7 @@ namespace ElveRo.PG5.SourceCodeCreater
 
     public RecReader(string sCfgPath)
     {
-      br = new BinaryReader(File.Open(sCfgPath, FileMode.Open));
+      br = new BinaryReader(File.Open(sCfgPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
     }
 
     public int RemainingLength { get; private set; }
