@@ -177,7 +177,7 @@ namespace ElveRo.PG5.UpDownloadManagement
         string sXmlPath = string.Format("/ini/section[name/.='{0}']/entry", sSection);
         XmlNodeList nlEntries = xConfigFile.SelectNodes(sXmlPath);
         // An entry without a name attribute throws inside the try; it is traced and left in place.
-        foreach (XmlNode xNode in nlEntries)
+        foreach (XmlNode xNode in nlEntries.Cast<XmlNode>().ToList())
             {
             try
                 {
