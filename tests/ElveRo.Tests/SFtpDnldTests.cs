@@ -24,6 +24,11 @@ namespace ElveRo.Tests
             public int Notify(int percent, string text) { return 0; }
         }
 
+        private class Cancel : Progress
+        {
+            public int Notify(int percent, string text) { return 1; }
+        }
+
         public SFtpDnldTests()
         {
             var port = new TcpListener(IPAddress.Loopback, 0);
@@ -78,6 +83,15 @@ namespace ElveRo.Tests
             var upload = Wait(client.copyFileAsync(copy, new NoCancel()));
             Assert.True(upload.isOk, upload.errorMsg);
             Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(folder, "M1_FLASH", "BACKUP", "prog.sprg")));
+            // a cancelled upload, and one to a controller that can't be reached, end as failed
+            Assert.False(Wait(client.copyFileAsync(copy, new Cancel())).isOk);
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            string closed = "127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port;
+            port.Stop();
+            var dispatch = new Dispatch(null);
+            dispatch.Execute += (sender, e) => { result = (MyState)e.state; done.Set(); };
+            Assert.False(Wait(new httplib(dispatch, new httpParams(closed, "password", null, null)).copyFileAsync(copy, new NoCancel())).isOk);
 
             Assert.False(Wait(client.restoreAsync("prog.sprg")).isOk);
             Assert.True(Wait(client.setBackupLocAsync("M1_FLASH:/BACKUP")).isOk);

@@ -154,7 +154,19 @@ namespace ElveRo.SFtpDnld
                   fileCopyState copyState = (fileCopyState)myState.param;
 
                   // End the operation
-                  Stream postStream = myState.request.EndGetRequestStream(asynchronousResult);
+                  Stream postStream;
+                  try
+                  {
+                        postStream = myState.request.EndGetRequestStream(asynchronousResult);
+                  }
+                  catch (Exception e)
+                  {
+                        log.Error("GetRequestStreamCallback:", e);
+                        myState.isOk = false;
+                        myState.errorMsg = e.Message;
+                        m_dispatch.Notify(myState);
+                        return;
+                  }
 
                   byte[] buf = new byte[1024];
 
@@ -181,6 +193,9 @@ namespace ElveRo.SFtpDnld
                   {
                         // we abort the send operation
                         myState.request.Abort();
+                        myState.isOk = false;
+                        m_dispatch.Notify(myState);
+                        return;
                   }
 
                   IAsyncResult response = myState.request.BeginGetResponse(
@@ -497,7 +512,15 @@ namespace ElveRo.SFtpDnld
                               // read json and fill ErrorCode description and code
                               DataContractJsonSerializer serSFtpStatus = new DataContractJsonSerializer(typeof(SFtpStatus), "root", null, int.MaxValue, true, null, false);
                               MemoryStream memSFtpStatus = new MemoryStream(Encoding.ASCII.GetBytes(str));
-                              SFtpStatus ss = (serSFtpStatus.ReadObject(memSFtpStatus)) as SFtpStatus;
+                              SFtpStatus ss = null;
+                              try
+                              {
+                                    ss = (serSFtpStatus.ReadObject(memSFtpStatus)) as SFtpStatus;
+                              }
+                              catch (Exception e)
+                              {
+                                    log.Error("complete_jsonAsync: error response is not json", e);
+                              }
                               if (ss != null)
                                     (r_state.param as directoryState).errorMsg = ss.desc;
                               if (ss != null)
