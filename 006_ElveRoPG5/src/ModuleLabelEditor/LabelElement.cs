@@ -130,9 +130,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
 					{
 						try
 						{
-							// InnerXml is taken as it is, so any markup inside the item becomes
-							// part of the drawn string.
-							sText = xCurrentItem.InnerXml;
+							// InnerText resolves escaped markup, so entities such as "&amp;" appear
+							// as the characters they stand for.
+							sText = xCurrentItem.InnerText;
 							bGotText = true;
 						}
 						catch

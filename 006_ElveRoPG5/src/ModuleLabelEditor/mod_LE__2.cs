@@ -765,9 +765,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
                     {
                         try
                         {
-                            // InnerXml keeps markup and entity escapes as written, so the shown
-                            // text is the raw XML content.
-                            sText = xParameterElement.InnerXml;
+                            // InnerText resolves escaped markup, so entities such as "&amp;"
+                            // appear as the characters they stand for.
+                            sText = xParameterElement.InnerText;
                             bTextProvided = true;
                         } //try
                         catch
