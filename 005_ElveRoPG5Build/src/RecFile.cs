@@ -762,7 +762,7 @@ namespace ElveRo.PG5.Build
                     sdfFile.GetRecHeader( out recHeader );
 
                     string s = string.Format( "Record {0}: Type={1} ({2}), Flags={3}, Length={4}, Csum=0x{5}\n",
-                                    nRecords, recHeader.RecType, (uint) (int) recHeader.RecType, recHeader.Flags,
+                                    nRecords, recHeader.RecType, (uint) recHeader.RecType, recHeader.Flags,
                                     recHeader.DataLength, recHeader.DataChecksum.ToString("X8") );
                     byte[] data = ConvertStringToByteArray(s);
 			        outFileStream.Write( data, 0, data.Length );

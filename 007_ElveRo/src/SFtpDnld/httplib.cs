@@ -175,7 +175,7 @@ namespace ElveRo.SFtpDnld
                   var totBytes = fileStream.Seek(0, SeekOrigin.End);
                   long uploadedBytes = 0;
                   fileStream.Seek(0, SeekOrigin.Begin);
-                  int doCancel = myState.progress.Notify((int)0, "Start Download");
+                  int doCancel = myState.progress.Notify(0, "Start Download");
                   while (doCancel == 0)
                   {
                         var bytesRead = fileStream.Read(buf, 0, buf.Length);
@@ -184,7 +184,7 @@ namespace ElveRo.SFtpDnld
                         uploadedBytes += bytesRead;
                         doCancel = myState.progress.Notify(Convert.ToInt32(Convert.ToDouble(uploadedBytes) / Convert.ToDouble(totBytes) * 100.0), "");
                   }
-                  myState.progress.Notify((int)0, "");
+                  myState.progress.Notify(0, "");
 
                   fileStream.Close();
                   postStream.Close();
