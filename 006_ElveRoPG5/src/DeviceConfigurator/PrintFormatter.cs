@@ -575,12 +575,8 @@ namespace ElveRo.PG5.DeviceConfigurator
                     }
                     if (p.Type == "saiapassword")
                     {
-                        // Password values are masked only when the item is enabled; disabled ones
-                        // keep their text and are also hidden when HideDisabled is set.
-                        if (p.IsEnabled)
-                        {
-                            p.Value = "*****";
-                        }
+                        // Password values are masked whether the item is enabled or not.
+                        p.Value = "*****";
                     }
                     yield return p;
                 }
