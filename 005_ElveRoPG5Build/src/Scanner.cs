@@ -50,11 +50,11 @@ namespace ElveRo.PG5.Build
 		public int MainFileLineNumber { get {
 				if (m_srcFileStack == null)
 					return m_totalLines;
-				// A stack enumerates from the top, so this returns the innermost file's line
-				// number, not the bottom one.
+				// A stack enumerates from the top, so the last file it gives is the main one.
+				int lineNumber = 0;
 				foreach (SrcFile sf in m_srcFileStack)
-					return sf.m_lineNumber;
-				return 0;
+					lineNumber = sf.m_lineNumber;
+				return lineNumber;
 			} }
 		public long FilePosition { get {
 				if (m_srcFileStack.Count == 0)

@@ -57,7 +57,7 @@ namespace ElveRo.Tests
         [Fact]
         public void ScannerListsTheTokensOfASourceAndItsIncludes()
         {
-            string lib = Folder("Sub.inc", "B EQU 0FFH\n");
+            string lib = Folder("Sub.inc", "\nB EQU 0FFH\n");
             string dir = Folder("Main.src", "$INCLUDE \"Sub.inc\"\nA EQU 1 ; one\n");
             var scanner = new Scanner();
             scanner.SetSearchDirs(new[] { lib });
@@ -70,6 +70,8 @@ namespace ElveRo.Tests
                 scanner.GetTokenString(ref s);
                 if (t != ScannerToken.EOL)
                     tokens.Add(t + " " + s);
+                if (s == "B")
+                    Assert.Equal(new[] { 2, 1 }, new[] { scanner.LineNumber, scanner.MainFileLineNumber });
                 if (t == ScannerToken.DIRECTIVE)
                     Assert.True(scanner.DoInclude());
             }
