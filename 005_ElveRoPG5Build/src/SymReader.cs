@@ -343,9 +343,11 @@ namespace ElveRo.PG5.Build
             // see the whole file first, then the scan is restarted for GetNextItem.
             if (m_scanner.StartFileScan(sFilePath))
             {
-                // pass1 pushes and pops groups while it scans; a file with unbalanced groups
-                // leaves the prefix changed when the second scan begins.
+                // pass1 pushes and pops groups while it scans; the second scan begins with no
+                // group, also after a file with unbalanced groups.
                 bSuccess = pass1();
+                m_sbGroupName.Length = 0;
+                m_iGroupLevel = 0;
                 m_scanner.EndFileScan();
                 if (bSuccess)
                 {
@@ -876,13 +878,9 @@ namespace ElveRo.PG5.Build
                         continue;
                     }
 
-                    // Outside hidden sections directives are skipped, so group tracking below
-                    // happens only inside them.
-                    if (nLevel == 0)
-                    {
-                        m_scanner.SkipLine();
-                    }
-                    else if (m_scanner.CompareToken("$ENDIF") || m_scanner.CompareToken("$ENDHIDE"))
+                    // Groups and skips are followed inside and outside hidden sections, so that a
+                    // PUBL gets the prefix of a group opened before its section.
+                    if (nLevel > 0 && (m_scanner.CompareToken("$ENDIF") || m_scanner.CompareToken("$ENDHIDE")))
                     {
                         nLevel--;
                         m_scanner.SkipLine();

@@ -156,6 +156,15 @@ namespace ElveRo.Tests
             Assert.False(reader.GetNextItem(out type, out item));
             Assert.Equal("End group without group", reader.sErrorMessage);
             Assert.Equal(2, reader.ErrorLine);
+
+            // a PUBL in a hidden section makes the EQU of its group public
+            dir = Folder("Main.src", "$GROUP Motor\n$HIDE\nPUBL Speed\n$ENDHIDE\nSpeed EQU R 100\n$ENDGROUP\n");
+            reader = new SymReader();
+            Assert.True(reader.Open(Path.Combine(dir, "Main.src")));
+            do
+                Assert.True(reader.GetNextItem(out type, out item));
+            while (type != SymReader.ItemType.SYMBOL);
+            Assert.Equal(SymReader.SymDeclFlag.PEQU, ((SymReader.SymDecl)item).Flags & (SymReader.SymDeclFlag.PEQU | SymReader.SymDeclFlag.EQU));
         }
 
         [Fact]
