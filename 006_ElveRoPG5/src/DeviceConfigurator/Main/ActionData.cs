@@ -432,7 +432,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main
         public RedoCutDelegate RedoCut;
 
         public ActionCut(string slotFullPath, string objectName, string objectId,
-            string dataPropNodeText, string dataSlotNodeText, string dataLabelNodeText,
+            string dataPropNodeText, string dataSlotNodeText, string dataLabelNodeText, bool isModified,
             UndoCutDelegate undoCut, RedoCutDelegate redoCut)
         {
             ActionId = "@Device_Cut"; // Caption
@@ -442,6 +442,8 @@ namespace ElveRo.PG5.DeviceConfigurator.Main
             this.dataPropNodeText = dataPropNodeText;
             this.dataSlotNodeText = dataSlotNodeText;
             this.dataLabelNodeText = dataLabelNodeText;
+
+            this.IsModified = isModified;
 
             this.UndoCut = undoCut;
             this.RedoCut = redoCut;
