@@ -241,6 +241,15 @@ void *PcdDataListOpen(const char *pcdFilename, int *pErrorNo)
 	return list;
 }
 
+void PcdDataListClose(DataList *list)
+{
+	if (!list)
+		return;
+	free(list->entries);
+	free(list->built);
+	free(list);
+}
+
 /* Lists the public symbols of the types in the filter, in the order of the file. */
 int PcdDataListBuild(DataList *list, const PCDDATAFILTER *pFilter, int sortBy)
 {

@@ -43,6 +43,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.helper
             GetSymbolsFromDevConf(); // Create and add mediamapping symbols to the PLC slots.
             LoadDataListAndFillSymTab(); // Create and add memory symbols to the PLC slots.
             AddAddresses(); // Add the address of the symbol.
+            PcdDataListClose(_hDataList);
 
             return _slots;
         }
@@ -146,7 +147,7 @@ namespace ElveRo.PG5.DeviceConfigurator.Main.OnlineValues.helper
         {
             int nRetVal;
             _hDataList = Sasm52.PcdDataListOpen( _pcdFile, out nRetVal );
-            // On open failure the symbol table stays empty and the handle is not used here again.
+            // On open failure the symbol table stays empty; AddAddresses finds no name in the list.
             if (nRetVal != 0)
                 return;
 
